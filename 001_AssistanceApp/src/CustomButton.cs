@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+using XLabs.Forms.Controls;
+using XLabs.Platform.Device;
+
+namespace AssistanceApp
+{
+    public class CustomButton : Button
+    {
+        public CustomButton() : base() { }
+    }
+}

@@ -1,0 +1,14 @@
+using AssistanceApp;
+using SELLATIA.MobileSDK.Model;
+using SELLATIAMobileSDK.Chat.Model;
+using Xamarin.Forms;
+
+namespace AssistanceApp {
+    /// <summary>
+    /// An ExtendedEntry subtype with no changes of its own.
+    /// </summary>
+    public class CustomExtendedEntry : XLabs.Forms.Controls.ExtendedEntry {
+        public CustomExtendedEntry() {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AssistanceApp.ENums
+{
+    public enum CreateAccountSource
+    {
+        CreateAccount,
+        CompleteProfile
+    }
+}

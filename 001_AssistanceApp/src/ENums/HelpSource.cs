@@ -1,0 +1,11 @@
+namespace AssistanceApp.Enums
+{
+    public enum HelpSource
+    {
+        /// <summary>
+        /// ForgotSecurityAnswer is 1.
+        /// </summary>
+        Default = 0,
+        ForgotSecurityAnswer
+    }
+}

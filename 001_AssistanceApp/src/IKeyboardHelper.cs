@@ -1,0 +1,7 @@
+namespace AssistanceApp
+{
+    public interface IKeyboardHelper
+    {
+        void HideKeyboard();
+    }
+}

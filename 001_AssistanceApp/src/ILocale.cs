@@ -1,0 +1,11 @@
+namespace AssistanceApp
+{
+    public interface ILocale
+    {
+        /// <summary>
+        /// Returns the device locale as a string.
+        /// </summary>
+        string GetCurrent();
+        void SetLocale();
+    }
+}
