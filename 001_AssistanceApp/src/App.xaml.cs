@@ -3,19 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using AssistanceApp.AlertsCardView;
 using AssistanceApp.ENums;
 using AssistanceApp.Enums;
 using AssistanceApp.Helpers;
-using AssistanceApp.Helpers.BookMarking;
-using AssistanceApp.Helpers.SelectNationality;
-using AssistanceApp.SELLATIAAppConstants;
 using AssistanceApp.Services;
 using AssistanceApp.Services.Analytics;
-using AssistanceApp.Services.Chat;
 using AssistanceApp.Services.Push;
-using AssistanceApp.UI.ChatLanguageScreens;
-using AssistanceApp.UI.LocFinderRegistration;
 using Badge.Plugin;
 using SELLATIA.MobileSDK;
 using SELLATIA.MobileSDK.Chat.Model;
@@ -698,8 +691,8 @@ namespace AssistanceApp
             LogManager.ShowDebug("Show Terms and Conditions Page: ", false);
          
             var objPageTerms = new Page_Settings_Terms(
-                firstRun: true,
-                callFrom: TCNavigationEnum.NONE,
+                showBottomBar: true,
+                tcEnum: TCNavigationEnum.NONE,
                 RegistrationSource.Login);
             var objNavPage = new NavigationPage(objPageTerms)
             {

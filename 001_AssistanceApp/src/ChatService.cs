@@ -11,6 +11,7 @@ using System.Threading;
 using Newtonsoft.Json.Linq;
 using SELLATIA.MobileSDK.Model;
 using AssistanceApp.Services;
+using Analytics = AssistanceApp.Services.Analytics;
 
 namespace AssistanceApp
 {

@@ -9,7 +9,7 @@ namespace AssistanceApp
     /// Carousel that exposes ItemsSource and swipe events raised by callers through RaiseSwipedLeft
     /// and RaiseSwipedRight.
     /// </summary>
-    public class CustomCarouselView : CarouselView
+    public class CustomCarouselView : PanCardView.CarouselView
     {
         public CustomCarouselView()
         {

@@ -1,6 +1,6 @@
 using AssistanceApp;
 using SELLATIA.MobileSDK.Model;
-using SELLATIAMobileSDK.Chat.Model;
+using SELLATIA.MobileSDK.Chat.Model;
 using Xamarin.Forms;
 
 namespace AssistanceApp {

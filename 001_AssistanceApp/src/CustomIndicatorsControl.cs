@@ -12,7 +12,7 @@ namespace AssistanceApp
         {
             Style selectedStyle = new Style(typeof(Frame))
             {
-                BasedOn = Styles.DefaultIndicatorItemStyles.DefaultSelectedIndicatorItemStyle
+                BasedOn = PanCardView.Controls.Styles.DefaultIndicatorItemStyles.DefaultSelectedIndicatorItemStyle
             };
 
             Setter selectedBgColorSetter = new Setter
@@ -27,7 +27,7 @@ namespace AssistanceApp
 
             Style unselectedStyle = new Style(typeof(Frame))
             {
-                BasedOn = Styles.DefaultIndicatorItemStyles.DefaultSelectedIndicatorItemStyle
+                BasedOn = PanCardView.Controls.Styles.DefaultIndicatorItemStyles.DefaultSelectedIndicatorItemStyle
             };
 
             Setter unselectedBgColorSetter = new Setter

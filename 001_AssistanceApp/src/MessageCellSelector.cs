@@ -53,7 +53,7 @@ namespace AssistanceApp
             if (!primaryAgent.Contains(name))
             {
                 primaryAgent.Add(name);
-                Common.LogManager.ShowDebug("Primary Agent added : {0}", name);
+                LogManager.ShowDebug("Primary Agent added : {0}", name);
             }
         }
 

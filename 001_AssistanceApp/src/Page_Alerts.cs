@@ -8,7 +8,7 @@ using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using SegmentedControl.FormsPlugin;
 using SegmentedControl.FormsPlugin.Abstractions;
-using AssistanceApp.Service;
+using static AssistanceApp.Service;
 using AssistanceApp.Services.ORMMappers;
 
 namespace AssistanceApp

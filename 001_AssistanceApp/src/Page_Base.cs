@@ -11,7 +11,6 @@ using SELLATIA.MobileSDK.Service;
 using Acr.UserDialogs;
 using SELLATIA.MobileSDK;
 using AssistanceApp.Services.Analytics;
-using MobileServiceModel;
 using System.ComponentModel;
 using FFImageLoading.Transformations;
 using Rg.Plugins.Popup.Extensions;

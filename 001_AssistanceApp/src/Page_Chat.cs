@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using AssistanceApp.Controls;
 using AssistanceApp.Services;
 using AssistanceApp.Services.Analytics;
 using SELLATIA.MobileSDK;
@@ -632,7 +631,7 @@ namespace AssistanceApp
 				LogManager.ShowDebug(ex.Message, false);
 				await DisplayAlert(null, Phrases.Phrase_ChatAuthError, Phrases.Phrase_OK);
 			}
-			catch (SELLATIAMobileException ex)
+			catch (SELLATIA.MobileSDK.SELLATIAMobileException ex)
 			{
 				LogManager.ShowDebug(ex.Message, false);
 				await DisplayAlert(null, Phrases.Phrase_ErrorHelp, Phrases.Phrase_OK);

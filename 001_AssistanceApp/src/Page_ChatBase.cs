@@ -3,7 +3,6 @@ using Acr.UserDialogs;
 using AssistanceApp.Services;
 using Xamarin.Forms;
 using AssistanceApp.Enums;
-using AssistanceApp.Resources;
 
 namespace AssistanceApp
 {

@@ -318,7 +318,7 @@ namespace AssistanceApp
                             var profileDetails = await Service.LocalCache.GetUserProfile();
                             // The audit entry passes the cached individual ID as the profileID
                             // argument, not the ID returned by the create call.
-                            await InsertProfileChangeAuditLog(userDetails.Profile, (int)SELLATIA.MobileSDK.Model.UpdateType.CreateUserProfileU1, Service.LocalCache.Settings.IndividualID);
+                            await InsertProfileChangeAuditLog(userDetails.Profile, (int)ProfileChangeAuditType.CreateUserProfileU1, Service.LocalCache.Settings.IndividualID);
                             var profileUser = Service.LocalCache.CurrentUser;
                             profileUser.Profile = profileDetails;
                             await Service.LocalCache.SetCurrentUser(profileUser);
@@ -438,8 +438,7 @@ namespace AssistanceApp
 
                     if (!isProfileChangeAuditLogInserted)
                         LogManager.LogException(
-                            "insertProfileChangesAuditLog - Unable to insert profile changes audit log during user profile creation",
-                            null
+                            "insertProfileChangesAuditLog - Unable to insert profile changes audit log during user profile creation"
                           );
                 }
             }

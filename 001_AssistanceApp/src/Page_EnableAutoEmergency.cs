@@ -1,13 +1,11 @@
 using System;
 using System.Threading.Tasks;
-using AssistanceApp.Localize;
 using Plugin.GoogleAnalytics;
 using Plugin.PushNotification;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
-using Service;
+using static AssistanceApp.Service;
 using Xamarin.Forms;
-using static AssistanceApp.AppUtil;
 
 namespace AssistanceApp
 {

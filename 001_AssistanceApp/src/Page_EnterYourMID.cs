@@ -2,10 +2,7 @@ using SELLATIA.MobileSDK;
 using SELLATIA.MobileSDK.Model;
 using System;
 using AssistanceApp.Enums;
-using AssistanceApp.Utilities;
-using AssistanceApp.ViewModels;
 using Xamarin.Forms;
-using AssistanceApp.Manager;
 using Acr.UserDialogs;
 using System.Threading.Tasks;
 using Plugin.PushNotification;
@@ -576,11 +573,11 @@ namespace AssistanceApp
                                 //IsCompleteProfile -->true then Call CP
                                 if (IsCompleteProfile)
                                 {
-                                    await InsertProfileChangeAuditLog(UserDetails.Profile, (int)ProfileChangeLogType.ChangeMembershipNoCP, Service.LocalCache.Settings.IndividualID);
+                                    await InsertProfileChangeAuditLog(UserDetails.Profile, (int)ProfileChangeAuditType.UpdateLoginU1, Service.LocalCache.Settings.IndividualID);
                                 }
                                 else
                                 {
-                                    await InsertProfileChangeAuditLog(CurrentUser.Profile, (int)ProfileChangeLogType.ChangeMembershipNoUserInitiated, Service.LocalCache.Settings.IndividualID);
+                                    await InsertProfileChangeAuditLog(CurrentUser.Profile, (int)ProfileChangeAuditType.UpdateLoginUserAction, Service.LocalCache.Settings.IndividualID);
                                 }
                             }
 
@@ -708,11 +705,11 @@ namespace AssistanceApp
                             if (IsCompleteProfile)
                             {
                                 
-                                    await InsertProfileChangeAuditLog(UserDetails.Profile, (int)ProfileChangeLogType.CreateUserProfileCP, Service.LocalCache.Settings.IndividualID);
+                                    await InsertProfileChangeAuditLog(UserDetails.Profile, (int)ProfileChangeAuditType.CreateUserProfileU1, Service.LocalCache.Settings.IndividualID);
                              }
                             else
                             {
-                                await InsertProfileChangeAuditLog(CurrentUser.Profile, (int)ProfileChangeLogType.CreateUserProfileUserInitiated, Service.LocalCache.Settings.IndividualID);
+                                await InsertProfileChangeAuditLog(CurrentUser.Profile, (int)ProfileChangeAuditType.CreateUserProfileUserAction, Service.LocalCache.Settings.IndividualID);
                             }
                             // The local user is rebuilt from the server profile plus the
                             // membership entered here, so later screens see the new number.
@@ -899,22 +896,22 @@ namespace AssistanceApp
 
                 // Each log type gets its own localised initial and updated text. Any other type id
                 // is sent with both values left unset.
-                if (updateTypeId == (int)ProfileChangeLogType.ChangeMembershipNoCP)
+                if (updateTypeId == (int)ProfileChangeAuditType.UpdateLoginU1)
                 {
                     profileChangeLog.InitialValue = string.Format(Phrases.Phrase_UpdateLoginMembershipNumberChangeU1Initial, profileChangeLog.FromMembershipNumber);
                     profileChangeLog.UpdatedValue = string.Format(Phrases.Phrase_UpdateLoginMembershipNumberChangeU1Updated, profileChangeLog.ToMembershipNumber);
                 }
-                else if (updateTypeId == (int)ProfileChangeLogType.ChangeMembershipNoUserInitiated)
+                else if (updateTypeId == (int)ProfileChangeAuditType.UpdateLoginUserAction)
                 {
                     profileChangeLog.InitialValue = string.Format(Phrases.Phrase_UpdateLoginMembershipNumberChangeUserActionInitial, profileChangeLog.FromMembershipNumber);
                     profileChangeLog.UpdatedValue = string.Format(Phrases.Phrase_UpdateLoginMembershipNumberChangeUserActionUpdated, profileChangeLog.ToMembershipNumber);
                 }
-                else if (updateTypeId == (int)ProfileChangeLogType.CreateUserProfileCP)
+                else if (updateTypeId == (int)ProfileChangeAuditType.CreateUserProfileU1)
                 {
                     profileChangeLog.InitialValue = Phrases.Phrase_CreateUserProfileU1Initial;
                     profileChangeLog.UpdatedValue = Phrases.Phrase_CreateUserProfileU1Updated;
                 }
-                else if (updateTypeId == (int)ProfileChangeLogType.CreateUserProfileUserInitiated)
+                else if (updateTypeId == (int)ProfileChangeAuditType.CreateUserProfileUserAction)
                 {
                     profileChangeLog.InitialValue = Phrases.Phrase_CreateUserProfileUserActionInitial;
                     profileChangeLog.UpdatedValue = string.Format(Phrases.Phrase_CreateUserProfileUserActionUpdated, profileChangeLog.ToMembershipNumber);

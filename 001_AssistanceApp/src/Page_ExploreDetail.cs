@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using SELLATIA.MobileSDK.Model;
 using System.Threading.Tasks;
 using AssistanceApp.Services;
+using Analytics = AssistanceApp.Services.Analytics;
 using AssistanceApp.Services.ORMMappers;
 using PanCardView.Controls;
 using FFImageLoading.Forms;

@@ -1,7 +1,6 @@
 using System;
 using FFImageLoading.Forms;
 using Xamarin.Forms;
-using static AssistanceApp.ConstantHelpers;
 
 namespace AssistanceApp {
     /// <summary>

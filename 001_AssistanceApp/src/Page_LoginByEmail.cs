@@ -125,9 +125,9 @@ namespace AssistanceApp
                     Service.AnalyticsService.Track_App_Event(Services.Analytics.EventCategory.CATEGORY_UIAction, "Register Link");
 
                     if (!Page_Settings_Terms.IsRunning && (!Service.Settings.HasAcceptedTerms || await Service.IsTermsAndConditionsUpdated()))
-                        this.NavigateToPage(new Page_Settings_Terms(show: true, navigation: Enums.TCNavigationEnum.NavigateToRegister, regSource: Enums.RegistrationSource.Login));
+                        this.NavigateToPage(new Page_Settings_Terms(showBottomBar: true, tcEnum: Enums.TCNavigationEnum.NavigateToRegister, registrationSource: Enums.RegistrationSource.Login));
                     else
-                        this.NavigateToPage(new Page_Register(regSource: Enums.RegistrationSource.Login));
+                        this.NavigateToPage(new Page_Register(isCalledFrom: Enums.RegistrationSource.Login));
                 }
             };
 
@@ -381,7 +381,7 @@ namespace AssistanceApp
                 this.GetSavedPIN();
                 Service.LocalCache.Settings.LastPasswordUpdatedDate = Service.LocalCache.CurrentUser.Profile.PasswordUpdatedDate;
                 Service.LocalCache.Settings.LastCredentialChangeDate = DateTime.UtcNow;
-                await App.ProfileIssueFlow(Enums.LoginType.Email);
+                await App.ProfileIssueFlow();
             }
             else
             {

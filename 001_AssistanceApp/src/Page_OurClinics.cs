@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
-using Service;
+using static AssistanceApp.Service;
 using AssistanceApp.Services.ORMMappers;
 
 namespace AssistanceApp

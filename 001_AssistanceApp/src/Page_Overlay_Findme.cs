@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using AssistanceApp.Services;
+using Analytics = AssistanceApp.Services.Analytics;
 using FFImageLoading.Forms;
 using Plugin.GoogleAnalytics;
 using Rg.Plugins.Popup.Extensions;

@@ -881,7 +881,7 @@ namespace AssistanceApp
                                     }
                                     else
                                     {
-                                        var navPage = new NavigationPage(new Page_EnterYourMID(newUser))
+                                        var navPage = new NavigationPage(new Page_EnterYourMID(newUser, UserSource.NewUser))
                                         {
                                             BarTextColor = Palette._001,
                                             BarBackgroundColor = Palette._004

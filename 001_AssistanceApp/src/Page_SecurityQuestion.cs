@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using AssistanceApp.Enums;
 using AssistanceApp.Services;
+using Analytics = AssistanceApp.Services.Analytics;
 using Xamarin.Forms;
 
 namespace AssistanceApp {

@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-using Shared;
-using SELLATIA_Model;
 using System;
 using System.Collections.Generic;
 using Plugin.PushNotification;

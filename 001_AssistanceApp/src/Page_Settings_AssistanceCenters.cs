@@ -3,6 +3,7 @@ using System;
 using XLabs.Forms.Controls;
 using Xamarin.Forms;
 using SELLATIA.MobileSDK.Model;
+using AssistanceCenter = AssistanceApp.Services.ORMMappers.AssistanceCenter_ORM;
 
 namespace AssistanceApp
 {

@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 using AssistanceApp.Helpers;
-using Service;
+using static AssistanceApp.Service;
 using XLabs.Forms.Controls;
 using Acr.UserDialogs;
 

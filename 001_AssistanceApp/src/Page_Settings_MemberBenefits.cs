@@ -1,5 +1,6 @@
 using Xamarin.Forms;
 using SELLATIA.MobileSDK.Model;
+using MembershipBenefits = AssistanceApp.Services.ORMMappers.MembershipBenefits_ORM;
 
 namespace AssistanceApp
 {

@@ -2,6 +2,7 @@ using System;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using SELLATIA.MobileSDK.Model;
+using PrivacyPolicy = AssistanceApp.Services.ORMMappers.PrivacyPolicy_ORM;
 using Acr.UserDialogs;
 using System.Text.RegularExpressions;
 

@@ -6,9 +6,7 @@ using XLabs.Platform.Services;
 using System.Collections.Generic;
 using SELLATIA.MobileSDK.Model;
 using SELLATIA.MobileSDK;
-using AssistanceApp.Services.Network;
 using AssistanceApp.Helpers;
-using AssistanceApp.Converters;
 using AssistanceApp.Services.Analytics;
 using Acr.UserDialogs;
 

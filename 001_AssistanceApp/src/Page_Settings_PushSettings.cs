@@ -3,9 +3,6 @@ using System.Threading.Tasks;
 using SELLATIA.MobileSDK.Model;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
-using static AssistanceApp.AssetHelpers;
-using static AssistanceApp.ImageHelpers;
-using static AssistanceApp.StringUtils;
 using static AssistanceApp.Service;
 namespace AssistanceApp
 {

@@ -1,6 +1,6 @@
 using System;
 using Xamarin.Forms;
-using Service;
+using static AssistanceApp.Service;
 using System.Collections.Generic;
 using Acr.UserDialogs;
 using System.Text.RegularExpressions;

@@ -1,6 +1,5 @@
 using System;
 using Acr.UserDialogs;
-using AssistanceApp.Resources;
 using AssistanceApp.Services;
 using SELLATIA.MobileSDK.Chat;
 using SELLATIA.MobileSDK.Chat.Model;

@@ -9,10 +9,8 @@ using System.Windows;
 using System.Windows.Input;
 using AssistanceApp.Services.Analytics;
 using Acr.UserDialogs;
-using AssistanceApp.Resources;
 using AssistanceApp.Services.ORMMappers;
 using SegmentedControl.FormsPlugin.Abstractions;
-using TravelItinerarySegment = AssistanceApp.Services.Member.TravelItinerarySegment;
 using System.Collections.ObjectModel;
 
 namespace AssistanceApp

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using AssistanceApp.Resources;
 
 namespace AssistanceApp
 {

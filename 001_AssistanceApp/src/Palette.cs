@@ -63,6 +63,20 @@ namespace AssistanceApp
         public static readonly Color _CorpLightBlue = Color.FromHex("#6988C0");
         public static readonly Color _MediumBlue = Color.FromHex("#32639E");
 
+        /// <summary>
+        /// Named aliases of the colours above, as the chat home page uses them.
+        /// NavigationBarBlack is the navigation bar colour of every other page.
+        /// </summary>
+        public static readonly Color White = _001;
+        public static readonly Color Black = _006;
+        public static readonly Color NearBlack = _010;
+        public static readonly Color OffBlack = _023;
+        public static readonly Color DarkGrey = _011;
+        public static readonly Color Gray = _013;
+        public static readonly Color Grey = _012;
+        public static readonly Color Orange = _014;
+        public static readonly Color NavigationBarBlack = _004;
+
 
 
 	}

@@ -116,7 +116,7 @@ namespace AssistanceApp
             {
                 Command = new Command(() =>
                 {
-                    Common.LogManager.ShowDebug("Open terms and Conditions");
+                    LogManager.ShowDebug("Open terms and Conditions");
                     var termsPage = new Page_Settings_Terms();
                     // Closing the terms page pushes this same popup back, restoring its state and
                     // callback; this fires on every disappearance of the terms page, not only

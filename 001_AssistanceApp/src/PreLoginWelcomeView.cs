@@ -1,6 +1,5 @@
 using FFImageLoading.Forms;
 using SELLATIA;
-using SELLATIA.Constants;
 using Xamarin.Forms;
 
 namespace AssistanceApp {

@@ -213,6 +213,16 @@ namespace AssistanceApp
         }
 
         /// <summary>
+        /// The url with its scheme and host taken from the ASSISTANCE_SERVER environment variable
+        /// when that is set (e.g. http://127.0.0.1:5080), else the url as written.
+        /// </summary>
+        static string ServerUrl(string url)
+        {
+            var server = Environment.GetEnvironmentVariable("ASSISTANCE_SERVER");
+            return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + url.Substring(url.IndexOf('/', url.IndexOf("//") + 2));
+        }
+
+        /// <summary>
         /// Creates the middleware client once and wires its session and SDK log events; handlers
         /// are attached only on that first creation, so they are never registered twice.
         /// </summary>
@@ -222,9 +232,9 @@ namespace AssistanceApp
             {
                 if (middleWareClient == null)
                 {
-                    middleWareClient = new SELLATIAClient("https://mobile.assistance.example/mobile/assistance/",
-                                                      "https://checkin.assistance.example/mobile/assistance/",
-                                                      "https://countryguides.assistance.example/MasterPortal/default.aspx?membnum={1}&langid={2}&",
+                    middleWareClient = new SELLATIAClient(ServerUrl("https://mobile.assistance.example/mobile/assistance/"),
+                                                      ServerUrl("https://checkin.assistance.example/mobile/assistance/"),
+                                                      ServerUrl("https://countryguides.assistance.example/MasterPortal/default.aspx?membnum={1}&langid={2}&"),
                                                       Settings.GetKey());
 
                     // When the device token is invalidated, the device id is re-registered through

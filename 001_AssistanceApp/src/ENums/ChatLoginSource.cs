@@ -3,10 +3,12 @@ namespace AssistanceApp.Enums
     public enum ChatLoginSource
     {
         /// <summary>
-        /// Members numbered 0 to 2 in order.
+        /// Members numbered 0 to 4 in order.
         /// </summary>
         Home = 0,
         PINEnter ,
-        PINLoginFlow 
+        PINLoginFlow,
+        PINCreate,
+        SetupPIN
     }
 }

@@ -6,6 +6,7 @@ namespace AssistanceApp.ENums
         /// Explicit values starting at 1, so 0 matches no member.
         /// </summary>
         Okta = 1,
-        TT = 2
+        TT = 2,
+        SponsoredTraveller = 3
     }
 }

@@ -17,6 +17,9 @@ using SELLATIA.MobileSDK.Chat.Model;
 
 using AssistanceApp.Services.ORMMappers;
 using AssistanceApp.Services.Push;
+using AssistanceCenter = AssistanceApp.Services.ORMMappers.AssistanceCenter_ORM;
+using PrivacyPolicy = AssistanceApp.Services.ORMMappers.PrivacyPolicy_ORM;
+using MembershipBenefits = AssistanceApp.Services.ORMMappers.MembershipBenefits_ORM;
 
 
 namespace AssistanceApp.Services
@@ -269,6 +272,12 @@ namespace AssistanceApp.Services
                 LogManager.ShowDebug(string.Format("No AssistanceCenter found for the CenterID = {0}", id));
             
             return ac;
+        }
+
+        //the first max assistance centers, in stored order
+        public List<AssistanceCenter> GetAssistanceCenters(int max)
+        {
+            return db.Table<AssistanceCenter>().Take(max).ToList();
         }
 
         public List<Clinic_ORM> GetClinics()
@@ -1791,7 +1800,7 @@ namespace AssistanceApp.Services
 
             Service.AnalyticsService.Track_App_Event(AssistanceApp.Services.Analytics.EventCategory.CATEGORY_UIAction, "Logout");
 
-            return TaskEx.FromResult(true);
+            return Task.FromResult(true);
         }
 
         public async Task SetCurrentUser(User user)
@@ -2396,10 +2405,5 @@ namespace AssistanceApp.Services
             db.DeleteAll<DebugLog_ORM>();
         }
         #endregion
-    }
-
-    public interface ILocalDB
-    {
-        SQLite.Net.SQLiteConnection GetDB();
     }
 }

@@ -32,6 +32,31 @@ namespace SELLATIA.MobileSDK.Chat.Model
         /// events.
         /// </summary>
         ChatEnd = 18, // SELLATIA specific event, not a pre-defined Pon Cloud chat event
-        ChatConference = 19
+        ChatConference = 19,
+        // Event kinds of the newer chat service the app switches on; appended so the values above keep
+        // their numbers.
+        Established = 20,
+        Message = 21,
+        End = 22,
+        AddParticipantRequest = 23,
+        ParticipantAdded = 24,
+        ParticipantRemoved = 25,
+        ParticipantDisconnect = 26,
+        QueueEnter = 27,
+        QueueExit = 28,
+        Material = 29,
+        Close = 30,
+        Call = 31,
+        NewMessage = 32,
+        VisitorMessage = 33,
+        TypingStarted = 34,
+        TypingStopped = 35,
+        CloseConversation = 36,
+        System = 37,
+        ChatUnavailable = 38,
+        WaitingForAgent = 39,
+        ChatTimeout = 40,
+        FileTransferRequest = 41,
+        FileTransferred = 42
     }
 }

@@ -29,7 +29,7 @@ namespace SELLATIA.MobileSDK.Chat.Model
         public bool IsGuest { get; set; }
 
 	    public enum MessageType
-		{ Me, Agent,Guest, Survey }
+		{ Me, Agent,Guest, Survey, Visitor, System }
 
         [JsonIgnore]
 	    public MessageType Type

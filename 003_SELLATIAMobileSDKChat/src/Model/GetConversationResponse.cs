@@ -19,7 +19,13 @@ namespace SELLATIA.MobileSDK.Chat.Model
         [JsonProperty(PropertyName = "pending")]
         Pending,
         [JsonProperty(PropertyName = "reopen")]
-        Reopen
+        Reopen,
+        [JsonProperty(PropertyName = "survey")]
+        SURVEY,
+        [JsonProperty(PropertyName = "waitingForResponse")]
+        WaitingForResponse,
+        [JsonProperty(PropertyName = "quickChat")]
+        QuickChat
     }
 
     /// <summary>
@@ -31,7 +37,10 @@ namespace SELLATIA.MobileSDK.Chat.Model
     {
         [JsonProperty(PropertyName = "Sent")] Sent,
         [JsonProperty(PropertyName = "Skipped")] Skipped,
-        [JsonProperty(PropertyName = "Responded")] Responded
+        [JsonProperty(PropertyName = "Responded")] Responded,
+        [JsonProperty(PropertyName = "Created")] Created,
+        [JsonProperty(PropertyName = "Completed")] Completed,
+        [JsonProperty(PropertyName = "INCOMPLETE")] INCOMPLETE
     }
 
     /// <summary>

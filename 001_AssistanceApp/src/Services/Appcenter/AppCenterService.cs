@@ -6,6 +6,8 @@ using Microsoft.AppCenter.Crashes;
 
 namespace AssistanceApp.Services.Appcenter
 {
+    using Analytics = Microsoft.AppCenter.Analytics.Analytics;
+
     public class AppCenterService
     {
         private readonly string appcenterKeys;

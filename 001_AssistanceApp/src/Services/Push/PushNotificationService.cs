@@ -10,7 +10,6 @@ using XLabs.Ioc;
 using XLabs.Platform.Device;
 using XLabs.Platform.Services.Geolocation;
 using AssistanceApp.Helpers;
-using AssistanceApp.Middleware;
 using AssistanceApp.Services.Analytics;
 using SELLATIA.MobileSDK.EnumTypes;
 using Plugin.PushNotification;
@@ -1084,12 +1083,12 @@ namespace AssistanceApp.Services.Push
 			Plugin.PushNotification.CrossPushNotification.Current.RegisterForPushNotifications();
 		}
 
-        public static List<Region> GetRegionsFromCompressedString(string compressedRegions)
+        public static List<SELLATIA.MobileSDK.Model.Region> GetRegionsFromCompressedString(string compressedRegions)
         {
             // Helpers.Utilities.DecompressString must yield a JSON array of Region objects.
             var decompressed = Helpers.Utilities.DecompressString(compressedRegions);
 
-            var listRegions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Region>>(decompressed);
+            var listRegions = Newtonsoft.Json.JsonConvert.DeserializeObject<List<SELLATIA.MobileSDK.Model.Region>>(decompressed);
 
             LogManager.ShowDebug("PUSH_NOTIFICATION_SERVICE: Decompress Regions: {0}", decompressed);
 

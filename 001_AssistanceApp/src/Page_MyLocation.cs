@@ -1,0 +1,38 @@
+using SELLATIA.MobileSDK.Model;
+
+namespace AssistanceApp
+{
+	/// <summary>
+	/// Root of the "My Location" tab: the country detail page for the country the user is in.
+	/// Page_ExploreDetail shows LocalCache.SelectedLocation, so this page points the selected
+	/// location at the current location's country before the base page reads it: when it is built
+	/// and each time it appears. The country picker on the page still switches it for the visit.
+	/// </summary>
+	public class Page_MyLocation : Page_ExploreDetail
+	{
+		// Field initializers run before the base constructor, which reads the selected location.
+		readonly bool currentCountrySelected = SelectCurrentCountry();
+
+		protected override void OnAppearing()
+		{
+			SelectCurrentCountry();
+			base.OnAppearing();
+		}
+
+		/// <summary>
+		/// False, leaving the selection as it is, while no current country is known.
+		/// </summary>
+		static bool SelectCurrentCountry()
+		{
+			var country = Service.LocalCache.CurrentLocation?.Country;
+			if(country == null)
+			{
+				return false;
+			}
+			var location = Service.LocalCache.SelectedLocation ?? new Location();
+			location.Country = country;
+			Service.LocalCache.SelectedLocation = location;
+			return true;
+		}
+	}
+}

@@ -1,0 +1,249 @@
+// Phone stand-in: the device services the platform heads registered for the shared code, and the
+// jobs the heads ran for it (sync, chat polling, store, push notifications).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using AssistanceApp.Services;
+using AssistanceApp.Services.Analytics;
+using AssistanceApp.Services.Push;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+
+namespace AssistanceApp.Host
+{
+	/// <summary>What a platform head sets up before LoadApplication.</summary>
+	public static class Head
+	{
+		public static Phone Phone { get; private set; }
+		public static readonly DeviceServices Services = new DeviceServices();
+		static CancellationTokenSource sync, polling;
+		static readonly List<Dictionary<string, object>> tray = new List<Dictionary<string, object>>();
+
+		public static void Install(Phone phone)
+		{
+			Phone = phone;
+			Services.DataFolder = phone.DataFolder;
+			DependencyService.RegisterSingleton<IDevice>(Services);
+			DependencyService.RegisterSingleton<ILocalize>(Services);
+			DependencyService.RegisterSingleton<IAppService>(Services);
+			DependencyService.RegisterSingleton<IBaseUrl>(Services);
+			DependencyService.RegisterSingleton<ILocalDB>(Services);
+			DependencyService.RegisterSingleton<IKeyboardHelper>(Services);
+			DependencyService.RegisterSingleton<IISOSLocationService>(Services);
+			DependencyService.RegisterSingleton<ILocalNotificationService>(Services);
+			DependencyService.RegisterSingleton<IFileUploadService>(Services);
+			DependencyService.RegisterSingleton<IAnalyticsImplementation>(Services.Analytics);
+			XLabs.Ioc.Resolver.SetResolver(new XLabs.Ioc.SimpleContainer()
+				.Register<XLabs.Platform.Device.IDevice>(Services.XDevice)
+				.Register<ILocalNotificationService>(Services)
+				.GetResolver());
+
+			// Dialogs, spinner and toasts of the dialog package, and popups over the page beneath.
+			phone.Renderer.OtherDialogs = () => UserDialogs.Instance is UserDialogsImpl impl && impl.Dialog is PendingDialog d
+				? new[] { new Dialog { Title = d.Title, Message = d.Message, Choices = d.Buttons.ToList(), Answer = s => Answer(impl, d, s) } }
+				: Enumerable.Empty<Dialog>();
+			phone.Renderer.IsOverlay = page => page is Rg.Plugins.Popup.Pages.PopupPage;
+			phone.Screen.Banners = () => UserDialogs.Instance is UserDialogsImpl impl
+				? new[] { impl.IsLoading ? "loading " + impl.LoadingTitle : null, impl.Toast == null ? null : impl.ToastKind + ": " + impl.Toast }.Where(b => b != null)
+				: Enumerable.Empty<string>();
+
+			// The jobs the heads ran for the shared code.
+			MessagingCenter.Subscribe<StartSyncTaskMessage>(Services, "StartSyncData", _ =>
+			{
+				sync?.Cancel();
+				sync = new CancellationTokenSource();
+				var token = sync.Token;
+				Task.Run(() => Service.LocalCache.RunSync(token));
+			});
+			MessagingCenter.Subscribe<StartChatPollingTaskMessage>(Services, "StartChatPolling", _ =>
+			{
+				polling = new CancellationTokenSource();
+				var token = polling.Token;
+				Task.Run(() => ChatService.Instance.PollServiceForChatEvents(token));
+			});
+			MessagingCenter.Subscribe<StopChatPollingTaskMessage>(Services, "StopChatPolling", _ => polling?.Cancel());
+			MessagingCenter.Subscribe<GenericTaskMessage>(Services, "RateAppOnStore", _ => phone.Note("opened the store page to rate the app"));
+
+			phone.Commands["push"] = Push;
+			phone.Commands["resume"] = _ => phone.Loop.Invoke(() =>
+			{
+				phone.App.SendResume();
+				// The notifications that came while asleep: the user opens them from the tray.
+				foreach (var data in tray.ToList())
+					_ = new PushNotificationService().OnNotificationReceived(PushNotificationType.Background, Args(data));
+				tray.Clear();
+			});
+			App.AppLaunchState = "Launched";
+			App.PUSH_SILENT_MODE = false;
+		}
+
+		static bool Answer(UserDialogsImpl impl, PendingDialog dialog, string answer)
+		{
+			if (!Renderer.Matches(answer, dialog.Buttons.ToList(), out var choice))
+				return false;
+			impl.Answer(choice);
+			return true;
+		}
+
+		static Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs Args(Dictionary<string, object> data) =>
+			new Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs(new Dictionary<string, object>(data));
+
+		/// <summary>
+		/// A push notification arrives: handed to the app at once in the foreground, else shown in the
+		/// tray and opened on resume.
+		/// </summary>
+		static void Push(string json)
+		{
+			var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
+			Phone.Loop.Invoke(() =>
+			{
+				if (App.InForeground)
+					_ = new PushNotificationService().OnNotificationReceived(PushNotificationType.Foreground, Args(data));
+				else
+				{
+					tray.Add(data);
+					Phone.Note("notification in the tray: " + (data.TryGetValue("alert", out var alert) ? alert : json));
+				}
+			});
+		}
+	}
+
+	/// <summary>The device services of the app's own interfaces.</summary>
+	public sealed class DeviceServices : IDevice, ILocalize, IAppService, IBaseUrl, ILocalDB, IKeyboardHelper, IISOSLocationService,
+		ILocalNotificationService, IFileUploadService
+	{
+		public string DataFolder;
+		public readonly AnalyticsRecorder Analytics = new AnalyticsRecorder();
+		public readonly HeadlessXDevice XDevice = new HeadlessXDevice();
+		SQLite.Net.SQLiteConnection db;
+
+		/// <summary>A random id made on first use and kept in the data folder, as an install keeps its id.</summary>
+		public string DeviceId
+		{
+			get
+			{
+				var file = Path.Combine(DataFolder, "device-id");
+				if (!File.Exists(file))
+					File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				return File.ReadAllText(file).Trim();
+			}
+		}
+
+		public CultureInfo CurrentCulture { get => CultureInfo.DefaultThreadCurrentCulture ?? CultureInfo.CurrentCulture; set => CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = value; }
+		public CultureInfo CurrentUICulture { get => CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.CurrentUICulture; set => CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = value; }
+		/// <summary>The phone's language: the process culture (LANG), English when it has none.</summary>
+		public CultureInfo GetCurrentCultureInfo() => CurrentUICulture.Name == "" ? new CultureInfo("en-US") : CurrentUICulture;
+		public void SetLocale(CultureInfo ci) { CurrentCulture = ci; CurrentUICulture = ci; }
+
+		/// <summary>The app's version in four parts, from its assembly.</summary>
+		public string Version => typeof(App).Assembly.GetName().Version.ToString(4);
+		public bool IsBackgrounded => !App.InForeground;
+		public bool IsNotificationEnabled => true;
+		public bool IsLocationEnabled => true;
+		public string BackgroundRefreshStatus => "Available";
+		public CultureInfo Locale => GetCurrentCultureInfo();
+		public string LocaleString => Locale.Name;
+		public string Country => Locale.Name.Contains('-') ? new RegionInfo(Locale.Name).TwoLetterISORegionName : "US";
+		public string Language => Locale.TwoLetterISOLanguageName;
+		public string ConvertUTCToLocalTimeZone(DateTime inputDateTime) => DateTime.SpecifyKind(inputDateTime, DateTimeKind.Utc).ToLocalTime().ToString("g", Locale);
+		public string DeviceVersion => Environment.OSVersion.VersionString;
+		public void OpenLocationSettings() => Head.Phone.Note("opened the location settings");
+
+		public string MapHtmlPath => Path.Combine(DataFolder, "map.html");
+		/// <summary>The page the alert detail web view shows, with the alert's HTML body in place of [[ALERT_DETAIL]].</summary>
+		public string AlertDetailHTML => "<html><head><meta name=\"viewport\" content=\"width=device-width\"/></head><body>[[ALERT_DETAIL]]</body></html>";
+
+		/// <summary>The app's database file in the data folder, made with the shipped tables on first use.</summary>
+		public SQLite.Net.SQLiteConnection GetDB()
+		{
+			if (db == null)
+				db = new SQLite.Net.SQLiteConnection(Path.Combine(DataFolder, "AssistanceApp.db3"));
+			return db;
+		}
+
+		public void HideKeyboard() { }
+
+		public Task<IPosition> GetPositionAsync() => Task.FromResult<IPosition>(null);
+		public bool IsDeviceLocationEnabled() => true;
+		public bool IsAppLocationEnabled() => true;
+		public bool IsAppLocationAlwaysEnabled() => true;
+
+		public string NotificationContentTitleKey { get; set; } = "title";
+		public string NotificationContentTextKey { get; set; } = "text";
+		public string NotificationContentDataKey { get; set; } = "data";
+		public void Show(string title, string message, string category = "default", Dictionary<string, string> metaData = null, DateTime? when = null) =>
+			Head.Phone.Note("notification (" + category + "): " + title + " | " + message);
+
+		/// <summary>Uploads the file through the chat client, then calls back on the UI thread.</summary>
+		public void UploadFileToServerAsync(string accessToken, string universalId, string conversationID, string fileName, string filePath, Func<string> onSuccess, Func<string> onFailure)
+		{
+			Task.Run(async () =>
+			{
+				using (var stream = File.OpenRead(filePath))
+					await Service.SELLATIAMobileChatClient.Services.UploadFile(universalId, conversationID, fileName, stream);
+			}).ContinueWith(t => Device.BeginInvokeOnMainThread(() =>
+			{
+				if (t.IsFaulted)
+					Head.Phone.Note("upload failed: " + t.Exception.GetBaseException().Message);
+				(t.IsFaulted ? onFailure : onSuccess)();
+			}));
+		}
+	}
+
+	/// <summary>Analytics backend: keeps what the app reports, for a look from a test.</summary>
+	public sealed class AnalyticsRecorder : IAnalyticsImplementation
+	{
+		public readonly List<string> Sent = new List<string>();
+		void Add(string line) { lock (Sent) Sent.Add(line); }
+		public void Initialize(string userId) => Add("init " + userId);
+		public void SendEvent(string eventName) => Add("event " + eventName);
+		public void SendEvent(string eventName, string eventLabel) => Add("event " + eventName + " " + eventLabel);
+		public void SendEvent(string eventName, string eventLabel, string eventValue) => Add("event " + eventName + " " + eventLabel + " " + eventValue);
+		public void SendEvent(string eventName, Dictionary<string, object> parameters) => Add("event " + eventName + " " + JsonConvert.SerializeObject(parameters));
+		public void SetUserProperty(string propertyName, string propertyValue) => Add("property " + propertyName + "=" + propertyValue);
+		public void LogScreenView(string screenName) => Add("screen " + screenName);
+		public void LogScreenView(string screenName, string parameterName, string parameterValue) => Add("screen " + screenName + " " + parameterName + "=" + parameterValue);
+		public void LogException(string message) => Add("exception " + message);
+	}
+
+	/// <summary>The XLabs device: this machine's name and OS, the stand-in screen, and its network.</summary>
+	public sealed class HeadlessXDevice : XLabs.Platform.Device.IDevice, XLabs.Platform.Device.IDisplay, XLabs.Platform.Services.INetwork
+	{
+		/// <summary>Set to false to take the phone offline; null follows the machine's network.</summary>
+		public bool? Online;
+		public string Name => Environment.MachineName;
+		public string FirmwareVersion => Environment.OSVersion.VersionString;
+		public string HardwareVersion => "Headless";
+		public XLabs.Platform.Device.IDisplay Display => this;
+		public XLabs.Platform.Services.INetwork Network => this;
+		public int Width => (int)HeadlessDeviceInfo.Width;
+		public int Height => (int)HeadlessDeviceInfo.Height;
+		public double Scale => HeadlessDeviceInfo.Scale;
+
+		public XLabs.Platform.Services.NetworkStatus InternetConnectionStatus() =>
+			(Online ?? NetworkInterface.GetIsNetworkAvailable()) ? XLabs.Platform.Services.NetworkStatus.ReachableViaWiFiNetwork : XLabs.Platform.Services.NetworkStatus.NotReachable;
+
+		/// <summary>Whether a TCP connection to the host's HTTPS port opens within the timeout.</summary>
+		public Task<bool> IsReachable(string host, TimeSpan timeout) => Task.Run(async () =>
+		{
+			if (Online == false)
+				return false;
+			try
+			{
+				using (var client = new TcpClient())
+				{
+					var connect = client.ConnectAsync(host, 443);
+					return await Task.WhenAny(connect, Task.Delay(timeout)) == connect && client.Connected;
+				}
+			}
+			catch (Exception) { return false; }
+		});
+	}
+}

@@ -1,0 +1,287 @@
+// Phone stand-in: the Xamarin.Forms platform that a platform head and its renderers provide (UI thread,
+// IPlatformServices, screen info, Appearing/Disappearing, dialogs), without a screen.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace AssistanceApp.Host
+{
+	/// <summary>
+	/// The one UI thread: runs posted work in order, and counts the async void methods still running
+	/// on it so the console knows when the app has settled.
+	/// </summary>
+	public sealed class UiLoop : SynchronizationContext
+	{
+		readonly BlockingCollection<(Action work, bool quiet)> queue = new BlockingCollection<(Action, bool)>();
+		int operations, running;
+		long lastWork = Environment.TickCount64;
+		public readonly Thread Thread;
+		/// <summary>Runs after each piece of work, as a renderer reacts to the changes it made.</summary>
+		public event Action AfterWork;
+		public event Action<Exception> Error;
+
+		public UiLoop()
+		{
+			Thread = new Thread(Run) { IsBackground = true, Name = "UI" };
+			Thread.Start();
+		}
+
+		void Run()
+		{
+			SetSynchronizationContext(this);
+			foreach (var (work, quiet) in queue.GetConsumingEnumerable())
+			{
+				running = 1;
+				try { work(); } catch (Exception e) { Error?.Invoke(e); }
+				try { AfterWork?.Invoke(); } catch (Exception e) { Error?.Invoke(e); }
+				running = 0;
+				if (!quiet)
+					lastWork = Environment.TickCount64;
+			}
+		}
+
+		public void Post(Action work, bool quiet = false) => queue.Add((work, quiet));
+		public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
+		public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
+		public override SynchronizationContext CreateCopy() => this;
+		public override void OperationStarted() => Interlocked.Increment(ref operations);
+		public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+
+		public bool OnLoop => Thread.CurrentThread == Thread;
+
+		public T Invoke<T>(Func<T> f)
+		{
+			if (OnLoop)
+				return f();
+			var done = new TaskCompletionSource<T>();
+			Post(() => { try { done.SetResult(f()); } catch (Exception e) { done.SetException(e); } });
+			return done.Task.GetAwaiter().GetResult();
+		}
+
+		public void Invoke(Action a) => Invoke(() => { a(); return 0; });
+
+		/// <summary>
+		/// Nothing queued or running for a moment, and no async void method running unless a dialog
+		/// holds it.
+		/// </summary>
+		public bool Idle(bool waitingForUser) => Quiet && (operations <= 0 || waitingForUser);
+
+		/// <summary>Nothing queued or running for a moment (async work may still be under way).</summary>
+		public bool Quiet => queue.Count == 0 && running == 0 && Environment.TickCount64 - lastWork > 150;
+	}
+
+	/// <summary>Device.PlatformServices: what Forms asks of the platform.</summary>
+	class HeadlessPlatform : IPlatformServices
+	{
+		readonly UiLoop loop;
+		readonly Action<Uri> openUri;
+		static readonly HashSet<Timer> timers = new HashSet<Timer>();
+
+		public HeadlessPlatform(UiLoop loop, string runtimePlatform, Action<Uri> openUri)
+		{
+			this.loop = loop;
+			RuntimePlatform = runtimePlatform;
+			this.openUri = openUri;
+		}
+
+		public bool IsInvokeRequired => !loop.OnLoop;
+		public OSAppTheme RequestedTheme => OSAppTheme.Light;
+		public string RuntimePlatform { get; }
+		public void BeginInvokeOnMainThread(Action action) => loop.Post(action);
+		public Ticker CreateTicker() => new LoopTicker(loop);
+		public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+		public string GetHash(string input) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(input)));
+		public string GetMD5Hash(string input) => GetHash(input);
+		public Color GetNamedColor(string name) => Color.Default;
+		public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
+		public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the stand-in");
+		public void OpenUriAction(Uri uri) => openUri(uri);
+		public void QuitApplication() { }
+		public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
+
+		public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+		{
+			NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Medium => 14, NamedSize.Large => 18,
+			NamedSize.Body => 16, NamedSize.Caption => 12, NamedSize.Header => 22, NamedSize.Title => 24,
+			NamedSize.Subtitle => 18, _ => 14
+		};
+
+		/// <summary>Runs the callback on the UI thread after each interval while it returns true.</summary>
+		public void StartTimer(TimeSpan interval, Func<bool> callback)
+		{
+			Timer timer = null;
+			timer = new Timer(_ => loop.Post(() =>
+			{
+				if (callback())
+					timer.Change(interval, Timeout.InfiniteTimeSpan);
+				else
+					lock (timers) { timers.Remove(timer); timer.Dispose(); }
+			}), null, Timeout.Infinite, Timeout.Infinite);
+			lock (timers) timers.Add(timer);
+			timer.Change(interval, Timeout.InfiniteTimeSpan);
+		}
+	}
+
+	/// <summary>Animation clock: 60 signals a second on the UI thread while animations run.</summary>
+	class LoopTicker : Ticker
+	{
+		readonly UiLoop loop;
+		Timer timer;
+		public LoopTicker(UiLoop loop) => this.loop = loop;
+		protected override void EnableTimer() => timer = new Timer(_ => loop.Post(() => SendSignals(16), quiet: true), null, 16, 16);
+		protected override void DisableTimer() { timer?.Dispose(); timer = null; }
+	}
+
+	/// <summary>Device.Info: a 1080x1920 phone at scale 3, the same screen the XLabs device reports.</summary>
+	class HeadlessDeviceInfo : DeviceInfo
+	{
+		public const double Width = 1080, Height = 1920, Scale = 3;
+		public override Size PixelScreenSize => new Size(Width, Height);
+		public override Size ScaledScreenSize => new Size(Width / Scale, Height / Scale);
+		public override double ScalingFactor => Scale;
+	}
+
+	class SystemResources : ISystemResourcesProvider
+	{
+		public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+	}
+
+	/// <summary>Application.Properties store, kept for the life of the process.</summary>
+	class PropertiesStore : IDeserializer
+	{
+		IDictionary<string, object> saved = new Dictionary<string, object>();
+		public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
+		public Task SerializePropertiesAsync(IDictionary<string, object> properties) { saved = new Dictionary<string, object>(properties); return Task.CompletedTask; }
+	}
+
+	/// <summary>A question waiting for the user: a message with its choices, or a text prompt.</summary>
+	public sealed class Dialog
+	{
+		public string Title, Message;
+		public List<string> Choices = new List<string>();
+		public bool TakesText;
+		/// <summary>Receives the chosen choice, or the typed text; returns false if it is not an answer.</summary>
+		public Func<string, bool> Answer;
+	}
+
+	/// <summary>
+	/// What the renderers do: send Appearing/Disappearing to the pages that become shown or hidden,
+	/// mark shown pages platform-enabled, and turn Page dialogs into Dialogs.
+	/// </summary>
+	public sealed class Renderer
+	{
+		List<Page> shown = new List<Page>();
+		readonly List<Dialog> pageDialogs = new List<Dialog>();
+		/// <summary>Dialogs from outside Forms (dialog packages), drawn over the page dialogs.</summary>
+		public Func<IEnumerable<Dialog>> OtherDialogs = () => Enumerable.Empty<Dialog>();
+		/// <summary>Modal pages drawn over the page beneath, which stays shown (popups).</summary>
+		public Func<Page, bool> IsOverlay = page => false;
+
+		/// <summary>The open dialogs, the one on top last.</summary>
+		public List<Dialog> Dialogs { get { lock (pageDialogs) return pageDialogs.Concat(OtherDialogs()).ToList(); } }
+
+		public Renderer()
+		{
+			MessagingCenter.Subscribe<Page, AlertArguments>(this, "Xamarin.SendAlert", (page, a) => Open(new Dialog
+			{
+				Title = a.Title, Message = a.Message, Choices = new[] { a.Accept, a.Cancel }.Where(c => c != null).ToList(),
+			}, c => a.SetResult(c == a.Accept)));
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet", (page, a) => Open(new Dialog
+			{
+				Title = a.Title, Choices = (a.Buttons ?? Enumerable.Empty<string>()).Append(a.Destruction).Append(a.Cancel).Where(c => c != null).ToList()
+			}, a.SetResult));
+			MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, a) => Open(new Dialog
+			{
+				Title = a.Title, Message = a.Message, TakesText = true, Choices = new[] { a.Accept, a.Cancel }.ToList(),
+			}, s => a.SetResult(string.Equals(s, a.Cancel, StringComparison.OrdinalIgnoreCase) ? null : s)));
+		}
+
+		void Open(Dialog dialog, Action<string> result)
+		{
+			dialog.Answer = answer =>
+			{
+				var choice = answer;
+				if (!dialog.TakesText && !Matches(answer, dialog.Choices, out choice))
+					return false;
+				lock (pageDialogs)
+					pageDialogs.Remove(dialog);
+				result(choice);
+				return true;
+			};
+			lock (pageDialogs)
+				pageDialogs.Add(dialog);
+		}
+
+		/// <summary>The choice named by its text (any case) or by its number from 1.</summary>
+		public static bool Matches(string answer, IList<string> choices, out string choice)
+		{
+			choice = choices.FirstOrDefault(c => string.Equals(c.Trim(), answer.Trim(), StringComparison.OrdinalIgnoreCase));
+			if (choice == null && int.TryParse(answer, out var n) && n >= 1 && n <= choices.Count)
+				choice = choices[n - 1];
+			return choice != null;
+		}
+
+		/// <summary>
+		/// The pages now shown: the top full-screen page (the main page or a modal) down its current
+		/// pages, then the overlays above it.
+		/// </summary>
+		public List<Page> ShownPages()
+		{
+			var pages = new List<Page>();
+			var main = Application.Current?.MainPage;
+			var modals = main?.Navigation.ModalStack ?? new List<Page>();
+			int bottom = modals.Count;
+			while (bottom > 0 && IsOverlay(modals[bottom - 1]))
+				bottom--;
+			Collect(bottom > 0 ? modals[bottom - 1] : main, pages);
+			for (int i = bottom; i < modals.Count; i++)
+				Collect(modals[i], pages);
+			return pages;
+		}
+
+		static void Collect(Page page, List<Page> pages)
+		{
+			if (page == null)
+				return;
+			pages.Add(page);
+			if (page is FlyoutPage flyout)
+			{
+				Collect(flyout.Flyout, pages);
+				Collect(flyout.Detail, pages);
+			}
+			else if (page is IPageContainer<Page> container)
+				Collect(container.CurrentPage, pages);
+		}
+
+		/// <summary>Sends Disappearing to pages no longer shown, then Appearing to newly shown ones, until nothing changes.</summary>
+		public void Reconcile()
+		{
+			for (int round = 0; round < 10; round++)
+			{
+				var now = ShownPages();
+				var gone = shown.Where(p => !now.Contains(p)).Reverse().ToList();
+				var added = now.Where(p => !shown.Contains(p)).ToList();
+				shown = now;
+				if (gone.Count == 0 && added.Count == 0)
+					return;
+				foreach (var page in gone)
+					((IPageController)page).SendDisappearing();
+				foreach (var page in added)
+				{
+					page.IsPlatformEnabled = true;
+					((IPageController)page).SendAppearing();
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,152 @@
+// Phone stand-in: the entry point. Sets up the headless Forms platform, starts the app as a platform
+// head does, and runs the console commands (typed, piped from a file, or sent by a test).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace AssistanceApp.Host
+{
+	public sealed class Phone
+	{
+		public readonly UiLoop Loop = new UiLoop();
+		public Renderer Renderer { get; private set; }
+		public Screen Screen { get; private set; }
+		public Application App { get; private set; }
+		/// <summary>Where the device keeps its files (ASSISTANCE_DATA, else LocalApplicationData/AssistanceApp); LocalApplicationData points here.</summary>
+		public string DataFolder { get; }
+		/// <summary>The screen as last printed.</summary>
+		public string LastScreen { get; private set; } = "";
+		/// <summary>Everything printed besides screens: opened links, notifications, errors.</summary>
+		public readonly List<string> Events = new List<string>();
+		/// <summary>Commands added by the device part (push).</summary>
+		public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
+		public TimeSpan SettleTimeout = TimeSpan.FromSeconds(30);
+		readonly TextWriter output;
+		readonly object printing = new object();
+		Timer watcher;
+
+		public Phone(string dataFolder = null, TextWriter output = null, string runtimePlatform = "Android")
+		{
+			this.output = output ?? TextWriter.Null;
+			DataFolder = Path.GetFullPath(dataFolder ?? Environment.GetEnvironmentVariable("ASSISTANCE_DATA")
+				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AssistanceApp"));
+			// Everything that keeps files under LocalApplicationData (settings, secure storage) follows.
+			Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+			Directory.CreateDirectory(DataFolder);
+			Loop.Error += e => Note("ERROR " + e);
+			Loop.Invoke(() =>
+			{
+				Device.PlatformServices = new HeadlessPlatform(Loop, runtimePlatform, uri => Note("opened " + uri));
+				Device.Info = new HeadlessDeviceInfo();
+				DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
+				DependencyService.RegisterSingleton<IDeserializer>(new PropertiesStore());
+				Renderer = new Renderer();
+				Screen = new Screen(Renderer);
+			});
+			Loop.AfterWork += Renderer.Reconcile;
+		}
+
+		/// <summary>Prints a line that is not a screen.</summary>
+		public void Note(string line)
+		{
+			lock (printing)
+			{
+				Events.Add(line);
+				output.WriteLine("* " + line);
+			}
+		}
+
+		/// <summary>Starts the app: the device, then new App(), then OnStart; returns the settled screen.</summary>
+		public string Start() => Start(() => { Head.Install(this); return new App(); });
+
+		/// <summary>Creates the application on the UI thread and starts it as a platform head does.</summary>
+		public string Start(Func<Application> create)
+		{
+			Loop.Invoke(() =>
+			{
+				App = create();
+				Application.Current = App;
+				App.SendStart();
+			});
+			watcher = new Timer(_ => PrintIfChanged(false), null, 250, 250);
+			return Settle();
+		}
+
+		/// <summary>
+		/// Waits until the app is idle (or waits for an answer), then prints the screen if it changed.
+		/// Between commands, a watcher prints any change once the UI thread is quiet.
+		/// </summary>
+		public string Settle()
+		{
+			var until = DateTime.UtcNow + SettleTimeout;
+			while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until)
+				Thread.Sleep(20);
+			return PrintIfChanged(true) ?? LastScreen;
+		}
+
+		string PrintIfChanged(bool settled)
+		{
+			lock (printing)
+			{
+				if (!settled && !Loop.Quiet)
+					return null;
+				var screen = Loop.Invoke(Screen.Render);
+				if (screen != LastScreen)
+					output.WriteLine(LastScreen = screen);
+				return screen;
+			}
+		}
+
+		/// <summary>Runs one console command and returns the settled screen.</summary>
+		public string Send(string command)
+		{
+			var parts = (command ?? "").Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+				return LastScreen;
+			var verb = parts[0].ToLowerInvariant();
+			try
+			{
+				if (Commands.TryGetValue(verb, out var extra))
+					extra(command.Trim().Substring(parts[0].Length).Trim());
+				else if (verb == "show")
+					lock (printing)
+						output.WriteLine(LastScreen = Loop.Invoke(Screen.Render));
+				else if (verb == "sleep")
+					Loop.Invoke(App.SendSleep);
+				else if (verb == "resume")
+					Loop.Invoke(App.SendResume);
+				else
+					Loop.Invoke(() => Screen.Do(verb, parts.Skip(1).ToArray()));
+			}
+			catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is JsonException)
+			{
+				Note("! " + e.Message);
+			}
+			return verb == "show" ? LastScreen : Settle();
+		}
+
+		public void Stop() => watcher?.Dispose();
+
+		public static int Main(string[] args)
+		{
+			var phone = new Phone(output: Console.Out);
+			phone.Start();
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				if (Console.IsInputRedirected)
+					Console.WriteLine("> " + line);
+				if (line.Trim() == "quit")
+					break;
+				phone.Send(line);
+			}
+			phone.Stop();
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+// Stands in for Badge.Plugin: the number on the app icon, which the app only clears.
+namespace Badge.Plugin
+{
+	public interface IBadge
+	{
+		void ClearBadge();
+	}
+
+	public static class CrossBadge
+	{
+		public static PhoneBadge Current { get; } = new PhoneBadge();
+	}
+
+	public class PhoneBadge : IBadge
+	{
+		public int Count { get; set; }
+
+		public void ClearBadge()
+		{
+			Count = 0;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+// Stands in for the FFImageLoading.Forms package (only the members the app calls): CachedImage is
+// a plain Xamarin.Forms Image; CacheDuration becomes the cache validity of a URI source and the
+// other tuning knobs are kept but have no effect.
+using System;
+using Xamarin.Forms;
+
+namespace FFImageLoading.Work
+{
+	public enum LoadingPriority { Lowest = -10, Low = -5, Normal = 0, High = 5, Highest = 10 }
+}
+
+namespace FFImageLoading.Forms
+{
+	public class CachedImage : Image
+	{
+		TimeSpan? cacheDuration;
+
+		public TimeSpan? CacheDuration
+		{
+			get => cacheDuration;
+			set { cacheDuration = value; ApplyCacheDuration(); }
+		}
+		public int? LoadingDelay { get; set; }
+		public FFImageLoading.Work.LoadingPriority LoadingPriority { get; set; }
+		public bool DownsampleToViewSize { get; set; }
+		public int RetryCount { get; set; }
+		public int RetryDelay { get; set; }
+		public bool? BitmapOptimizations { get; set; }
+		public ImageSource LoadingPlaceholder { get; set; }
+		public ImageSource ErrorPlaceholder { get; set; }
+
+		protected override void OnPropertyChanged(string propertyName = null)
+		{
+			base.OnPropertyChanged(propertyName);
+			if (propertyName == SourceProperty.PropertyName)
+				ApplyCacheDuration();
+		}
+
+		void ApplyCacheDuration()
+		{
+			if (cacheDuration.HasValue && Source is UriImageSource uri)
+				uri.CacheValidity = cacheDuration.Value;
+		}
+	}
+}
+
+namespace FFImageLoading.Transformations
+{
+	// No transformation is used; this internal type only makes the imported namespace exist.
+	interface ITransformation { }
+}

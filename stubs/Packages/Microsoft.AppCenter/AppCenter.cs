@@ -1,0 +1,51 @@
+// Stands in for Microsoft.AppCenter (with Analytics and Crashes): keeps what the app reports (no App Center
+// here). Only the members the app calls.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.AppCenter
+{
+	public static class AppCenter
+	{
+		public static bool Configured { get; private set; }
+
+		public static void Start(string appSecret, params Type[] services)
+		{
+			Configured = true;
+		}
+	}
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+	public static class Analytics
+	{
+		/// <summary>
+		/// Events tracked, in order, with their properties (null when none were given).
+		/// </summary>
+		public static readonly List<(string Name, IDictionary<string, string> Properties)> Events = new List<(string, IDictionary<string, string>)>();
+
+		public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+		{
+			lock (Events)
+				Events.Add((name, properties));
+		}
+	}
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+	public static class Crashes
+	{
+		/// <summary>
+		/// Errors reported, in order, with their properties (null when none were given).
+		/// </summary>
+		public static readonly List<(Exception Error, IDictionary<string, string> Properties)> Errors = new List<(Exception, IDictionary<string, string>)>();
+
+		public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+		{
+			lock (Errors)
+				Errors.Add((exception, properties));
+		}
+	}
+}

@@ -1,0 +1,84 @@
+// Stands in for PanCardView.Controls (only the members the app calls): the indicator dots follow
+// the CardsView they are added to, one item view per card, the selected one styled differently.
+using System.ComponentModel;
+using Xamarin.Forms;
+
+namespace PanCardView.Controls
+{
+	public class IndicatorItemView : Frame
+	{
+	}
+
+	/// <summary>Implemented by a scroll view that takes the vertical pan of a card inside it.</summary>
+	public interface IOrdinateHandlerParentView
+	{
+		void HandleOrdinateValue(double y, bool isFirst);
+	}
+
+	public class IndicatorsControl : StackLayout
+	{
+		CardsView cardsView;
+
+		public Style SelectedIndicatorStyle { get; set; }
+		public Style UnselectedIndicatorStyle { get; set; }
+		/// <summary>Template of one dot; an IndicatorItemView when not set.</summary>
+		public DataTemplate ItemTemplate { get; set; }
+
+		public IndicatorsControl()
+		{
+			Orientation = StackOrientation.Horizontal;
+			HorizontalOptions = LayoutOptions.Center;
+			InputTransparent = true;
+			AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.PositionProportional);
+			AbsoluteLayout.SetLayoutBounds(this, new Rectangle(.5, 1, -1, -1));
+		}
+
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			if (cardsView != null)
+				cardsView.PropertyChanged -= OnCardsViewChanged;
+			cardsView = Parent as CardsView;
+			if (cardsView != null)
+				cardsView.PropertyChanged += OnCardsViewChanged;
+			Rebuild();
+		}
+
+		void OnCardsViewChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == CardsView.SelectedIndexProperty.PropertyName || e.PropertyName == CardsView.ItemsSourceProperty.PropertyName)
+				Rebuild();
+		}
+
+		void Rebuild()
+		{
+			var count = cardsView?.ItemsCount ?? 0;
+			while (Children.Count > count)
+				Children.RemoveAt(Children.Count - 1);
+			while (Children.Count < count)
+				Children.Add(ItemTemplate?.CreateContent() as View ?? new IndicatorItemView());
+			for (var i = 0; i < count; i++)
+				Children[i].Style = i == cardsView.SelectedIndex ? SelectedIndicatorStyle : UnselectedIndicatorStyle;
+		}
+	}
+}
+
+namespace PanCardView.Controls.Styles
+{
+	public static class DefaultIndicatorItemStyles
+	{
+		/// <summary>A round 10-unit white dot.</summary>
+		public static Style DefaultSelectedIndicatorItemStyle { get; } = new Style(typeof(Frame))
+		{
+			Setters =
+			{
+				new Setter { Property = Frame.HasShadowProperty, Value = false },
+				new Setter { Property = Frame.PaddingProperty, Value = new Thickness(0) },
+				new Setter { Property = Frame.CornerRadiusProperty, Value = 5f },
+				new Setter { Property = VisualElement.WidthRequestProperty, Value = 10.0 },
+				new Setter { Property = VisualElement.HeightRequestProperty, Value = 10.0 },
+				new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.White },
+			}
+		};
+	}
+}

@@ -1,0 +1,81 @@
+// Stands in for Plugin.PushNotification: registration hands out the push token the start set, through the
+// OnTokenRefresh event a platform head hooks up; the start raises the other events itself.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Plugin.PushNotification.Abstractions;
+
+namespace Plugin.PushNotification.Abstractions
+{
+	public class PushNotificationDataEventArgs : EventArgs
+	{
+		public PushNotificationDataEventArgs(IDictionary<string, object> data)
+		{
+			Data = data;
+		}
+
+		public IDictionary<string, object> Data { get; }
+	}
+
+	public class PushNotificationTokenEventArgs : EventArgs
+	{
+		public PushNotificationTokenEventArgs(string token)
+		{
+			Token = token;
+		}
+
+		public string Token { get; }
+	}
+
+	public class PushNotificationErrorEventArgs : EventArgs
+	{
+		public PushNotificationErrorEventArgs(string message)
+		{
+			Message = message;
+		}
+
+		public string Message { get; }
+	}
+}
+
+namespace Plugin.PushNotification
+{
+	public interface IPushNotification
+	{
+		Task RegisterForPushNotifications();
+		void UnregisterForPushNotifications();
+	}
+
+	public static class CrossPushNotification
+	{
+		public static PhonePushNotification Current { get; } = new PhonePushNotification();
+	}
+
+	public class PhonePushNotification : IPushNotification
+	{
+		/// <summary>
+		/// The token the push service gives this phone; set by the start.
+		/// </summary>
+		public string Token { get; set; }
+
+		public bool IsRegistered { get; private set; }
+
+		public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
+
+		/// <summary>
+		/// Registers and, when there is a token, reports it as the push service does after registration.
+		/// </summary>
+		public Task RegisterForPushNotifications()
+		{
+			IsRegistered = true;
+			if (!string.IsNullOrEmpty(Token))
+				OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(Token));
+			return Task.CompletedTask;
+		}
+
+		public void UnregisterForPushNotifications()
+		{
+			IsRegistered = false;
+		}
+	}
+}

@@ -1,0 +1,94 @@
+// Stands in for Plugin.Settings (Xam.Plugins.Settings): a key/value store kept as JSON in a file of the
+// app's data folder, so values last across runs. Only the members the app calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Plugin.Settings.Abstractions;
+
+namespace Plugin.Settings.Abstractions
+{
+	public interface ISettings
+	{
+		T GetValueOrDefault<T>(string key, T defaultValue = default(T));
+		string GetValueOrDefault(string key, string defaultValue);
+		bool GetValueOrDefault(string key, bool defaultValue);
+		int GetValueOrDefault(string key, int defaultValue);
+		DateTime GetValueOrDefault(string key, DateTime defaultValue);
+		bool AddOrUpdateValue<T>(string key, T value);
+		bool AddOrUpdateValue(string key, string value);
+		bool AddOrUpdateValue(string key, bool value);
+		bool AddOrUpdateValue(string key, int value);
+		bool AddOrUpdateValue(string key, DateTime value);
+		void Remove(string key);
+	}
+}
+
+namespace Plugin.Settings
+{
+	public static class CrossSettings
+	{
+		static ISettings current;
+
+		/// <summary>
+		/// Where Settings.json is kept; LocalApplicationData unless the start sets it before the first use.
+		/// </summary>
+		public static string Folder { get; set; }
+
+		public static ISettings Current => current ?? (current = new FileSettings(Path.Combine(
+			Folder ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Settings.json")));
+	}
+
+	/// <summary>
+	/// Each value is stored as its JSON text; the whole file is rewritten on every change.
+	/// </summary>
+	sealed class FileSettings : ISettings
+	{
+		readonly string path;
+		readonly Dictionary<string, string> values;
+
+		public FileSettings(string path)
+		{
+			this.path = path;
+			values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
+		}
+
+		public T GetValueOrDefault<T>(string key, T defaultValue = default(T))
+		{
+			lock (values)
+				return values.TryGetValue(key, out var json) ? JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) : defaultValue;
+		}
+
+		public bool AddOrUpdateValue<T>(string key, T value)
+		{
+			lock (values)
+			{
+				values[key] = JsonConvert.SerializeObject(value);
+				Save();
+			}
+			return true;
+		}
+
+		public void Remove(string key)
+		{
+			lock (values)
+				if (values.Remove(key))
+					Save();
+		}
+
+		void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, JsonConvert.SerializeObject(values, Formatting.Indented));
+		}
+
+		public string GetValueOrDefault(string key, string defaultValue) => GetValueOrDefault<string>(key, defaultValue);
+		public bool GetValueOrDefault(string key, bool defaultValue) => GetValueOrDefault<bool>(key, defaultValue);
+		public int GetValueOrDefault(string key, int defaultValue) => GetValueOrDefault<int>(key, defaultValue);
+		public DateTime GetValueOrDefault(string key, DateTime defaultValue) => GetValueOrDefault<DateTime>(key, defaultValue);
+		public bool AddOrUpdateValue(string key, string value) => AddOrUpdateValue<string>(key, value);
+		public bool AddOrUpdateValue(string key, bool value) => AddOrUpdateValue<bool>(key, value);
+		public bool AddOrUpdateValue(string key, int value) => AddOrUpdateValue<int>(key, value);
+		public bool AddOrUpdateValue(string key, DateTime value) => AddOrUpdateValue<DateTime>(key, value);
+	}
+}

@@ -1,0 +1,125 @@
+// Stands in for the Vismo location SDK: a phone whose position (with its country) and location permission
+// the start sets, and which keeps the device id, push token and settings the app hands it.
+using System.Threading.Tasks;
+using Plugin.Vismo.Location;
+using Plugin.Vismo.Permissions;
+
+namespace Plugin.Vismo.Location
+{
+	public class DeviceLocation
+	{
+		public double Latitude { get; set; }
+		public double Longitude { get; set; }
+		public string CountryCode { get; set; }
+		public bool HasValidPosition { get; set; }
+	}
+
+	public class LocationOptions
+	{
+	}
+}
+
+namespace Plugin.Vismo.Permissions
+{
+	public enum PermissionStatus
+	{
+		Unknown,
+		Denied,
+		WhenInUse,
+		Always
+	}
+}
+
+namespace Plugin.Vismo.Abstractions
+{
+}
+
+namespace Plugin.Vismo
+{
+	public interface IPlugin
+	{
+		bool IsInitialized { get; }
+		Task<DeviceLocation> GetPositionAsync(LocationOptions options);
+		Task<PermissionStatus> CheckLocationPermissionStatusAsync();
+		Task<PermissionStatus> RequestLocationPermissionAsync();
+		Task SetDeviceIdentifierAsync(int deviceIdentifier);
+		Task SetPushTokenAsync(string pushToken);
+		Task SetLocationBasedAlertsEnabled(bool enabled);
+		Task StartMonitoringLocationAsync();
+		Task StopMonitoringLocationAsync();
+		void OnSleep();
+		void OnResume();
+	}
+
+	public static class VismoPlugin
+	{
+		public static PhoneLocation Current { get; } = new PhoneLocation();
+	}
+
+	public class PhoneLocation : IPlugin
+	{
+		public bool IsInitialized => true;
+
+		/// <summary>
+		/// Where the phone is; null when it has no fix.
+		/// </summary>
+		public DeviceLocation Position { get; set; }
+
+		public PermissionStatus Permission { get; set; } = PermissionStatus.Always;
+		public int DeviceIdentifier { get; private set; }
+		public string PushToken { get; private set; }
+		public bool LocationBasedAlertsEnabled { get; private set; }
+		public bool Monitoring { get; private set; }
+
+		/// <summary>
+		/// A copy of the current position, or one without a valid position when there is no fix.
+		/// </summary>
+		public Task<DeviceLocation> GetPositionAsync(LocationOptions options)
+		{
+			var p = Position;
+			return Task.FromResult(p == null ? new DeviceLocation() : new DeviceLocation { Latitude = p.Latitude, Longitude = p.Longitude, CountryCode = p.CountryCode, HasValidPosition = p.HasValidPosition });
+		}
+
+		public Task<PermissionStatus> CheckLocationPermissionStatusAsync() => Task.FromResult(Permission);
+
+		public Task<PermissionStatus> RequestLocationPermissionAsync() => Task.FromResult(Permission);
+
+		public Task SetDeviceIdentifierAsync(int deviceIdentifier)
+		{
+			DeviceIdentifier = deviceIdentifier;
+			return Task.CompletedTask;
+		}
+
+		public Task SetPushTokenAsync(string pushToken)
+		{
+			PushToken = pushToken;
+			return Task.CompletedTask;
+		}
+
+		public Task SetLocationBasedAlertsEnabled(bool enabled)
+		{
+			LocationBasedAlertsEnabled = enabled;
+			return Task.CompletedTask;
+		}
+
+		public Task StartMonitoringLocationAsync()
+		{
+			Monitoring = true;
+			return Task.CompletedTask;
+		}
+
+		public Task StopMonitoringLocationAsync()
+		{
+			Monitoring = false;
+			return Task.CompletedTask;
+		}
+
+		public void OnSleep()
+		{
+		}
+
+		public void OnResume()
+		{
+		}
+	}
+}

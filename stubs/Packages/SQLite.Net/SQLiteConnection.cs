@@ -1,0 +1,40 @@
+// Stands in for SQLite.Net-PCL: the connection type and attributes the app uses, handed to sqlite-net-pcl.
+// sqlite-net recognises [PrimaryKey] and [AutoIncrement] only by their exact types, so the app maps those
+// two names onto SQLite.PrimaryKeyAttribute/SQLite.AutoIncrementAttribute (global using aliases); Table
+// and Ignore are honoured through inheritance and are declared here.
+using System.Collections;
+
+namespace SQLite.Net
+{
+	/// <summary>
+	/// A sqlite-net connection plus the one SQLite.Net-PCL member sqlite-net lacks.
+	/// </summary>
+	public class SQLiteConnection : SQLite.SQLiteConnection
+	{
+		public SQLiteConnection(string databasePath, bool storeDateTimeAsTicks = true) : base(databasePath, storeDateTimeAsTicks)
+		{
+		}
+
+		/// <summary>
+		/// Inserts each object, replacing the row with the same primary key; returns the number of rows written.
+		/// </summary>
+		public int InsertOrReplaceAll(IEnumerable objects, bool runInTransaction = true)
+		{
+			return InsertAll(objects, "OR REPLACE", runInTransaction);
+		}
+	}
+}
+
+namespace SQLite.Net.Attributes
+{
+	public class TableAttribute : SQLite.TableAttribute
+	{
+		public TableAttribute(string name) : base(name)
+		{
+		}
+	}
+
+	public class IgnoreAttribute : SQLite.IgnoreAttribute
+	{
+	}
+}

@@ -1,0 +1,54 @@
+// Stands in for the XLabs.Forms package (only the members the app calls): the extended controls
+// are plain Xamarin.Forms Label/Entry subclasses.
+using System;
+using Xamarin.Forms;
+
+namespace XLabs.Forms.Controls
+{
+	public class ExtendedLabel : Label
+	{
+		/// <summary>Underlines the text (used for links).</summary>
+		public bool IsUnderline
+		{
+			get => TextDecorations.HasFlag(TextDecorations.Underline);
+			set => TextDecorations = value ? TextDecorations | TextDecorations.Underline : TextDecorations & ~TextDecorations.Underline;
+		}
+	}
+
+	public class ExtendedEntry : Entry
+	{
+		/// <summary>Native border on or off; cosmetic only, kept as a value here.</summary>
+		public bool HasBorder { get; set; } = true;
+	}
+
+	/// <summary>Label whose tap opens NavigateUri (when it is an absolute URI).</summary>
+	public class HyperLinkLabel : Label
+	{
+		public static readonly BindableProperty NavigateUriProperty =
+			BindableProperty.Create(nameof(NavigateUri), typeof(string), typeof(HyperLinkLabel));
+
+		public string NavigateUri
+		{
+			get => (string)GetValue(NavigateUriProperty);
+			set => SetValue(NavigateUriProperty, value);
+		}
+
+		public HyperLinkLabel()
+		{
+			GestureRecognizers.Add(new TapGestureRecognizer
+			{
+				Command = new Command(() =>
+				{
+					if (Uri.TryCreate(NavigateUri, UriKind.Absolute, out var uri))
+						Device.OpenUri(uri);
+				})
+			});
+		}
+	}
+}
+
+namespace XLabs.Forms.Behaviors
+{
+	// No behavior is used; this internal type only makes the imported namespace exist.
+	interface IBehavior { }
+}
