@@ -25,7 +25,7 @@ namespace SELLATIA.MobileSDK
 
 		protected SELLATIASecureStorage(string fileName)
 		{
-			filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
+			filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), fileName);
 		}
 
 		public string PassKey
