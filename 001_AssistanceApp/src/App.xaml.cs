@@ -869,9 +869,12 @@ namespace AssistanceApp
 
             NavigationPage callCenter = new NavigationPage(new Page_Base()) { BarTextColor = Palette._001, BarBackgroundColor = Palette._004, Icon = AppImages.ICON_TAB_CallCenter, ClassId = "bigimage"};
             NavigationPage chatHome = new NavigationPage(new Page_ChatHome()) { BarTextColor = Palette._001, BarBackgroundColor = Palette._004, Title = Phrases.Phrase_Chat, ClassId = "CLASS_ID_CHAT", Icon = AppImages.ICON_TAB_ChatHome };
+            var pageSettings = new Page_Settings();
+            pageSettings.OnRateApp += (sender, e) => MessagingCenter.Send(new GenericTaskMessage(), "RateAppOnStore");
+            NavigationPage settings = new NavigationPage(pageSettings) { BarTextColor = Palette._001, BarBackgroundColor = Palette._004, Title = Phrases.Phrase_Settings, ClassId = "CLASS_ID_SETTINGS", Icon = AppImages.ICON_TAB_Settings };
                       
             // The order sets the tab indexes. With chat enabled it is [My Location, Search, Chat],
-            // and without it [My Location, Call Centre, Search]. ChatTabIsVisible and
+            // and without it [My Location, Call Centre, Search]; Settings comes last in both. ChatTabIsVisible and
             // ChangeTab(Constants.TAB_CHAT) depend on the chat tab being at that index in this
             // order.
             tabbedHome.Children.Add(country);
@@ -889,6 +892,7 @@ namespace AssistanceApp
                 tabbedHome.Children.Add(callCenter);
                 tabbedHome.Children.Add(objPageSearchNav);
             }
+            tabbedHome.Children.Add(settings);
 
             // tabbedHome is not assigned to MainPage here; AppMasterDetail is. ChangeTab uses that
             // to tell whether the tabs exist.

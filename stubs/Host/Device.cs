@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -14,6 +12,8 @@ using AssistanceApp.Services;
 using AssistanceApp.Services.Analytics;
 using AssistanceApp.Services.Push;
 using Newtonsoft.Json;
+using Plugin.PushNotification;
+using Plugin.Settings;
 using Xamarin.Forms;
 
 namespace AssistanceApp.Host
@@ -29,7 +29,7 @@ namespace AssistanceApp.Host
 		public static void Install(Phone phone)
 		{
 			Phone = phone;
-			Services.DataFolder = phone.DataFolder;
+			Services.DataFolder = CrossSettings.Folder = phone.DataFolder;
 			DependencyService.RegisterSingleton<IDevice>(Services);
 			DependencyService.RegisterSingleton<ILocalize>(Services);
 			DependencyService.RegisterSingleton<IAppService>(Services);
@@ -71,6 +71,9 @@ namespace AssistanceApp.Host
 			MessagingCenter.Subscribe<StopChatPollingTaskMessage>(Services, "StopChatPolling", _ => polling?.Cancel());
 			MessagingCenter.Subscribe<GenericTaskMessage>(Services, "RateAppOnStore", _ => phone.Note("opened the store page to rate the app"));
 
+			// The push service's token for this install, reported to the app when it registers.
+			CrossPushNotification.Current.Token = "push-" + Services.DeviceId;
+			CrossPushNotification.Current.OnTokenRefresh += PushNotificationService.OnTokenRefresh;
 			phone.Commands["push"] = Push;
 			phone.Commands["resume"] = _ => phone.Loop.Invoke(() =>
 			{
@@ -121,7 +124,8 @@ namespace AssistanceApp.Host
 	{
 		public string DataFolder;
 		public readonly AnalyticsRecorder Analytics = new AnalyticsRecorder();
-		public readonly HeadlessXDevice XDevice = new HeadlessXDevice();
+		/// <summary>The XLabs device: the stand-in screen; its Network.Status takes the phone offline.</summary>
+		public readonly XLabs.Platform.Device.PhoneDevice XDevice = new XLabs.Platform.Device.PhoneDevice { Name = Environment.MachineName, FirmwareVersion = Environment.OSVersion.VersionString };
 		SQLite.Net.SQLiteConnection db;
 
 		/// <summary>A random id made on first use and kept in the data folder, as an install keeps its id.</summary>
@@ -211,39 +215,5 @@ namespace AssistanceApp.Host
 		public void LogScreenView(string screenName) => Add("screen " + screenName);
 		public void LogScreenView(string screenName, string parameterName, string parameterValue) => Add("screen " + screenName + " " + parameterName + "=" + parameterValue);
 		public void LogException(string message) => Add("exception " + message);
-	}
-
-	/// <summary>The XLabs device: this machine's name and OS, the stand-in screen, and its network.</summary>
-	public sealed class HeadlessXDevice : XLabs.Platform.Device.IDevice, XLabs.Platform.Device.IDisplay, XLabs.Platform.Services.INetwork
-	{
-		/// <summary>Set to false to take the phone offline; null follows the machine's network.</summary>
-		public bool? Online;
-		public string Name => Environment.MachineName;
-		public string FirmwareVersion => Environment.OSVersion.VersionString;
-		public string HardwareVersion => "Headless";
-		public XLabs.Platform.Device.IDisplay Display => this;
-		public XLabs.Platform.Services.INetwork Network => this;
-		public int Width => (int)HeadlessDeviceInfo.Width;
-		public int Height => (int)HeadlessDeviceInfo.Height;
-		public double Scale => HeadlessDeviceInfo.Scale;
-
-		public XLabs.Platform.Services.NetworkStatus InternetConnectionStatus() =>
-			(Online ?? NetworkInterface.GetIsNetworkAvailable()) ? XLabs.Platform.Services.NetworkStatus.ReachableViaWiFiNetwork : XLabs.Platform.Services.NetworkStatus.NotReachable;
-
-		/// <summary>Whether a TCP connection to the host's HTTPS port opens within the timeout.</summary>
-		public Task<bool> IsReachable(string host, TimeSpan timeout) => Task.Run(async () =>
-		{
-			if (Online == false)
-				return false;
-			try
-			{
-				using (var client = new TcpClient())
-				{
-					var connect = client.ConnectAsync(host, 443);
-					return await Task.WhenAny(connect, Task.Delay(timeout)) == connect && client.Connected;
-				}
-			}
-			catch (Exception) { return false; }
-		});
 	}
 }

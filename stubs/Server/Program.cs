@@ -117,7 +117,7 @@ namespace AssistanceServer
 				BaseUrl = request.Scheme + "://" + request.Host,
 				Headers = request.Headers
 			};
-			if (request.HasFormContentType)
+			if (request.ContentType?.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase) == true)
 			{
 				call.Form = await request.ReadFormAsync();
 			}

@@ -32,6 +32,10 @@ namespace Plugin.Vismo.Permissions
 
 namespace Plugin.Vismo.Abstractions
 {
+	// Nothing of it is used; this internal type only makes the imported namespace exist.
+	internal static class NamespaceMarker
+	{
+	}
 }
 
 namespace Plugin.Vismo
