@@ -75,14 +75,14 @@ namespace AssistanceApp.Host
 			CrossPushNotification.Current.Token = "push-" + Services.DeviceId;
 			CrossPushNotification.Current.OnTokenRefresh += PushNotificationService.OnTokenRefresh;
 			phone.Commands["push"] = Push;
-			phone.Commands["resume"] = _ => phone.Loop.Invoke(() =>
+			phone.Commands["resume"] = rest => phone.Loop.Invoke((Action)(() =>
 			{
 				phone.App.SendResume();
 				// The notifications that came while asleep: the user opens them from the tray.
 				foreach (var data in tray.ToList())
-					_ = new PushNotificationService().OnNotificationReceived(PushNotificationType.Background, Args(data));
+					Hand(PushNotificationType.Background, data);
 				tray.Clear();
-			});
+			}));
 			App.AppLaunchState = "Launched";
 			App.PUSH_SILENT_MODE = false;
 		}
@@ -95,8 +95,9 @@ namespace AssistanceApp.Host
 			return true;
 		}
 
-		static Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs Args(Dictionary<string, object> data) =>
-			new Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs(new Dictionary<string, object>(data));
+		static void Hand(PushNotificationType type, Dictionary<string, object> data) =>
+			new PushNotificationService().OnNotificationReceived(type, new Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs(data))
+				.ContinueWith(t => Phone.Note("push failed: " + t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
 
 		/// <summary>
 		/// A push notification arrives: handed to the app at once in the foreground, else shown in the
@@ -108,7 +109,7 @@ namespace AssistanceApp.Host
 			Phone.Loop.Invoke(() =>
 			{
 				if (App.InForeground)
-					_ = new PushNotificationService().OnNotificationReceived(PushNotificationType.Foreground, Args(data));
+					Hand(PushNotificationType.Foreground, data);
 				else
 				{
 					tray.Add(data);
@@ -164,12 +165,10 @@ namespace AssistanceApp.Host
 		/// <summary>The page the alert detail web view shows, with the alert's HTML body in place of [[ALERT_DETAIL]].</summary>
 		public string AlertDetailHTML => "<html><head><meta name=\"viewport\" content=\"width=device-width\"/></head><body>[[ALERT_DETAIL]]</body></html>";
 
-		/// <summary>The app's database file in the data folder, made with the shipped tables on first use.</summary>
+		/// <summary>The app's database file in the data folder, made from the shipped database on first use.</summary>
 		public SQLite.Net.SQLiteConnection GetDB()
 		{
-			if (db == null)
-				db = new SQLite.Net.SQLiteConnection(Path.Combine(DataFolder, "AssistanceApp.db3"));
-			return db;
+			return db ?? (db = AppDatabase.Open(Path.Combine(DataFolder, "AssistanceApp.db3")));
 		}
 
 		public void HideKeyboard() { }

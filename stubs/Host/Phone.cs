@@ -72,6 +72,9 @@ namespace AssistanceApp.Host
 				App = create();
 				Application.Current = App;
 				App.SendStart();
+				// The first page is drawn before it is sent Appearing (the splash).
+				lock (printing)
+					output.WriteLine(LastScreen = Screen.Render());
 			});
 			watcher = new Timer(_ => PrintIfChanged(false), null, 250, 250);
 			return Settle();

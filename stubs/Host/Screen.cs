@@ -34,7 +34,9 @@ namespace AssistanceApp.Host
 				Line(0, "(" + banner + ")");
 			if (top.IsBusy)
 				Line(0, "(busy)");
-			foreach (var page in shown)
+			// A popup covers the bars of the pages beneath it.
+			var bars = renderer.IsOverlay(top) ? new List<Page> { top } : shown;
+			foreach (var page in bars)
 			{
 				if (page is FlyoutPage flyout)
 					Item(0, flyout, "menu " + (flyout.IsPresented ? "(open)" : "(closed)"));
@@ -44,9 +46,9 @@ namespace AssistanceApp.Host
 			}
 			// Inside a flyout page the menu is drawn when open, else the detail; the innermost page otherwise.
 			var flyoutPage = shown.OfType<FlyoutPage>().LastOrDefault();
-			var drawn = flyoutPage != null && flyoutPage.IsPresented ? Innermost(flyoutPage.Flyout) : top;
+			var drawn = flyoutPage != null && flyoutPage.IsPresented && bars == shown ? Innermost(flyoutPage.Flyout) : top;
 			Walk(drawn, 1);
-			foreach (var page in shown)
+			foreach (var page in bars)
 				foreach (var tool in page.ToolbarItems)
 					Item(0, tool, "toolbar " + tool.Text);
 			foreach (var dialog in renderer.Dialogs)

@@ -75,13 +75,9 @@ namespace AssistanceServer
 			var token = Store.Valid(store.AccessTokens, c.Bearer);
 			var user = token?.Type == AccessTokenType.UserToken ? store.User(token.UserName) : null;
 			if (user == null)
-			{
 				throw new Reply(401, "E0000004", "Chat needs a signed-in user's access token");
-			}
 			if (string.IsNullOrEmpty(universalId) || (user.IndividualId != null && user.IndividualId != universalId))
-			{
 				throw new Reply(403, "E0000006", "universal_id does not belong to the signed-in user");
-			}
 			return user;
 		}
 
@@ -90,9 +86,7 @@ namespace AssistanceServer
 			var headers = c.Headers;
 			var conversation = D.Conversations.FirstOrDefault(x => x.SessionId != null && x.SessionId == headers["X-SESSION-ID"]);
 			if (conversation == null || conversation.SessionToken != headers["X-SESSION-TOKEN"] || conversation.SessionKey != headers["X-SESSION-KEY"])
-			{
 				throw new Reply(403, "E0000005", "Chat session unknown");
-			}
 			Caller(c, conversation.UniversalId);
 			return conversation;
 		}
@@ -126,9 +120,7 @@ namespace AssistanceServer
 			Add(conversation, ChatEventType.QueueEnter, null);
 			var agent = D.Agents.FirstOrDefault(a => a.Available);
 			if (agent != null)
-			{
 				Establish(conversation, agent);
-			}
 			else
 			{
 				Add(conversation, ChatEventType.QueueUpdate, new ChatQueueUpdate { QueuePosition = D.Conversations.Count(x => x.Status == ConversationStatus.New) });
@@ -167,9 +159,7 @@ namespace AssistanceServer
 			var r = c.Body<ConversationRequest>();
 			var user = Caller(c, c.Query("universal_id"));
 			if (!r.Consent)
-			{
 				throw new Reply(400, "E0000028", "Consent is required to start a chat");
-			}
 			var number = D.Conversations.Count + 1;
 			var conversation = new ChatConversation
 			{
@@ -225,13 +215,9 @@ namespace AssistanceServer
 			var mine = D.Conversations.Where(x => x.UniversalId == universalId).ToList();
 			var sessionId = c.Query("conversationSessionId");
 			if (sessionId != null)
-			{
 				return Describe(mine.FirstOrDefault(x => x.SessionId == sessionId) ?? throw new Reply(404, "E0000005", "Chat session unknown"), true);
-			}
 			if (mine.Count == 0)
-			{
 				throw new Reply(404, "E0001252", "CONTACT NOT FOUND.");
-			}
 			return new JObject { ["StatusCode"] = "OK", ["universalId"] = universalId, ["conversations"] = new JArray(mine.Select(x => Describe(x, c.Query("getEvents") == "true"))) };
 		}
 
@@ -249,14 +235,10 @@ namespace AssistanceServer
 			var headers = c.Headers;
 			var conversation = BySession(c);
 			if (conversation.SessionEnded)
-			{
 				throw new Reply(410, "E0001353", "The chat session has ended");
-			}
 			var text = JObject.Parse(c.Raw ?? "{}")["text"]?.ToString();
 			if (string.IsNullOrEmpty(text))
-			{
 				throw new Reply(400, "E0000028", "Message text missing");
-			}
 			int.TryParse(headers["X-SEQUENCE"], out var sequence);
 			conversation.Subject ??= text.Length > 60 ? text.Substring(0, 60) : text;
 			Add(conversation, ChatEventType.Message, new ChatMessage { UserId = conversation.UniversalId, ChatMessageSender = "Visitor", SenderName = conversation.VisitorName, Text = text }, true, sequence);
@@ -270,10 +252,9 @@ namespace AssistanceServer
 			var headers = c.Headers;
 			var conversation = BySession(c);
 			if (!int.TryParse(headers["X-MESSAGES-SEQUENCE"], out var after))
-			{
 				after = -1;
-			}
-			var events = conversation.Events.Where(e => e.Sequence > after && !e.FromVisitor)
+			// Only the current session's events: a reconnected session does not replay the end of an earlier one.
+			var events = conversation.Events.Where(e => e.Sequence > after && !e.FromVisitor && e.Transcript == conversation.Transcripts.Count - 1)
 				.Select(e => new JObject { ["eventType"] = e.EventType.ToString(), ["details"] = e.Details, ["timestamp"] = e.Time });
 			return new JObject { ["StatusCode"] = "OK", ["sequence"] = conversation.Events.Count, ["chatEvents"] = new JArray(events), ["offset"] = conversation.Events.Count.ToString() };
 		}
@@ -302,9 +283,7 @@ namespace AssistanceServer
 				?? throw new Reply(404, "E0001251", "Conversation not found");
 			var index = conversation.Surveys.FindIndex(s => s.SurveyId == r.SurveyId);
 			if (index < 0)
-			{
 				throw new Reply(404, "E0001251", "Survey not found");
-			}
 			conversation.Surveys[index] = r;
 			conversation.Status = ConversationStatus.Closed;
 			store.Log("CHAT {0}: survey {1} {2} rating={3} recommend={4} feedback={5}", conversation.ConversationId, r.SurveyId, r.SurveyStatus, r.Rating, r.LikelyToRecommend, r.Feedback);

@@ -44,9 +44,7 @@ namespace AssistanceServer
 			var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
 			builder.Logging.ClearProviders();
 			if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-			{
 				builder.WebHost.UseUrls("http://127.0.0.1:5080");
-			}
 			var store = new Store(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"), builder.Configuration["save"], console ?? Console.Out);
 			var api = new WebApi(store);
 			var chat = new Chat(store);
@@ -118,13 +116,9 @@ namespace AssistanceServer
 				Headers = request.Headers
 			};
 			if (request.ContentType?.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase) == true)
-			{
 				call.Form = await request.ReadFormAsync();
-			}
 			else
-			{
 				call.Raw = await new StreamReader(request.Body).ReadToEndAsync();
-			}
 			object body;
 			try
 			{
@@ -132,9 +126,7 @@ namespace AssistanceServer
 				{
 					body = handler(call);
 					if (!HttpMethods.IsGet(request.Method))
-					{
 						store.Save();
-					}
 				}
 			}
 			catch (Reply r)
@@ -176,21 +168,15 @@ namespace AssistanceServer
 			int.TryParse(q["countryid"], out var countryId);
 			var country = store.Country(countryId);
 			if (org == null || !org.Active)
-			{
 				return Results.Content(Html("Not available", "<p>This membership number is not recognised.</p>"), "text/html", Encoding.UTF8, 403);
-			}
 			if (country == null)
-			{
 				return Results.Content(Html("Not found", "<p>No guide for this country.</p>"), "text/html", Encoding.UTF8, 404);
-			}
 			var sections = Sections(store, country.CountryID);
 			var medical = Constants.GetMedicalSections();
 			var security = Constants.GetSecuritySections();
 			var travel = Constants.GetTravelSections();
 			if (int.TryParse(q["sectionid"], out var sectionId))
-			{
 				sections = sections.Where(s => s.SectionID == sectionId).ToList();
-			}
 			else if (!string.IsNullOrEmpty(q["section"]))
 			{
 				// The SDK's category pages (URLS.CountryGuide*URL): section=medical|security|travel|city; city is what no category holds.

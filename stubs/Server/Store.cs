@@ -183,9 +183,7 @@ namespace AssistanceServer
 			this.savePath = savePath;
 			this.console = console ?? TextWriter.Null;
 			foreach (var alert in Data.Alerts.Where(a => a.DateSort == 0))
-			{
 				alert.DateSort = long.Parse(ParseTime(alert.LiveAt).ToString("yyyyMMddHHmmss"));
-			}
 		}
 
 		public ServerSettings S => Data.Settings;
@@ -209,9 +207,7 @@ namespace AssistanceServer
 		public void Save()
 		{
 			if (!string.IsNullOrEmpty(savePath))
-			{
 				File.WriteAllText(savePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
-			}
 		}
 
 		public static string NewToken(int bytes = 24) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
@@ -287,27 +283,13 @@ namespace AssistanceServer
 		public static TokenRecord Valid(Dictionary<string, TokenRecord> tokens, string token)
 		{
 			if (string.IsNullOrEmpty(token) || !tokens.TryGetValue(token, out var record))
-			{
 				return null;
-			}
 			if (record.Expires <= DateTime.UtcNow)
 			{
 				tokens.Remove(token);
 				return null;
 			}
 			return record;
-		}
-
-		/// <summary>Ends every token a user holds (after a password change or a forced logout).</summary>
-		public void Revoke(string userName)
-		{
-			foreach (var dict in new[] { AccessTokens, RefreshTokens })
-			{
-				foreach (var key in dict.Where(p => string.Equals(p.Value.UserName, userName, StringComparison.OrdinalIgnoreCase)).Select(p => p.Key).ToList())
-				{
-					dict.Remove(key);
-				}
-			}
 		}
 
 		/// <summary>The membership information the app reads, with the status the SDK checks first.</summary>

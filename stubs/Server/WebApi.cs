@@ -51,9 +51,7 @@ namespace AssistanceServer
 		{
 			var token = Token();
 			if (token.Type != AccessTokenType.UserToken)
-			{
 				throw new Reply(403, "E0000006", "A signed-in user is required");
-			}
 			return Store.User(token.UserName) ?? throw new Reply(401, "E0000611", "The user no longer exists");
 		}
 	}
@@ -77,12 +75,12 @@ namespace AssistanceServer
 			if (string.IsNullOrEmpty(r.codeChallenge))
 			{
 				// Without a code challenge only a device holding a token may ask (the membership-number lookup).
-				var token = c.Token();
-				device = store.Device(token.DeviceId);
+				device = store.Device(c.Token().DeviceId) ?? throw new Reply(404, "E0000500", "Device not registered");
 			}
 			else
 			{
-				if (device == null)
+				// A known device keeps its number only while it proves the same code challenge.
+				if (device == null || device.CodeChallenge != r.codeChallenge)
 				{
 					device = new DeviceRecord { DeviceId = D.Devices.Count == 0 ? 1001 : D.Devices.Max(d => d.DeviceId) + 1 };
 					D.Devices.Add(device);
@@ -112,9 +110,7 @@ namespace AssistanceServer
 			var r = c.Body<GetDeviceTokenRequest>();
 			var device = D.Devices.FirstOrDefault(d => d.AccessCode != null && d.AccessCode == r.accessCode);
 			if (device == null || r.codeVerifier == null || Challenge(r.codeVerifier) != device.CodeChallenge)
-			{
 				throw new Reply(401, "E0000004", "Access code or code verifier not accepted");
-			}
 			return new GetDeviceTokenResponse { Tokens = store.Issue(AccessTokenType.DeviceToken, device.DeviceId, null) };
 		}
 
@@ -188,18 +184,11 @@ namespace AssistanceServer
 			var r = c.Body<LogoutRequest>();
 			var token = c.Token();
 			if (token.UserName != null)
-			{
 				store.AccessTokens.Remove(c.Bearer);
-			}
 			if (r.refreshToken != null)
-			{
 				store.RefreshTokens.Remove(r.refreshToken);
-			}
 			var device = store.Device(token.DeviceId);
-			if (device != null)
-			{
-				device.LoggedInUser = null;
-			}
+			device?.LoggedInUser = null;
 			store.Log("LOGOUT {0} on device {1}", token.UserName ?? r.membershipId, token.DeviceId);
 			return new LogoutResponse { Success = true };
 		}
@@ -214,14 +203,9 @@ namespace AssistanceServer
 			c.Token();
 			var org = store.Membership(r.membershipNumber);
 			if (org == null || !org.Active)
-			{
 				throw new Reply(404, "E0000253", "Membership not found");
-			}
 			var device = store.Device(r.deviceId);
-			if (device != null)
-			{
-				device.MembershipNumber = org.MembershipNumber;
-			}
+			device?.MembershipNumber = org.MembershipNumber;
 			return store.MembershipResponse(org);
 		}
 
@@ -232,13 +216,9 @@ namespace AssistanceServer
 			var codes = new List<string>();
 			GetMembershipInfoResponse info = null;
 			if (store.User(r.emailAddress) != null)
-			{
 				codes.Add("USERNAME_EXISTS");
-			}
 			if (!Store.IsEmail(r.emailAddress))
-			{
 				codes.Add("EMAIL_NOT_SUPPORTED");
-			}
 			else
 			{
 				var orgs = store.MembershipsForEmail(r.emailAddress);
@@ -276,13 +256,9 @@ namespace AssistanceServer
 			var status = "OK";
 			Organisation org = null;
 			if (store.User(r.username) != null)
-			{
 				status = "USERNAME_EXISTS";
-			}
 			else if (!Store.IsEmail(r.username))
-			{
 				status = "EMAIL_NOT_SUPPORTED";
-			}
 			else if (string.IsNullOrWhiteSpace(r.membershipNumber))
 			{
 				var orgs = store.MembershipsForEmail(r.username);
@@ -311,15 +287,11 @@ namespace AssistanceServer
 			c.Token();
 			var user = store.User(r.username);
 			if (user == null)
-			{
 				throw new Reply(404, "E0000201", "Login not found");
-			}
 			if (!string.IsNullOrEmpty(r.membershipNumber))
 			{
 				if (store.Membership(r.membershipNumber) == null)
-				{
 					throw new Reply(404, "E0000253", "Membership not found");
-				}
 				user.MembershipNumber = store.Membership(r.membershipNumber).MembershipNumber;
 			}
 			user.IndividualId = string.IsNullOrEmpty(r.individualId) ? user.IndividualId : r.individualId;
@@ -375,8 +347,8 @@ namespace AssistanceServer
 			}
 			store.ResetTokens.Remove(r.resetToken);
 			user.PasswordHash = Store.HashPassword(user.UserName, r.plain);
+			// Tokens already issued stay valid: the app sees the new PasswordUpdatedDate on its next credentials check and signs the user out.
 			user.PasswordUpdatedDate = DateTime.UtcNow;
-			store.Revoke(user.UserName);
 			store.Log("PASSWORD set for {0}", user.UserName);
 			return new SetPasswordResponse { StatusCode = "OK" };
 		}
@@ -407,9 +379,7 @@ namespace AssistanceServer
 			{
 				var user = c.User();
 				if (record == null)
-				{
 					throw new Reply(500, "E0000200", "Profile not found");
-				}
 				return new GetUserCredentialDetailsResponse
 				{
 					Profile = new CredentialDetails
@@ -426,9 +396,7 @@ namespace AssistanceServer
 			}
 			c.Token();
 			if (record == null)
-			{
 				return new GetUserProfileResponse();
-			}
 			return new GetUserProfileResponse { Profile = ProfileOf(record), ProfileSource = record.Profile.ProfileSource };
 		}
 
@@ -437,9 +405,7 @@ namespace AssistanceServer
 			c.Token();
 			var record = c.Path.Length == 2 ? store.Profile(c.Path[1]) : null;
 			if (record == null || !string.Equals(record.MembershipNumber, c.Path[0], StringComparison.OrdinalIgnoreCase))
-			{
 				return new GetUserProfileResponse();
-			}
 			return new GetUserProfileResponse { Profile = ProfileOf(record), ProfileSource = record.Profile.ProfileSource };
 		}
 
@@ -461,9 +427,7 @@ namespace AssistanceServer
 			c.Token();
 			var org = store.Membership(r.membershipId);
 			if (org == null || string.IsNullOrWhiteSpace(r.firstName) || string.IsNullOrWhiteSpace(r.lastName))
-			{
 				return new CreateUserProfileResponse();
-			}
 			var user = store.User(r.username);
 			var record = store.Profile(user?.IndividualId);
 			if (record == null)
@@ -475,10 +439,7 @@ namespace AssistanceServer
 			record.MembershipNumber = org.MembershipNumber;
 			record.UserName = user?.UserName ?? record.UserName;
 			Fill(record.Profile, r.firstName, r.lastName, r.mobileNumberCountryCode, r.mobileNumber, r.emailAddress, r.countryOfResidence, r.optInToLocationTracking);
-			if (user != null)
-			{
-				user.IndividualId = record.IndividualId;
-			}
+			user?.IndividualId = record.IndividualId;
 			store.Log("PROFILE {0} created for {1} {2} ({3})", record.IndividualId, r.firstName, r.lastName, org.MembershipNumber);
 			return new CreateUserProfileResponse { IndividualID = record.IndividualId };
 		}
@@ -493,9 +454,7 @@ namespace AssistanceServer
 				return new UpdateUserProfileResponse { success = false };
 			}
 			if (store.Membership(r.membershipId) != null)
-			{
 				record.MembershipNumber = store.Membership(r.membershipId).MembershipNumber;
-			}
 			Fill(record.Profile, r.firstName, r.lastName, r.mobileNumberCountryCode, r.mobileNumber, r.emailAddress, r.countryOfResidence, r.optInToLocationTracking);
 			return new UpdateUserProfileResponse { success = true };
 		}
@@ -601,9 +560,7 @@ namespace AssistanceServer
 			c.Token();
 			var alert = c.Path.Length == 2 && int.TryParse(c.Path[1], out var id) ? store.LiveAlerts().FirstOrDefault(a => a.AlertID == id) : null;
 			if (alert == null)
-			{
 				throw new Reply(404, "E0000008", "Alert not found");
-			}
 			return new CountryAlertResponse { Alerts = new List<Alert> { alert } };
 		}
 
@@ -622,9 +579,7 @@ namespace AssistanceServer
 			var country = store.Country(r.countryId) ?? D.Countries.FirstOrDefault(x => x.TSSCountryID == r.tssCountryId && r.tssCountryId > 0);
 			var org = store.Membership(r.membershipId);
 			if (country == null || org == null)
-			{
 				throw new Reply(404, "E0000008", "Country or membership not found");
-			}
 			var lang = CountryGuide.GetCountryGuideLanguage(r.locale);
 			var root = string.Format("{0}/MasterPortal/default.aspx?membnum={1}&langid={2}&countryid={3}", c.BaseUrl, Uri.EscapeDataString(org.MembershipNumber), lang, country.CountryID);
 			var sections = Guide.Sections(store, country.CountryID)
@@ -643,9 +598,7 @@ namespace AssistanceServer
 			c.Token();
 			var device = store.Device(r.deviceId);
 			if (device == null)
-			{
 				return new GetNotificationSettingsResponse();
-			}
 			return new GetNotificationSettingsResponse { NotificationSettings = device.NotificationSettings ?? JObject.FromObject(store.S.DefaultNotificationSettings).ToObject<NotificationSettings>() };
 		}
 
@@ -692,9 +645,7 @@ namespace AssistanceServer
 			foreach (var asked in r.content ?? new SynchronizeRequest.Content[0])
 			{
 				if (asked.contentType == null || !D.Content.TryGetValue(asked.contentType, out var content) || Store.ParseTime(content.TimeStamp) <= Store.ParseTime(asked.timeStamp))
-				{
 					continue;
-				}
 				var items = asked.contentType == "Country"
 					? new JArray(D.Countries.Select(x => { var o = JObject.FromObject(x); o.Remove("Areas"); return o; }))
 					: r.locale != null && content.Locales.TryGetValue(r.locale, out var localised) ? localised : content.Items;
@@ -719,9 +670,7 @@ namespace AssistanceServer
 			c.Token();
 			var org = store.Membership(r.membershipNumber);
 			if (org == null)
-			{
 				throw new Reply(404, "E0000253", "Membership not found");
-			}
 			return new GetLanguagesResponse { Languages = D.Languages.Where(l => org.ContentLanguages.Count == 0 || org.ContentLanguages.Contains(l.locale)).ToList() };
 		}
 
@@ -730,9 +679,7 @@ namespace AssistanceServer
 			var r = c.Body<GetTravelItineraryRequest>();
 			var user = c.User();
 			if (user.IndividualId != r.individualId)
-			{
 				throw new Reply(403, "E0000006", "Itinerary of another traveller");
-			}
 			return new GetTravelItineraryResponse { segmentHeaders = D.Itineraries.Where(t => t.IndividualId == r.individualId).Select(t => t.Itinerary).ToArray() };
 		}
 
@@ -744,9 +691,7 @@ namespace AssistanceServer
 		{
 			var r = c.Body<SetCheckInRequest>();
 			if (c.Bearer != null)
-			{
 				c.Token();
-			}
 			if (!double.TryParse(r.latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
 				|| !double.TryParse(r.longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var lon) || store.Membership(r.membershipNumber) == null)
 			{
