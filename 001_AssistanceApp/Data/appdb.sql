@@ -1,6 +1,7 @@
 -- The database the app ships with, in its plainest form: the tables the app reads but never creates
 -- (as their classes in src/Services/ORMMappers declare them), the content types the first sync asks for
--- (2000-01-01 = never synced), and the English texts of the phrases that have no built-in text in Phrases.cs.
+-- (2000-01-01 = never synced), the interface languages offered before the first sync (the start matches the
+-- phone's language against them), and the English texts of the phrases that have no built-in text in Phrases.cs.
 -- Run once on a new database file by AssistanceApp.Services.AppDatabase.Open.
 CREATE TABLE "AppMessage" ("MessageId" integer, "MessageName" varchar primary key not null, "MessageContent" varchar);
 CREATE TABLE "ContentType" ("ContentType" varchar primary key not null, "UpdateDate" varchar);
@@ -11,6 +12,12 @@ CREATE TABLE "PrivacyPolicy" ("SectionID" integer, "Heading" varchar, "Body" var
 CREATE TABLE "MembershipBenefits" ("BenefitID" integer, "MembershipType" varchar, "Body" varchar);
 CREATE TABLE "HamBurgerMenu" ("MenuID" integer primary key not null, "MenuTitle" varchar, "ModuleName" varchar, "MenuIcon" varchar);
 CREATE TABLE "Alerts" ("CountryID" integer, "AlertID" integer primary key not null, "AlertType" varchar, "IsSpecialAdvisory" integer, "Title" varchar, "Body" varchar, "LiveAt" varchar, "DateSort" integer, "CountryName" varchar, "SeverityLevelId" integer, "isRead" integer);
+
+CREATE TABLE "Language" ("Locale" varchar primary key not null, "Name" varchar, "CultureCode" varchar);
+INSERT INTO "Language" ("Locale", "Name", "CultureCode") VALUES
+('en', 'English', 'en-US'),
+('fr', 'Francais', 'fr-FR'),
+('ja', 'Japanese', 'ja-JP');
 
 INSERT INTO "ContentType" ("ContentType", "UpdateDate") VALUES
 ('AssistanceCenter', '2000-01-01'),

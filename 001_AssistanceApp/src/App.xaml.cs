@@ -1147,7 +1147,7 @@ namespace AssistanceApp
         public static async Task SetForgotPINPopUp()
         {
 
-            NavigationPage objSecurityQ = new NavigationPage(new Page_ChatLogin(ChatLoginSource.Home))
+            NavigationPage objSecurityQ = new NavigationPage(new Page_ChatLogin(ChatLoginSource.SetupPIN))
             {
                 BarTextColor = Palette._001,
                 BarBackgroundColor = Palette._004

@@ -20,11 +20,17 @@ namespace AssistanceApp
 		}
 
 		/// <summary>
-		/// False, leaving the selection as it is, while no current country is known.
+		/// While no current country is known (a new install learns the countries only in its first
+		/// sync, after the position was read), a selected country stays, else the user's country of
+		/// residence stands in; false when neither is known.
 		/// </summary>
 		static bool SelectCurrentCountry()
 		{
 			var country = Service.LocalCache.CurrentLocation?.Country;
+			if(country == null && Service.LocalCache.SelectedLocation?.Country == null)
+			{
+				country = Service.LocalCache.GetCountry(Service.LocalCache.Settings.CountryOfResidence);
+			}
 			if(country == null)
 			{
 				return false;

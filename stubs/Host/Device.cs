@@ -75,6 +75,18 @@ namespace AssistanceApp.Host
 			CrossPushNotification.Current.Token = "push-" + Services.DeviceId;
 			CrossPushNotification.Current.OnTokenRefresh += PushNotificationService.OnTokenRefresh;
 			phone.Commands["push"] = Push;
+			// "network off" takes the phone offline, "network on" brings it back.
+			phone.Commands["network"] = state => Services.XDevice.Network.Status = state == "off"
+				? XLabs.Platform.Services.NetworkStatus.NotReachable : XLabs.Platform.Services.NetworkStatus.ReachableViaWiFiNetwork;
+			// "location wheninuse" (or always, denied) sets what the user allowed the app in the phone's settings.
+			phone.Commands["location"] = allowed =>
+			{
+				var status = Enum.Parse<Plugin.Vismo.Permissions.PermissionStatus>(allowed, true);
+				Plugin.Vismo.VismoPlugin.Current.Permission = status;
+				lock (Plugin.Permissions.CrossPermissions.Current.Statuses)
+					Plugin.Permissions.CrossPermissions.Current.Statuses[Plugin.Permissions.Abstractions.Permission.LocationAlways] = status == Plugin.Vismo.Permissions.PermissionStatus.Always
+						? Plugin.Permissions.Abstractions.PermissionStatus.Granted : Plugin.Permissions.Abstractions.PermissionStatus.Denied;
+			};
 			phone.Commands["resume"] = rest => phone.Loop.Invoke((Action)(() =>
 			{
 				phone.App.SendResume();
@@ -83,6 +95,8 @@ namespace AssistanceApp.Host
 					Hand(PushNotificationType.Background, data);
 				tray.Clear();
 			}));
+			// The phone has a location fix, in London (the app expects to know the country it is in).
+			Plugin.Vismo.VismoPlugin.Current.Position = new Plugin.Vismo.Location.DeviceLocation { Latitude = 51.5074, Longitude = -0.1278, CountryCode = "GB", HasValidPosition = true };
 			App.AppLaunchState = "Launched";
 			App.PUSH_SILENT_MODE = false;
 		}
@@ -95,9 +109,18 @@ namespace AssistanceApp.Host
 			return true;
 		}
 
-		static void Hand(PushNotificationType type, Dictionary<string, object> data) =>
+		/// <summary>Hands a notification to the app; the console waits for its handling (short of a dialog) to end.</summary>
+		static void Hand(PushNotificationType type, Dictionary<string, object> data)
+		{
+			Phone.Loop.OperationStarted();
 			new PushNotificationService().OnNotificationReceived(type, new Plugin.PushNotification.Abstractions.PushNotificationDataEventArgs(data))
-				.ContinueWith(t => Phone.Note("push failed: " + t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
+				.ContinueWith(t =>
+				{
+					if (t.IsFaulted)
+						Phone.Note("push failed: " + t.Exception.GetBaseException());
+					Phone.Loop.OperationCompleted();
+				});
+		}
 
 		/// <summary>
 		/// A push notification arrives: handed to the app at once in the foreground, else shown in the
@@ -125,8 +148,8 @@ namespace AssistanceApp.Host
 	{
 		public string DataFolder;
 		public readonly AnalyticsRecorder Analytics = new AnalyticsRecorder();
-		/// <summary>The XLabs device: the stand-in screen; its Network.Status takes the phone offline.</summary>
-		public readonly XLabs.Platform.Device.PhoneDevice XDevice = new XLabs.Platform.Device.PhoneDevice { Name = Environment.MachineName, FirmwareVersion = Environment.OSVersion.VersionString };
+		/// <summary>The XLabs device: the stand-in screen; its Network.Status takes the phone offline; its firmware stays an Android version number (the PIN page parses it).</summary>
+		public readonly XLabs.Platform.Device.PhoneDevice XDevice = new XLabs.Platform.Device.PhoneDevice { Name = Environment.MachineName };
 		SQLite.Net.SQLiteConnection db;
 
 		/// <summary>A random id made on first use and kept in the data folder, as an install keeps its id.</summary>

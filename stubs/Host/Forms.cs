@@ -80,6 +80,20 @@ namespace AssistanceApp.Host
 		public bool Quiet => queue.Count == 0 && running == 0 && Environment.TickCount64 - lastWork > 150;
 	}
 
+	/// <summary>The app's isolated storage (Forms keeps its image cache there): a folder in the phone's data folder.</summary>
+	class FolderStore : IIsolatedStorageFile
+	{
+		readonly string root;
+		public FolderStore(string root) => Directory.CreateDirectory(this.root = root);
+		string Full(string path) => Path.Combine(root, path);
+		public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+		public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+		public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+		public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
+	}
+
 	/// <summary>Device.PlatformServices: what Forms asks of the platform.</summary>
 	class HeadlessPlatform : IPlatformServices
 	{
@@ -104,7 +118,7 @@ namespace AssistanceApp.Host
 		public string GetMD5Hash(string input) => GetHash(input);
 		public Color GetNamedColor(string name) => Color.Default;
 		public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
-		public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the stand-in");
+		public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "IsolatedStorage"));
 		public void OpenUriAction(Uri uri) => openUri(uri);
 		public void QuitApplication() { }
 		public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));

@@ -29,6 +29,7 @@ namespace AssistanceApp.Host
 		readonly TextWriter output;
 		readonly object printing = new object();
 		Timer watcher;
+		int errorsNoted;
 
 		public Phone(string dataFolder = null, TextWriter output = null, string runtimePlatform = "Android")
 		{
@@ -96,6 +97,7 @@ namespace AssistanceApp.Host
 		{
 			lock (printing)
 			{
+				NoteErrors();
 				if (!settled && !Loop.Quiet)
 					return null;
 				var screen = Loop.Invoke(Screen.Render);
@@ -103,6 +105,19 @@ namespace AssistanceApp.Host
 					output.WriteLine(LastScreen = screen);
 				return screen;
 			}
+		}
+
+		/// <summary>Prints each error the app reported (to the crash reporter) since the last call.</summary>
+		void NoteErrors()
+		{
+			var errors = Microsoft.AppCenter.Crashes.Crashes.Errors;
+			lock (errors)
+				for (; errorsNoted < errors.Count; errorsNoted++)
+				{
+					var e = errors[errorsNoted].Error;
+					var at = e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
+					Note("error " + e.GetType().Name + ": " + e.Message + (at == null ? "" : " " + at));
+				}
 		}
 
 		/// <summary>Runs one console command and returns the settled screen.</summary>

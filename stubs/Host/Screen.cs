@@ -167,7 +167,7 @@ namespace AssistanceApp.Host
 				Line(depth + 1, i + ": " + string.Join(" | ", texts));
 				var inner = row is ViewCell cell ? cell.View : row as View;
 				if (inner != null)
-					Controls(inner, depth + 2);
+					Controls(inner, depth + 2, owner is TableView);
 			}
 		}
 
@@ -181,16 +181,16 @@ namespace AssistanceApp.Host
 				Texts(child, texts);
 		}
 
-		/// <summary>The controls inside a row (buttons, switches, entries), numbered.</summary>
-		void Controls(Element e, int depth)
+		/// <summary>The controls inside a row (buttons, switches, entries; in a table's rows also tappable views and lists), numbered.</summary>
+		void Controls(Element e, int depth, bool inTable)
 		{
 			if (e is VisualElement v && !v.IsVisible)
 				return;
-			if (e is IButtonController || e is Switch || e is InputView || e is Picker)
+			if (e is IButtonController || e is Switch || e is InputView || e is Picker || inTable && (e is ListView || e is View view && Tappable(view)))
 				Walk(e, depth);
 			else
 				foreach (var child in ((IElementController)e).LogicalChildren)
-					Controls(child, depth);
+					Controls(child, depth, inTable);
 		}
 
 		object Target(string number)
@@ -252,7 +252,7 @@ namespace AssistanceApp.Host
 			switch (target)
 			{
 				case IButtonController button: button.SendClicked(); return;
-				case MenuItem menu: ((IMenuItemController)menu).Activate(); return;
+				case Xamarin.Forms.MenuItem menu: ((IMenuItemController)menu).Activate(); return;
 				case Switch s: s.IsToggled = !s.IsToggled; return;
 				case FlyoutPage flyout: flyout.IsPresented = !flyout.IsPresented; return;
 				case Page tab when tab.Parent is TabbedPage tabs: tabs.CurrentPage = tab; return;

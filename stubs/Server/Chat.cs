@@ -134,7 +134,6 @@ namespace AssistanceServer
 			conversation.AgentName = agent.Name;
 			conversation.Status = ConversationStatus.Open;
 			conversation.Transcripts.Last().StartTime = DateTime.UtcNow;
-			Add(conversation, ChatEventType.QueueExit, new ChatEnd { Reason = "Established" });
 			Add(conversation, ChatEventType.Established, new ChatEstablished { AgentId = agent.AgentId, AgentName = agent.Name, ConversationId = conversation.ConversationId, CaseNumber = conversation.CaseNumber });
 			store.Log("CHAT {0}: {1} joined the chat with {2}. Type a line to answer, /end to close, /list, /to ID.", conversation.ConversationId, agent.Name, conversation.VisitorName);
 		}
@@ -158,8 +157,6 @@ namespace AssistanceServer
 		{
 			var r = c.Body<ConversationRequest>();
 			var user = Caller(c, c.Query("universal_id"));
-			if (!r.Consent)
-				throw new Reply(400, "E0000028", "Consent is required to start a chat");
 			var number = D.Conversations.Count + 1;
 			var conversation = new ChatConversation
 			{
@@ -171,7 +168,8 @@ namespace AssistanceServer
 				CreatedDate = DateTime.UtcNow
 			};
 			D.Conversations.Add(conversation);
-			store.Log("CHAT {0}: new conversation from {1} ({2}, {3}) at {4},{5}", conversation.ConversationId, conversation.VisitorName, r.Individual?.Email, r.Individual?.Country, r.GeoLocationLatitude, r.GeoLocationLongitude);
+			// Consent only allows sharing the chat's personal and health data; a visitor who denies it still chats.
+			store.Log("CHAT {0}: new conversation from {1} ({2}, {3}) at {4},{5}, consent {6}", conversation.ConversationId, conversation.VisitorName, r.Individual?.Email, r.Individual?.Country, r.GeoLocationLatitude, r.GeoLocationLongitude, r.Consent);
 			NewSession(conversation);
 			return ConversationReply(conversation);
 		}

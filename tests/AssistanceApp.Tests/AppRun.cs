@@ -32,6 +32,13 @@ namespace AssistanceApp.Tests
 
 		public static string Url { get; private set; }
 
+		/// <summary>Starts the server (once) and returns its address; ASSISTANCE_SERVER is set from then on.</summary>
+		public static string Start()
+		{
+			_ = server.Value;
+			return Url;
+		}
+
 		public static Store Store => server.Value.Services.GetRequiredService<Store>();
 
 		/// <summary>Types a line at the server's console as the chat agent.</summary>
@@ -49,8 +56,12 @@ namespace AssistanceApp.Tests
 			return output.Substring(at + command.Length + 3);
 		}
 
-		/// <summary>The first page shown in the text (its class name).</summary>
-		public static string Page(string text) => Regex.Match(text, "=== (\\w+)").Groups[1].Value;
+		/// <summary>The first page shown in the text (its class name, which follows the title in brackets when the page has one).</summary>
+		public static string Page(string text)
+		{
+			var m = Regex.Match(text, "=== (?:[^\\n]*\\((\\w+)\\)$|(\\w+))", RegexOptions.Multiline);
+			return m.Groups[1].Value + m.Groups[2].Value;
+		}
 
 		/// <summary>A new, empty data folder: a phone on which the app was never started.</summary>
 		public static string NewPhone()
@@ -61,10 +72,24 @@ namespace AssistanceApp.Tests
 		}
 
 		/// <summary>
+		/// Runs the onboarding and logs in by email on the given phone (a new one from NewPhone), then sends
+		/// the commands; returns the console output (After(output, "tap 4") is what the login led to).
+		/// </summary>
+		public static string RunLoggedIn(string phone, string email, string password, params string[] commands)
+		{
+			var all = new System.Collections.Generic.List<string> { "row 1 2", "tap 4", "type 1 " + email, "type 2 " + password, "tap 4" };
+			all.AddRange(commands);
+			return Run(phone, all.ToArray());
+		}
+
+		/// <summary>
 		/// Starts the app on the phone stand-in with the given data folder, sends the commands one
 		/// by one, then quits; returns everything the console printed.
 		/// </summary>
-		public static string Run(string phone, params string[] commands)
+		public static string Run(string phone, params string[] commands) => RunAt(null, phone, commands);
+
+		/// <summary>Like Run, with the app pointed at the given server address instead (e.g. one nobody answers at).</summary>
+		public static string RunAt(string serverUrl, string phone, params string[] commands)
 		{
 			_ = server.Value;
 			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AssistanceApp.Host.dll"))
@@ -74,19 +99,41 @@ namespace AssistanceApp.Tests
 				RedirectStandardError = true,
 				UseShellExecute = false,
 			};
-			start.Environment["ASSISTANCE_SERVER"] = Url;
+			start.Environment["ASSISTANCE_SERVER"] = serverUrl ?? Url;
 			start.Environment["ASSISTANCE_DATA"] = phone;
 			using (var process = Process.Start(start))
 			{
 				var error = process.StandardError.ReadToEndAsync();
-				var output = process.StandardOutput.ReadToEndAsync();
+				var output = new System.Text.StringBuilder();
+				process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.Append(e.Data).Append('\n'); };
+				process.BeginOutputReadLine();
 				foreach (string command in commands)
-					process.StandardInput.WriteLine(command);
+					if (command.StartsWith("@"))
+						AgentWhenSettled(process, output, command.Substring(1));
+					else
+						process.StandardInput.WriteLine(command);
 				process.StandardInput.WriteLine("quit");
 				if (!process.WaitForExit(180000))
 					process.Kill(true);
-				return output.Result + error.Result;
+				process.WaitForExit();
+				return output + error.Result;
 			}
+		}
+
+		/// <summary>
+		/// A command "@LINE" types LINE as the chat agent once the app has settled after the commands
+		/// before it (the host echoes a command only when it reads it), then leaves the app's polling
+		/// (every 2 s) time to fetch what the agent did.
+		/// </summary>
+		static void AgentWhenSettled(Process process, System.Text.StringBuilder output, string line)
+		{
+			int Shows() { lock (output) return Regex.Matches(output.ToString(), "^> show$", RegexOptions.Multiline).Count; }
+			int shows = Shows();
+			process.StandardInput.WriteLine("show");
+			for (var until = DateTime.UtcNow.AddSeconds(60); Shows() == shows && DateTime.UtcNow < until;)
+				System.Threading.Thread.Sleep(100);
+			Agent(line);
+			System.Threading.Thread.Sleep(3000);
 		}
 	}
 }

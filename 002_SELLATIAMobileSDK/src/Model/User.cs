@@ -18,8 +18,11 @@ namespace SELLATIA.MobileSDK.Model
 		public string Locale { get; set; }
 		public string Language { get; set; }
 		public Location CurrentLocation { get; set; }
-		public MembershipInfo Membership { get; set; }
-		public UserProfile Profile { get; set; }
+		/// <summary>
+		/// A new user starts with an empty membership and profile, which the app fills in field by field.
+		/// </summary>
+		public MembershipInfo Membership { get; set; } = new MembershipInfo();
+		public UserProfile Profile { get; set; } = new UserProfile();
 		public IdentityTokens Tokens { get; set; }
 	}
 

@@ -34,10 +34,12 @@ namespace SELLATIA.MobileSDK.Chat.Model
         ChatEnd = 18, // SELLATIA specific event, not a pre-defined Pon Cloud chat event
         ChatConference = 19,
         // Event kinds of the newer chat service the app switches on; appended so the values above keep
-        // their numbers.
-        Established = 20,
-        Message = 21,
-        End = 22,
+        // their numbers. The newer names of the same events are aliases: the chat service stores and
+        // notifies Message/Established/End, the chat page lists ChatMessage/ChatEstablished/ChatEnd and
+        // the cell selector draws bubbles for NewMessage/VisitorMessage.
+        Established = ChatEstablished,
+        Message = ChatMessage,
+        End = ChatEnd,
         AddParticipantRequest = 23,
         ParticipantAdded = 24,
         ParticipantRemoved = 25,
@@ -47,8 +49,8 @@ namespace SELLATIA.MobileSDK.Chat.Model
         Material = 29,
         Close = 30,
         Call = 31,
-        NewMessage = 32,
-        VisitorMessage = 33,
+        NewMessage = ChatMessage,
+        VisitorMessage = ChatMessage,
         TypingStarted = 34,
         TypingStopped = 35,
         CloseConversation = 36,

@@ -60,17 +60,9 @@ namespace SELLATIA.MobileSDK.Chat.Model
 		/// </summary>
 		public string LastMessageText => LastMessageAsEvent?.GetEventDetailAsObject<ChatMessage>().Text;
 
-		static bool IsMessage(ChatEvent chatEvent)
-		{
-			switch (chatEvent.EventType)
-			{
-				case ChatEventType.Message:
-				case ChatEventType.ChatMessage:
-				case ChatEventType.NewMessage:
-				case ChatEventType.VisitorMessage:
-					return true;
-			}
-			return false;
-		}
+		/// <summary>
+		/// Message, NewMessage and VisitorMessage are other names of ChatMessage.
+		/// </summary>
+		static bool IsMessage(ChatEvent chatEvent) => chatEvent.EventType == ChatEventType.ChatMessage;
 	}
 }

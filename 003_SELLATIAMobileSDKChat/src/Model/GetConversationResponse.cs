@@ -38,8 +38,12 @@ namespace SELLATIA.MobileSDK.Chat.Model
         [JsonProperty(PropertyName = "Sent")] Sent,
         [JsonProperty(PropertyName = "Skipped")] Skipped,
         [JsonProperty(PropertyName = "Responded")] Responded,
-        [JsonProperty(PropertyName = "Created")] Created,
-        [JsonProperty(PropertyName = "Completed")] Completed,
+        /// <summary>
+        /// The newer name of Sent: a survey offered and not yet answered (the app's pending surveys
+        /// are the ones with status 0).
+        /// </summary>
+        [JsonProperty(PropertyName = "Created")] Created = Sent,
+        [JsonProperty(PropertyName = "Completed")] Completed = 3,
         [JsonProperty(PropertyName = "INCOMPLETE")] INCOMPLETE
     }
 

@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using Xunit;
+using static AssistanceApp.Tests.AppRun;
+
+namespace AssistanceApp.Tests
+{
+	/// <summary>Changes server settings every session sees, so it runs alone.</summary>
+	[CollectionDefinition("ServerSettings", DisableParallelization = true)]
+	public class ServerSettingsCollection
+	{
+	}
+
+	[Collection("ServerSettings")]
+	public class LoginTests
+	{
+		const string Ben = "ben.walker@northwind-energy.com", BenPassword = "Northwind2024!";
+
+		[Fact]
+		public void LoginShowsTheTabsThenExploreSearchGuideAndLogout()
+		{
+			string phone = NewPhone();
+			string run = RunLoggedIn(phone, Ben, BenPassword, "tap 2", "tap 4", "tap 7", "type 2 Ja", "row 4 0", "row 15 0", "tap 1", "row 6 9");
+			Assert.Contains("(Page_Settings_Terms)", After(run, "type 2 " + BenPassword));
+			// A new install learns the countries after it read the position: the home country stands in.
+			string home = After(run, "tap 2");
+			Assert.Contains("=== United States  (Page_MyLocation)", home);
+			Assert.Contains("tab My Location *", home);
+			Assert.Contains("tab Search", home);
+			Assert.DoesNotContain("tab Chat", home);
+			Assert.Contains("Where to?", After(run, "tap 4"));
+			Assert.Equal("Page_CountrySearchNew", Page(After(run, "tap 7")));
+			string found = After(run, "type 2 Ja");
+			Assert.Contains("0: Japan", found);
+			Assert.DoesNotContain("France", found.Substring(0, found.IndexOf("> ", StringComparison.Ordinal)));
+			Assert.Contains("=== Japan  (Page_ExploreDetail)", After(run, "row 4 0"));
+			Assert.Contains("Security Overview", After(run, "row 4 0"));
+			Assert.Contains("web: https://countryguides.example/MasterPortal/default.aspx?membnum=11BCPA000002&langid=en&countryid=5", After(run, "row 15 0"));
+			Assert.Equal("Page_LoginByEmail", Page(After(run, "row 6 9")));
+			Assert.Contains("Entry \"" + Ben + "\"", After(run, "row 6 9"));
+
+			// The next launch knows the phone's country, and the user logged out.
+			Assert.DoesNotContain("Page_MyLocation", Run(phone));
+			string again = Run(phone, "type 2 " + BenPassword, "tap 4");
+			Assert.Contains("=== United Kingdom  (Page_MyLocation)", After(again, "tap 4"));
+		}
+
+		[Fact]
+		public void RefusedLoginsShowTheirAlerts()
+		{
+			string run = Run(NewPhone(), "row 1 2", "tap 4",
+				"type 1 " + Ben, "type 2 Wrong2024!", "tap 4", "answer OK",
+				"type 1 carl@blanktype.example", "type 2 Blank2024!", "tap 4", "answer OK",
+				"type 1 dana@deskonly.example", "type 2 Desk2024!", "tap 4", "answer OK");
+			Assert.Contains("dialog: Alert | The email address or password is not correct.", After(run, "type 2 Wrong2024!"));
+			Assert.Contains("dialog: Alert | Your membership type is not set.", After(run, "type 2 Blank2024!"));
+			Assert.Contains("dialog: Alert | Mobile login is not enabled for your membership.", After(run, "type 2 Desk2024!"));
+			Assert.DoesNotContain("Page_MyLocation", run);
+		}
+
+		[Fact]
+		public void AnOldVersionIsToldToUpgrade()
+		{
+			lock (Store.Lock)
+				Store.S.MinimumAppVersion = "99.0";
+			try
+			{
+				string run = Run(NewPhone(), "row 1 2", "tap 4", "back");
+				Assert.Contains("=== Page_ForceUpgrade", After(run, "tap 4"));
+				Assert.Contains("button \"Update Now\"", After(run, "tap 4"));
+				Assert.DoesNotContain("===", After(run, "back"));
+			}
+			finally
+			{
+				lock (Store.Lock)
+					Store.S.MinimumAppVersion = "0.0";
+			}
+		}
+
+		[Fact]
+		public void APasswordChangedElsewhereSignsTheUserOut()
+		{
+			string phone = NewPhone();
+			Assert.Contains("Page_MyLocation", After(RunLoggedIn(phone, Ben, BenPassword, "tap 2"), "tap 2"));
+			// The password changes on the web: the session's token is refused on the next call.
+			lock (Store.Lock)
+			{
+				Store.Data.Users.Single(u => u.UserName == Ben).PasswordUpdatedDate = DateTime.UtcNow;
+				foreach (var token in Store.AccessTokens.Values.Where(t => t.UserName == Ben))
+					token.Expires = DateTime.UtcNow;
+			}
+			string next = Run(phone);
+			Assert.Contains("Your credentials have changed or your account is no longer active.", next);
+			Assert.Equal("Page_LoginByEmail", Page(next.Substring(next.LastIndexOf("===", StringComparison.Ordinal))));
+		}
+	}
+}
