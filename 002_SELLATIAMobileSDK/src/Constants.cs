@@ -25,7 +25,9 @@ namespace SELLATIA.MobileSDK
 	}
 
 	/// <summary>
-	/// Maps the status strings the middleware answers with to SELLATIAMobileErrorCodes.
+	/// Maps the middleware statuses that DataService does not map itself (it handles
+	/// USERNAME_EXISTS, EMAIL_NOT_SUPPORTED and the MEMBERSHIP_NUMBER ones before asking) to
+	/// SELLATIAMobileErrorCodes.
 	/// </summary>
 	public static class SELLATIAMiddlewareStatusCodes
 	{
@@ -33,14 +35,6 @@ namespace SELLATIA.MobileSDK
 		{
 			switch (status)
 			{
-				case "USERNAME_EXISTS":
-					return SELLATIAMobileErrorCodes.EmailAddressExistsException;
-				case "EMAIL_NOT_SUPPORTED":
-					return SELLATIAMobileErrorCodes.UnsupportedMemberDomainException;
-				case "MEMBERSHIP_NUMBER_INVALID":
-					return SELLATIAMobileErrorCodes.InvalidMemberNumber;
-				case "MEMBERSHIP_NUMBER_MISSING":
-					return SELLATIAMobileErrorCodes.MembershipNumberMissing;
 				case "MEMBERSHIP_TYPE_BLANK":
 					return SELLATIAMobileErrorCodes.MembershipTypeBlank;
 				case "MOBILE_NOT_ENABLED":

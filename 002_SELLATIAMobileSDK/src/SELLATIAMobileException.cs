@@ -8,10 +8,6 @@ namespace SELLATIA.MobileSDK
 	/// </summary>
 	public class SELLATIAMobileException : Exception
 	{
-		public SELLATIAMobileException()
-		{
-		}
-
 		/// <summary>
 		/// The single argument is an error code; it also serves as message and summary.
 		/// </summary>
@@ -47,10 +43,7 @@ namespace SELLATIA.MobileSDK
 	{
 		public HTTPException(HttpStatusCode httpStatusCode) : base(string.Format("HTTP {0} ({1})", (int)httpStatusCode, httpStatusCode), SELLATIAMobileErrorCodes.HttpConnectionException)
 		{
-			HttpStatusCode = httpStatusCode;
 		}
-
-		public HttpStatusCode HttpStatusCode { get; set; }
 	}
 
 	public class InvalidAccessTokenException : SELLATIAMobileException

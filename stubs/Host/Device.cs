@@ -39,7 +39,7 @@ namespace AssistanceApp.Host
 			DependencyService.RegisterSingleton<IISOSLocationService>(Services);
 			DependencyService.RegisterSingleton<ILocalNotificationService>(Services);
 			DependencyService.RegisterSingleton<IFileUploadService>(Services);
-			DependencyService.RegisterSingleton<IAnalyticsImplementation>(Services.Analytics);
+			DependencyService.RegisterSingleton<IAnalyticsImplementation>(new NoAnalytics());
 			XLabs.Ioc.Resolver.SetResolver(new XLabs.Ioc.SimpleContainer()
 				.Register<XLabs.Platform.Device.IDevice>(Services.XDevice)
 				.Register<ILocalNotificationService>(Services)
@@ -87,6 +87,8 @@ namespace AssistanceApp.Host
 					Plugin.Permissions.CrossPermissions.Current.Statuses[Plugin.Permissions.Abstractions.Permission.LocationAlways] = status == Plugin.Vismo.Permissions.PermissionStatus.Always
 						? Plugin.Permissions.Abstractions.PermissionStatus.Granted : Plugin.Permissions.Abstractions.PermissionStatus.Denied;
 			};
+			// "file PATH" is the photo or video the user takes or picks next (none: the user cancels).
+			phone.Commands["file"] = path => Plugin.Media.CrossMedia.Current.NextFile = Path.GetFullPath(path);
 			phone.Commands["resume"] = rest => phone.Loop.Invoke((Action)(() =>
 			{
 				phone.App.SendResume();
@@ -147,7 +149,6 @@ namespace AssistanceApp.Host
 		ILocalNotificationService, IFileUploadService
 	{
 		public string DataFolder;
-		public readonly AnalyticsRecorder Analytics = new AnalyticsRecorder();
 		/// <summary>The XLabs device: the stand-in screen; its Network.Status takes the phone offline; its firmware stays an Android version number (the PIN page parses it).</summary>
 		public readonly XLabs.Platform.Device.PhoneDevice XDevice = new XLabs.Platform.Device.PhoneDevice { Name = Environment.MachineName };
 		SQLite.Net.SQLiteConnection db;
@@ -223,19 +224,17 @@ namespace AssistanceApp.Host
 		}
 	}
 
-	/// <summary>Analytics backend: keeps what the app reports, for a look from a test.</summary>
-	public sealed class AnalyticsRecorder : IAnalyticsImplementation
+	/// <summary>Analytics backend: there is no analytics service here, so what the app reports goes nowhere.</summary>
+	public sealed class NoAnalytics : IAnalyticsImplementation
 	{
-		public readonly List<string> Sent = new List<string>();
-		void Add(string line) { lock (Sent) Sent.Add(line); }
-		public void Initialize(string userId) => Add("init " + userId);
-		public void SendEvent(string eventName) => Add("event " + eventName);
-		public void SendEvent(string eventName, string eventLabel) => Add("event " + eventName + " " + eventLabel);
-		public void SendEvent(string eventName, string eventLabel, string eventValue) => Add("event " + eventName + " " + eventLabel + " " + eventValue);
-		public void SendEvent(string eventName, Dictionary<string, object> parameters) => Add("event " + eventName + " " + JsonConvert.SerializeObject(parameters));
-		public void SetUserProperty(string propertyName, string propertyValue) => Add("property " + propertyName + "=" + propertyValue);
-		public void LogScreenView(string screenName) => Add("screen " + screenName);
-		public void LogScreenView(string screenName, string parameterName, string parameterValue) => Add("screen " + screenName + " " + parameterName + "=" + parameterValue);
-		public void LogException(string message) => Add("exception " + message);
+		public void Initialize(string userId) { }
+		public void SendEvent(string eventName) { }
+		public void SendEvent(string eventName, string eventLabel) { }
+		public void SendEvent(string eventName, string eventLabel, string eventValue) { }
+		public void SendEvent(string eventName, Dictionary<string, object> parameters) { }
+		public void SetUserProperty(string propertyName, string propertyValue) { }
+		public void LogScreenView(string screenName) { }
+		public void LogScreenView(string screenName, string parameterName, string parameterValue) { }
+		public void LogException(string message) { }
 	}
 }

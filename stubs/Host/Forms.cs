@@ -99,18 +99,16 @@ namespace AssistanceApp.Host
 	{
 		readonly UiLoop loop;
 		readonly Action<Uri> openUri;
-		static readonly HashSet<Timer> timers = new HashSet<Timer>();
 
-		public HeadlessPlatform(UiLoop loop, string runtimePlatform, Action<Uri> openUri)
+		public HeadlessPlatform(UiLoop loop, Action<Uri> openUri)
 		{
 			this.loop = loop;
-			RuntimePlatform = runtimePlatform;
 			this.openUri = openUri;
 		}
 
 		public bool IsInvokeRequired => !loop.OnLoop;
 		public OSAppTheme RequestedTheme => OSAppTheme.Light;
-		public string RuntimePlatform { get; }
+		public string RuntimePlatform => Device.Android;
 		public void BeginInvokeOnMainThread(Action action) => loop.Post(action);
 		public Ticker CreateTicker() => new LoopTicker(loop);
 		public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
@@ -131,19 +129,12 @@ namespace AssistanceApp.Host
 		};
 
 		/// <summary>Runs the callback on the UI thread after each interval while it returns true.</summary>
-		public void StartTimer(TimeSpan interval, Func<bool> callback)
-		{
-			Timer timer = null;
-			timer = new Timer(_ => loop.Post(() =>
+		public void StartTimer(TimeSpan interval, Func<bool> callback) =>
+			Task.Delay(interval).ContinueWith(_ => loop.Post(() =>
 			{
 				if (callback())
-					timer.Change(interval, Timeout.InfiniteTimeSpan);
-				else
-					lock (timers) { timers.Remove(timer); timer.Dispose(); }
-			}), null, Timeout.Infinite, Timeout.Infinite);
-			lock (timers) timers.Add(timer);
-			timer.Change(interval, Timeout.InfiniteTimeSpan);
-		}
+					StartTimer(interval, callback);
+			}));
 	}
 
 	/// <summary>Animation clock: 60 signals a second on the UI thread while animations run.</summary>
@@ -178,13 +169,12 @@ namespace AssistanceApp.Host
 		public Task SerializePropertiesAsync(IDictionary<string, object> properties) { saved = new Dictionary<string, object>(properties); return Task.CompletedTask; }
 	}
 
-	/// <summary>A question waiting for the user: a message with its choices, or a text prompt.</summary>
+	/// <summary>A question waiting for the user: a message with its choices.</summary>
 	public sealed class Dialog
 	{
 		public string Title, Message;
 		public List<string> Choices = new List<string>();
-		public bool TakesText;
-		/// <summary>Receives the chosen choice, or the typed text; returns false if it is not an answer.</summary>
+		/// <summary>Receives the chosen choice; returns false if it is not one.</summary>
 		public Func<string, bool> Answer;
 	}
 
@@ -195,6 +185,7 @@ namespace AssistanceApp.Host
 	public sealed class Renderer
 	{
 		List<Page> shown = new List<Page>();
+		bool reconciling;
 		readonly List<Dialog> pageDialogs = new List<Dialog>();
 		/// <summary>Dialogs from outside Forms (dialog packages), drawn over the page dialogs.</summary>
 		public Func<IEnumerable<Dialog>> OtherDialogs = () => Enumerable.Empty<Dialog>();
@@ -214,18 +205,13 @@ namespace AssistanceApp.Host
 			{
 				Title = a.Title, Choices = (a.Buttons ?? Enumerable.Empty<string>()).Append(a.Destruction).Append(a.Cancel).Where(c => c != null).ToList()
 			}, a.SetResult));
-			MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (page, a) => Open(new Dialog
-			{
-				Title = a.Title, Message = a.Message, TakesText = true, Choices = new[] { a.Accept, a.Cancel }.ToList(),
-			}, s => a.SetResult(string.Equals(s, a.Cancel, StringComparison.OrdinalIgnoreCase) ? null : s)));
 		}
 
 		void Open(Dialog dialog, Action<string> result)
 		{
 			dialog.Answer = answer =>
 			{
-				var choice = answer;
-				if (!dialog.TakesText && !Matches(answer, dialog.Choices, out choice))
+				if (!Matches(answer, dialog.Choices, out var choice))
 					return false;
 				lock (pageDialogs)
 					pageDialogs.Remove(dialog);
@@ -279,6 +265,15 @@ namespace AssistanceApp.Host
 
 		/// <summary>Sends Disappearing to pages no longer shown, then Appearing to newly shown ones, until nothing changes.</summary>
 		public void Reconcile()
+		{
+			// A modal pushed or popped from an Appearing handler is left to the next round.
+			if (reconciling)
+				return;
+			reconciling = true;
+			try { Rounds(); } finally { reconciling = false; }
+		}
+
+		void Rounds()
 		{
 			for (int round = 0; round < 10; round++)
 			{

@@ -21,20 +21,16 @@ namespace AssistanceApp.Host
 		public string DataFolder { get; }
 		/// <summary>The screen as last printed.</summary>
 		public string LastScreen { get; private set; } = "";
-		/// <summary>Everything printed besides screens: opened links, notifications, errors.</summary>
-		public readonly List<string> Events = new List<string>();
-		/// <summary>Commands added by the device part (push).</summary>
+		/// <summary>Commands added by the device part (push, network, location, resume).</summary>
 		public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
-		public TimeSpan SettleTimeout = TimeSpan.FromSeconds(30);
-		readonly TextWriter output;
+		readonly TextWriter output = Console.Out;
 		readonly object printing = new object();
 		Timer watcher;
 		int errorsNoted;
 
-		public Phone(string dataFolder = null, TextWriter output = null, string runtimePlatform = "Android")
+		public Phone()
 		{
-			this.output = output ?? TextWriter.Null;
-			DataFolder = Path.GetFullPath(dataFolder ?? Environment.GetEnvironmentVariable("ASSISTANCE_DATA")
+			DataFolder = Path.GetFullPath(Environment.GetEnvironmentVariable("ASSISTANCE_DATA")
 				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AssistanceApp"));
 			// Everything that keeps files under LocalApplicationData (settings, secure storage) follows.
 			Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
@@ -42,7 +38,7 @@ namespace AssistanceApp.Host
 			Loop.Error += e => Note("ERROR " + e);
 			Loop.Invoke(() =>
 			{
-				Device.PlatformServices = new HeadlessPlatform(Loop, runtimePlatform, uri => Note("opened " + uri));
+				Device.PlatformServices = new HeadlessPlatform(Loop, uri => Note("opened " + uri));
 				Device.Info = new HeadlessDeviceInfo();
 				DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
 				DependencyService.RegisterSingleton<IDeserializer>(new PropertiesStore());
@@ -56,22 +52,28 @@ namespace AssistanceApp.Host
 		public void Note(string line)
 		{
 			lock (printing)
-			{
-				Events.Add(line);
 				output.WriteLine("* " + line);
-			}
 		}
 
-		/// <summary>Starts the app: the device, then new App(), then OnStart; returns the settled screen.</summary>
-		public string Start() => Start(() => { Head.Install(this); return new App(); });
-
-		/// <summary>Creates the application on the UI thread and starts it as a platform head does.</summary>
-		public string Start(Func<Application> create)
+		/// <summary>Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart; returns the settled screen.</summary>
+		public string Start()
 		{
 			Loop.Invoke(() =>
 			{
-				App = create();
+				Head.Install(this);
+				App = new App();
 				Application.Current = App;
+				// As a platform's PushModalAsync and PopModalAsync do, the pages covered and uncovered get
+				// Disappearing and Appearing before the call returns.
+				App.ModalPushed += (s, e) => Renderer.Reconcile();
+				App.ModalPopped += (s, e) => Renderer.Reconcile();
+				// As a platform given a new main page starts a new navigation model, the old modals are
+				// dropped (they get Disappearing when the renderer next works out the shown pages).
+				App.PropertyChanged += (s, e) =>
+				{
+					if (e.PropertyName == nameof(Application.MainPage))
+						((List<Page>)App.NavigationProxy.ModalStack).Clear();
+				};
 				App.SendStart();
 				// The first page is drawn before it is sent Appearing (the splash).
 				lock (printing)
@@ -87,7 +89,7 @@ namespace AssistanceApp.Host
 		/// </summary>
 		public string Settle()
 		{
-			var until = DateTime.UtcNow + SettleTimeout;
+			var until = DateTime.UtcNow.AddSeconds(30);
 			while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until)
 				Thread.Sleep(20);
 			return PrintIfChanged(true) ?? LastScreen;
@@ -136,8 +138,6 @@ namespace AssistanceApp.Host
 						output.WriteLine(LastScreen = Loop.Invoke(Screen.Render));
 				else if (verb == "sleep")
 					Loop.Invoke(App.SendSleep);
-				else if (verb == "resume")
-					Loop.Invoke(App.SendResume);
 				else
 					Loop.Invoke(() => Screen.Do(verb, parts.Skip(1).ToArray()));
 			}
@@ -152,7 +152,7 @@ namespace AssistanceApp.Host
 
 		public static int Main(string[] args)
 		{
-			var phone = new Phone(output: Console.Out);
+			var phone = new Phone();
 			phone.Start();
 			string line;
 			while ((line = Console.ReadLine()) != null)

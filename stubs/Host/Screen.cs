@@ -54,7 +54,7 @@ namespace AssistanceApp.Host
 			foreach (var dialog in renderer.Dialogs)
 			{
 				Line(0, "--- dialog: " + dialog.Title + (string.IsNullOrEmpty(dialog.Message) ? "" : " | " + dialog.Message));
-				Line(1, (dialog.TakesText ? "type: answer TEXT; " : "") + "answer: " + string.Join(" / ", dialog.Choices.Select((c, i) => (i + 1) + " " + c)));
+				Line(1, "answer: " + string.Join(" / ", dialog.Choices.Select((c, i) => (i + 1) + " " + c)));
 			}
 			return text.ToString().TrimEnd();
 		}
@@ -98,7 +98,7 @@ namespace AssistanceApp.Host
 					Item(depth, toggle, "switch " + (toggle.IsToggled ? "on" : "off"));
 					return;
 				case Picker picker:
-					var names = picker.Items.Count > 0 ? picker.Items.ToList() : (picker.ItemsSource ?? new object[0]).Cast<object>().Select(o => o?.ToString()).ToList();
+					var names = picker.Items;
 					Item(depth, picker, "picker " + Quote(picker.Title) + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < names.Count ? names[picker.SelectedIndex] : "(none)")
 						+ "  [" + string.Join(", ", names.Take(8).Select((n, i) => i + " " + n)) + (names.Count > 8 ? ", ... " + names.Count + " in all" : "") + "]");
 					return;
@@ -112,17 +112,14 @@ namespace AssistanceApp.Host
 						Line(depth, "(loading)");
 					return;
 				case ListView list:
-					Rows(depth, list, Cells(list).Select(c => c.cell).ToList<Element>());
+					Rows(depth, list, Cells(list).Select(c => c.cell).ToList());
 					return;
 				case TableView table:
-					Rows(depth, table, table.Root.SelectMany(section => section).ToList<Element>());
+					Rows(depth, table, table.Root.SelectMany(section => section).ToList());
 					return;
 				case PanCardView.CardsView cards:
 					Item(depth, cards, "cards: " + (cards.SelectedIndex + 1) + " of " + cards.ItemsCount + " (row " + (items.Count + 1) + " I swipes to card I)");
 					break;
-				case ItemsView itemsView:
-					Rows(depth, itemsView, (itemsView.ItemsSource ?? new object[0]).Cast<object>().Select(o => (Element)TemplatedView(itemsView, itemsView.ItemTemplate, o)).ToList());
-					return;
 			}
 			foreach (var child in ((IElementController)element).LogicalChildren.ToList())
 				Walk(child, depth);
@@ -138,36 +135,20 @@ namespace AssistanceApp.Host
 			return false;
 		}
 
-		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, View> made = new System.Runtime.CompilerServices.ConditionalWeakTable<object, View>();
-
-		/// <summary>The view a renderer builds for one item of a CollectionView-like control, kept per item.</summary>
-		static View TemplatedView(Element owner, DataTemplate template, object item)
-		{
-			if (made.TryGetValue(item, out var view))
-				return view;
-			var chosen = template is DataTemplateSelector selector ? selector.SelectTemplate(item, owner) : template;
-			view = chosen?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-			view.BindingContext = item;
-			view.Parent = owner;
-			made.Add(item, view);
-			return view;
-		}
-
 		/// <summary>Prints a list: one line per row with the row's texts, then the row's own controls.</summary>
-		void Rows(int depth, Element owner, List<Element> rows)
+		void Rows(int depth, Element owner, List<Cell> rows)
 		{
 			Item(depth, owner, owner.GetType().Name + " (" + rows.Count + " rows; row " + (items.Count + 1) + " I)");
 			for (int i = 0; i < rows.Count; i++)
 			{
-				var row = rows[i];
+				var view = (rows[i] as ViewCell)?.View;
 				var texts = new List<string>();
-				Texts(row is ViewCell vc ? vc.View : row, texts);
-				if (row is TextCell tc)
+				Texts(view, texts);
+				if (rows[i] is TextCell tc)
 					texts.AddRange(new[] { tc.Text, tc.Detail }.Where(t => !string.IsNullOrWhiteSpace(t)));
 				Line(depth + 1, i + ": " + string.Join(" | ", texts));
-				var inner = row is ViewCell cell ? cell.View : row as View;
-				if (inner != null)
-					Controls(inner, depth + 2, owner is TableView);
+				if (view != null)
+					Controls(view, depth + 2, owner is TableView);
 			}
 		}
 
@@ -221,9 +202,8 @@ namespace AssistanceApp.Host
 					if (!(Target(args[0]) is Picker picker))
 						throw new ArgumentException("item " + args[0] + " is not a picker");
 					var choice = string.Join(" ", args.Skip(1));
-					var names = picker.Items.Count > 0 ? picker.Items.ToList() : (picker.ItemsSource ?? new object[0]).Cast<object>().Select(o => o?.ToString()).ToList();
-					var index = int.TryParse(choice, out var i) ? i : names.FindIndex(x => string.Equals(x, choice, StringComparison.OrdinalIgnoreCase));
-					if (index < 0 || index >= names.Count)
+					var index = int.TryParse(choice, out var i) ? i : picker.Items.ToList().FindIndex(x => string.Equals(x, choice, StringComparison.OrdinalIgnoreCase));
+					if (index < 0 || index >= picker.Items.Count)
 						throw new ArgumentException("no choice " + choice);
 					picker.SelectedIndex = index;
 					return;
@@ -295,10 +275,6 @@ namespace AssistanceApp.Host
 				case PanCardView.CardsView cards when index >= 0 && index < cards.ItemsCount:
 					cards.SelectedIndex = index;
 					return;
-				case SelectableItemsView selectable:
-					var list2 = (selectable.ItemsSource ?? new object[0]).Cast<object>().ToList();
-					if (index >= 0 && index < list2.Count) { selectable.SelectedItem = list2[index]; return; }
-					break;
 				default:
 					throw new ArgumentException("not a list");
 			}

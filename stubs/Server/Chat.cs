@@ -17,7 +17,6 @@ namespace AssistanceServer
 	{
 		public string ConversationId;
 		public string UniversalId;
-		public string MembershipId;
 		public string VisitorName;
 		public string CaseNumber;
 		public string Subject;
@@ -33,7 +32,8 @@ namespace AssistanceServer
 		public List<ChatTranscript> Transcripts = new List<ChatTranscript>();
 		public List<ChatEventRecord> Events = new List<ChatEventRecord>();
 		public List<SurveyDetail> Surveys = new List<SurveyDetail>();
-		public List<string> Files = new List<string>();
+		/// <summary>The files the visitor sent, by name, with their contents.</summary>
+		public Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 	}
 
 	public class ChatTranscript
@@ -58,8 +58,8 @@ namespace AssistanceServer
 	public class Chat
 	{
 		readonly Store store;
-		/// <summary>The conversation that console lines go to.</summary>
-		public ChatConversation Current;
+		/// <summary>The conversation that console lines go to: the last one a session started in.</summary>
+		ChatConversation Current;
 		ServerData D => store.Data;
 
 		public Chat(Store store)
@@ -135,7 +135,7 @@ namespace AssistanceServer
 			conversation.Status = ConversationStatus.Open;
 			conversation.Transcripts.Last().StartTime = DateTime.UtcNow;
 			Add(conversation, ChatEventType.Established, new ChatEstablished { AgentId = agent.AgentId, AgentName = agent.Name, ConversationId = conversation.ConversationId, CaseNumber = conversation.CaseNumber });
-			store.Log("CHAT {0}: {1} joined the chat with {2}. Type a line to answer, /end to close, /list, /to ID.", conversation.ConversationId, agent.Name, conversation.VisitorName);
+			store.Log("CHAT {0}: {1} joined the chat with {2}. Type a line to answer, /end to close.", conversation.ConversationId, agent.Name, conversation.VisitorName);
 		}
 
 		object ConversationReply(ChatConversation conversation) => new JObject
@@ -156,14 +156,13 @@ namespace AssistanceServer
 		public object Initiate(Call c)
 		{
 			var r = c.Body<ConversationRequest>();
-			var user = Caller(c, c.Query("universal_id"));
+			Caller(c, c.Query("universal_id"));
 			var number = D.Conversations.Count + 1;
 			var conversation = new ChatConversation
 			{
 				ConversationId = "CONV-" + (1000 + number),
 				CaseNumber = (70000 + number).ToString("D8"),
 				UniversalId = c.Query("universal_id"),
-				MembershipId = r.MembershipId ?? user.MembershipNumber,
 				VisitorName = (r.Individual?.FirstName + " " + r.Individual?.LastName).Trim(),
 				CreatedDate = DateTime.UtcNow
 			};
@@ -266,7 +265,11 @@ namespace AssistanceServer
 				?? throw new Reply(404, "E0000008", "Conversation not found");
 			var file = form.Files.GetFile("file") ?? throw new Reply(400, "E0000028", "File missing");
 			var name = string.IsNullOrEmpty(form["fileName"]) ? file.FileName : form["fileName"].ToString();
-			conversation.Files.Add(name);
+			using (var kept = new MemoryStream())
+			{
+				file.CopyTo(kept);
+				conversation.Files[name] = kept.ToArray();
+			}
 			Add(conversation, ChatEventType.FileTransferred, new FileTransfer { FileName = name }, true);
 			store.Log("CHAT {0}: {1} sent the file {2} ({3} bytes)", conversation.ConversationId, conversation.VisitorName, name, file.Length);
 			return "true";
@@ -293,29 +296,11 @@ namespace AssistanceServer
 		{
 			line = line.Trim();
 			var words = line.Split(' ', 2);
-			switch (words[0])
-			{
-				case "":
-					return;
-				case "/list":
-					foreach (var x in D.Conversations)
-					{
-						store.Log("{0} {1} {2} {3} events{4}", x.ConversationId, x.Status, x.VisitorName, x.Events.Count, x == Current ? " (current)" : "");
-					}
-					return;
-				case "/to":
-					Current = D.Conversations.FirstOrDefault(x => x.ConversationId == words.ElementAtOrDefault(1)) ?? Current;
-					store.Log("Current conversation: {0}", Current?.ConversationId ?? "none");
-					return;
-				case "/away":
-				case "/back":
-					D.Agents.ForEach(a => a.Available = words[0] == "/back");
-					store.Log("Agents {0}", words[0] == "/back" ? "available" : "away");
-					return;
-			}
+			if (line == "")
+				return;
 			if (Current == null || Current.SessionEnded)
 			{
-				store.Log("No open conversation: wait for a visitor, or /to ID");
+				store.Log("No open conversation: wait for a visitor");
 				return;
 			}
 			if (Current.Status == ConversationStatus.New)

@@ -1,8 +1,7 @@
 // Replacement server: stands in for the maker's web API and check-in API (<server>/mobile/assistance/),
 // the country-guide pages (<server>/MasterPortal/default.aspx) and the live-chat API
-// (<server>/api/exp), answering from its data file.
-//   dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data data.json] [--save state.json]
-//   dotnet run --project stubs/Server -- hash USERNAME PASSWORD   (prints a password's stored form)
+// (<server>/api/exp), answering from its data file (data.json beside the program).
+//   dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
 // Lines typed at its console are the chat agent's side (see Chat.AgentLine).
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -28,31 +26,32 @@ namespace AssistanceServer
 	{
 		public static void Main(string[] args)
 		{
-			if (args.Length == 3 && args[0] == "hash")
-			{
-				Console.WriteLine(Store.HashPassword(args[1], args[2]));
-				return;
-			}
 			var app = Build(args, Console.Out);
-			ReadAgentLines(app, Console.In);
+			var store = app.Services.GetRequiredService<Store>();
+			var chat = app.Services.GetRequiredService<Chat>();
+			// Console lines go to the chat agent until the input ends.
+			new Thread(() =>
+			{
+				string line;
+				while ((line = Console.ReadLine()) != null)
+					lock (store.Lock)
+						chat.AgentLine(line);
+			}) { IsBackground = true }.Start();
 			app.Run();
 		}
 
-		/// <summary>Builds the server (not started): --urls (default http://127.0.0.1:5080), --data (default data.json beside the program), --save (a file the state is written back to).</summary>
-		public static WebApplication Build(string[] args, TextWriter console = null)
+		/// <summary>Builds the server (not started) for the addresses given by --urls.</summary>
+		public static WebApplication Build(string[] args, TextWriter console)
 		{
 			var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
 			builder.Logging.ClearProviders();
-			if (string.IsNullOrEmpty(builder.Configuration["urls"]))
-				builder.WebHost.UseUrls("http://127.0.0.1:5080");
-			var store = new Store(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data.json"), builder.Configuration["save"], console ?? Console.Out);
+			var store = new Store(Path.Combine(AppContext.BaseDirectory, "data.json"), console);
 			var api = new WebApi(store);
 			var chat = new Chat(store);
 			builder.Services.AddSingleton(store).AddSingleton(api).AddSingleton(chat);
 			var app = builder.Build();
 			app.Lifetime.ApplicationStarted.Register(() => store.Log("Replacement server listening on {0} ({1} memberships, {2} users, {3} countries)",
 				string.Join(", ", app.Urls), store.Data.Memberships.Count, store.Data.Users.Count, store.Data.Countries.Count));
-			app.Lifetime.ApplicationStopping.Register(() => { lock (store.Lock) { store.Save(); } });
 
 			var handlers = typeof(WebApi).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
 				.Where(m => m.ReturnType == typeof(object) && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(Call))
@@ -74,31 +73,6 @@ namespace AssistanceServer
 
 			app.MapGet("/MasterPortal/default.aspx", (HttpContext ctx) => { lock (store.Lock) { return Guide.Page(store, ctx.Request.Query); } });
 			return app;
-		}
-
-		/// <summary>Feeds console lines to the chat agent until the input ends (no input: nothing happens).</summary>
-		public static void ReadAgentLines(WebApplication app, TextReader input)
-		{
-			var store = app.Services.GetRequiredService<Store>();
-			var chat = app.Services.GetRequiredService<Chat>();
-			new Thread(() =>
-			{
-				try
-				{
-					string line;
-					while ((line = input.ReadLine()) != null)
-					{
-						lock (store.Lock)
-						{
-							chat.AgentLine(line);
-						}
-					}
-				}
-				catch (Exception x)
-				{
-					store.Log("Console input unavailable: {0}", x.Message);
-				}
-			}) { IsBackground = true }.Start();
 		}
 
 		/// <summary>Runs one handler under the store's lock and writes its reply (JSON, or text for a string).</summary>
@@ -123,11 +97,7 @@ namespace AssistanceServer
 			try
 			{
 				lock (store.Lock)
-				{
 					body = handler(call);
-					if (!HttpMethods.IsGet(request.Method))
-						store.Save();
-				}
 			}
 			catch (Reply r)
 			{

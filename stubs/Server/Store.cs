@@ -1,6 +1,6 @@
 // Replacement server (stands in for the maker's web API, check-in API, country-guide pages and
 // live-chat API): the data it answers from, loaded from its data file, and the state it keeps
-// while it runs (optionally saved back to a file).
+// while it runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -152,8 +152,6 @@ namespace AssistanceServer
 		public string LoggedInUser;
 		public int CurrentCountryId;
 		public NotificationSettings NotificationSettings;
-		public bool LocationFinderAtHome;
-		public DateTime LastSeen;
 	}
 
 	public class TokenRecord
@@ -175,13 +173,11 @@ namespace AssistanceServer
 		/// <summary>The mails the server would have sent, also printed to its console.</summary>
 		public readonly List<string> Outbox = new List<string>();
 		readonly TextWriter console;
-		readonly string savePath;
 
-		public Store(string dataPath, string savePath, TextWriter console)
+		public Store(string dataPath, TextWriter console)
 		{
 			Data = JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(dataPath));
-			this.savePath = savePath;
-			this.console = console ?? TextWriter.Null;
+			this.console = console;
 			foreach (var alert in Data.Alerts.Where(a => a.DateSort == 0))
 				alert.DateSort = long.Parse(ParseTime(alert.LiveAt).ToString("yyyyMMddHHmmss"));
 		}
@@ -202,12 +198,6 @@ namespace AssistanceServer
 			var mail = string.Format("MAIL to {0}: {1}", to, text);
 			Outbox.Add(mail);
 			Log(mail);
-		}
-
-		public void Save()
-		{
-			if (!string.IsNullOrEmpty(savePath))
-				File.WriteAllText(savePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
 		}
 
 		public static string NewToken(int bytes = 24) => Convert.ToHexString(RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();

@@ -92,7 +92,6 @@ namespace AssistanceServer
 			device.Info = JObject.FromObject(r);
 			device.MembershipNumber = r.membershipNumber ?? device.MembershipNumber;
 			device.LoggedInUser = r.loggedInUser;
-			device.LastSeen = DateTime.UtcNow;
 			return new SetDeviceInfoResponse
 			{
 				DeviceID = device.DeviceId,
@@ -289,11 +288,7 @@ namespace AssistanceServer
 			if (user == null)
 				throw new Reply(404, "E0000201", "Login not found");
 			if (!string.IsNullOrEmpty(r.membershipNumber))
-			{
-				if (store.Membership(r.membershipNumber) == null)
-					throw new Reply(404, "E0000253", "Membership not found");
-				user.MembershipNumber = store.Membership(r.membershipNumber).MembershipNumber;
-			}
+				user.MembershipNumber = (store.Membership(r.membershipNumber) ?? throw new Reply(404, "E0000253", "Membership not found")).MembershipNumber;
 			user.IndividualId = string.IsNullOrEmpty(r.individualId) ? user.IndividualId : r.individualId;
 			user.OrgConfirmationStatus = r.orgConfirmationStatus ?? user.OrgConfirmationStatus;
 			return new UpdateLoginResponse();
@@ -301,11 +296,12 @@ namespace AssistanceServer
 
 		public object selectLoginByUsername(Call c)
 		{
-			var userName = JsonConvert.DeserializeObject<string>(c.Raw);
+			var user = store.User(JsonConvert.DeserializeObject<string>(c.Raw));
 			c.Token();
-			var profiles = D.Users.Where(u => string.Equals(u.UserName, userName?.Trim(), StringComparison.OrdinalIgnoreCase))
-				.Select(u => new LoginProfile { MembershipNumber = u.MembershipNumber, OrgConfirmationStatus = u.OrgConfirmationStatus });
-			return new SelectLoginByUsernameResponse { Profiles = profiles.ToList() };
+			var profiles = new List<LoginProfile>();
+			if (user != null)
+				profiles.Add(new LoginProfile { MembershipNumber = user.MembershipNumber, OrgConfirmationStatus = user.OrgConfirmationStatus });
+			return new SelectLoginByUsernameResponse { Profiles = profiles };
 		}
 
 		#endregion
@@ -357,8 +353,11 @@ namespace AssistanceServer
 
 		#region Profiles
 
-		UserProfile ProfileOf(ProfileRecord p)
+		/// <summary>The reply with a stored profile and its login's password and security question dates; empty for no profile.</summary>
+		GetUserProfileResponse ProfileReply(ProfileRecord p)
 		{
+			if (p == null)
+				return new GetUserProfileResponse();
 			var profile = JObject.FromObject(p.Profile).ToObject<UserProfile>();
 			var user = D.Users.FirstOrDefault(u => u.IndividualId == p.IndividualId) ?? store.User(p.UserName);
 			if (user != null)
@@ -368,7 +367,7 @@ namespace AssistanceServer
 				profile.SecurityQuestionText = user.SecurityQuestionText;
 				profile.SecurityQuestionType = user.SecurityQuestionType;
 			}
-			return profile;
+			return new GetUserProfileResponse { Profile = profile, ProfileSource = p.Profile.ProfileSource };
 		}
 
 		public object getUserProfile(Call c)
@@ -395,18 +394,14 @@ namespace AssistanceServer
 				};
 			}
 			c.Token();
-			if (record == null)
-				return new GetUserProfileResponse();
-			return new GetUserProfileResponse { Profile = ProfileOf(record), ProfileSource = record.Profile.ProfileSource };
+			return ProfileReply(record);
 		}
 
 		public object getTTProfile(Call c)
 		{
 			c.Token();
 			var record = c.Path.Length == 2 ? store.Profile(c.Path[1]) : null;
-			if (record == null || !string.Equals(record.MembershipNumber, c.Path[0], StringComparison.OrdinalIgnoreCase))
-				return new GetUserProfileResponse();
-			return new GetUserProfileResponse { Profile = ProfileOf(record), ProfileSource = record.Profile.ProfileSource };
+			return ProfileReply(record != null && string.Equals(record.MembershipNumber, c.Path[0], StringComparison.OrdinalIgnoreCase) ? record : null);
 		}
 
 		void Fill(UserProfile p, string firstName, string lastName, string code, string mobile, string email, int country, bool optIn)
@@ -453,8 +448,7 @@ namespace AssistanceServer
 			{
 				return new UpdateUserProfileResponse { success = false };
 			}
-			if (store.Membership(r.membershipId) != null)
-				record.MembershipNumber = store.Membership(r.membershipId).MembershipNumber;
+			record.MembershipNumber = store.Membership(r.membershipId)?.MembershipNumber ?? record.MembershipNumber;
 			Fill(record.Profile, r.firstName, r.lastName, r.mobileNumberCountryCode, r.mobileNumber, r.emailAddress, r.countryOfResidence, r.optInToLocationTracking);
 			return new UpdateUserProfileResponse { success = true };
 		}
@@ -467,7 +461,7 @@ namespace AssistanceServer
 		}
 
 		/// <summary>Numbers and keeps a request; returns its number.</summary>
-		object Keep(List<JObject> list, object request, string what)
+		int Keep(List<JObject> list, object request, string what)
 		{
 			var entry = JObject.FromObject(request);
 			entry["Number"] = list.Count + 1;
@@ -620,7 +614,6 @@ namespace AssistanceServer
 				SendSecurity = r.sendSecurity,
 				LocationFinder = r.LocationFinder
 			};
-			device.LocationFinderAtHome = r.LocationFinderAtHome;
 			return new UpdateNotificationSettingsResponse { Success = true };
 		}
 
@@ -697,7 +690,7 @@ namespace AssistanceServer
 			{
 				return new SetCheckInResponse { Success = false };
 			}
-			var number = Keep(D.CheckIns, r, "CHECK-IN");
+			Keep(D.CheckIns, r, "CHECK-IN");
 			D.CheckIns.Last()["LocatedCountry"] = store.CountryAt(lat, lon)?.CountryName;
 			return new SetCheckInResponse { Success = true };
 		}
@@ -706,14 +699,14 @@ namespace AssistanceServer
 		{
 			var r = c.Body<GetHelpRequest>();
 			c.Token();
-			return new GetHelpResponse { EmailID = (int)Keep(D.HelpRequests, r, "HELP REQUEST") };
+			return new GetHelpResponse { EmailID = Keep(D.HelpRequests, r, "HELP REQUEST") };
 		}
 
 		public object sendFeedback(Call c)
 		{
 			var r = c.Body<SendFeedbackRequest>();
 			c.Token();
-			return new SendFeedbackResponse { EmailID = (int)Keep(D.Feedback, r, "FEEDBACK") };
+			return new SendFeedbackResponse { EmailID = Keep(D.Feedback, r, "FEEDBACK") };
 		}
 
 		#endregion

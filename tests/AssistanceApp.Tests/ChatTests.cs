@@ -52,6 +52,23 @@ namespace AssistanceApp.Tests
 			Assert.Contains("Your security question has been changed.", After(next, "answer 1"));
 		}
 
+		/// <summary>In a chat, the camera button's "Pick Image" sends the picked photo: the server keeps it, the app says so.</summary>
+		[Fact]
+		public void APickedPhotoIsSentIntoTheChat()
+		{
+			string phone = NewPhone(), photo = System.IO.Path.Combine(phone, "police-report.jpg");
+			byte[] bytes = System.Text.Encoding.ASCII.GetBytes("a photo of the police report");
+			System.IO.File.WriteAllBytes(photo, bytes);
+			string output = ToChatHome(phone, "tap 6", "tap 4", "type 8 My wallet was stolen", "tap 9",
+				"@Please send me the police report.", "file " + photo, "tap 7", "answer Pick Image", "answer Send");
+
+			Assert.Contains("Selected file: police-report.jpg", After(output, "answer Pick Image"));
+			Assert.Contains("police-report.jpg has been transferred.", After(output, "answer Send"));
+			Assert.DoesNotContain("[cmd]", output);
+			lock (Store.Lock)
+				Assert.Equal(bytes, Store.Data.Conversations.Single(c => c.Subject == "My wallet was stolen").Files["police-report.jpg"]);
+		}
+
 		[Fact]
 		public void DenyingConsentStillStartsTheChat()
 		{

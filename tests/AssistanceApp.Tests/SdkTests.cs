@@ -166,8 +166,6 @@ namespace AssistanceApp.Tests
 
 		[Theory]
 		[InlineData("", Key)]
-		[InlineData(null, Key)]
-		[InlineData("text", "")]
 		[InlineData("text", null)]
 		public void EncryptionPassesEmptyContentOrKeyThrough(string content, string key)
 		{

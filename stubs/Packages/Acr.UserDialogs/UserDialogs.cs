@@ -1,6 +1,5 @@
-// Stands in for the Acr.UserDialogs package (only the members the app calls). The default
-// implementation draws nothing: it keeps the spinner, toast and pending dialogs as state, raises
-// UserDialogsImpl.Changed on every change, and a phone stand-in shows them and calls Answer.
+// Stands in for the Acr.UserDialogs package (only the members the app calls). It draws nothing: it
+// keeps the spinner, toast and pending dialogs as state, which a phone stand-in shows and answers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,51 +8,33 @@ using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
 {
-	public enum MaskType { Black, Clear, Gradient, None }
-
-	public interface IUserDialogs
-	{
-		IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
-		void ShowLoading(string title = null, MaskType? maskType = null);
-		void HideLoading();
-		void ShowError(string message, int timeoutMillis = 2000);
-		void ShowSuccess(string message, int timeoutMillis = 2000);
-		Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
-		Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons);
-	}
+	/// <summary>The app only passes null (no mask is drawn here).</summary>
+	public enum MaskType { }
 
 	public static class UserDialogs
 	{
-		/// <summary>The dialogs the app uses; replaceable, by default a UserDialogsImpl.</summary>
-		public static IUserDialogs Instance { get; set; } = new UserDialogsImpl();
+		public static UserDialogsImpl Instance { get; } = new UserDialogsImpl();
 	}
 
 	/// <summary>
 	/// A modal dialog waiting for an answer. Buttons lists every choice in display order
-	/// (destructive first, cancel last); Answer takes one of them.
+	/// (destructive first, cancel last); UserDialogsImpl.Answer takes one of them.
 	/// </summary>
 	public class PendingDialog
 	{
-		readonly TaskCompletionSource<string> answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
-		public string Kind { get; internal set; }
+		internal readonly TaskCompletionSource<string> Result = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 		public string Title { get; internal set; }
 		public string Message { get; internal set; }
-		public string Cancel { get; internal set; }
-		public string Destructive { get; internal set; }
+		internal string Cancel;
 		public IReadOnlyList<string> Buttons { get; internal set; }
-		internal Task<string> Result => answer.Task;
-		internal bool TrySetAnswer(string button) => answer.TrySetResult(button);
 	}
 
-	/// <summary>Default implementation: observable state instead of native dialogs.</summary>
-	public class UserDialogsImpl : IUserDialogs
+	/// <summary>Observable state instead of native dialogs.</summary>
+	public class UserDialogsImpl
 	{
 		readonly object gate = new object();
 		readonly List<PendingDialog> dialogs = new List<PendingDialog>();
 		int toastId;
-
-		/// <summary>Raised (sender = this instance) after every change of the state below.</summary>
-		public static event EventHandler Changed;
 
 		/// <summary>Spinner title while a loading spinner is shown (may be ""), null when hidden.</summary>
 		public string LoadingTitle { get; private set; }
@@ -76,20 +57,15 @@ namespace Acr.UserDialogs
 		void Close(PendingDialog dialog, string button)
 		{
 			lock (gate)
-			{
 				if (!dialogs.Remove(dialog))
 					return;
-			}
-			dialog.TrySetAnswer(button);
-			Raise();
+			dialog.Result.TrySetResult(button);
 		}
 
-		void Raise() => Changed?.Invoke(this, EventArgs.Empty);
-
-		public IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
+		public IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true)
 		{
 			if (show)
-				ShowLoading(title, maskType);
+				ShowLoading(title);
 			return new Hider(this);
 		}
 
@@ -100,23 +76,13 @@ namespace Acr.UserDialogs
 			public void Dispose() => owner.HideLoading();
 		}
 
-		public void ShowLoading(string title = null, MaskType? maskType = null)
-		{
-			LoadingTitle = title ?? "";
-			Raise();
-		}
+		public void ShowLoading(string title = null, MaskType? maskType = null) => LoadingTitle = title ?? "";
 
-		public void HideLoading()
-		{
-			if (LoadingTitle == null)
-				return;
-			LoadingTitle = null;
-			Raise();
-		}
+		public void HideLoading() => LoadingTitle = null;
 
-		public void ShowError(string message, int timeoutMillis = 2000) => ShowToast("Error", message, timeoutMillis);
+		public void ShowError(string message, int timeoutMillis) => ShowToast("Error", message, timeoutMillis);
 
-		public void ShowSuccess(string message, int timeoutMillis = 2000) => ShowToast("Success", message, timeoutMillis);
+		public void ShowSuccess(string message, int timeoutMillis) => ShowToast("Success", message, timeoutMillis);
 
 		void ShowToast(string kind, string message, int timeoutMillis)
 		{
@@ -127,44 +93,38 @@ namespace Acr.UserDialogs
 				Toast = message;
 				ToastKind = kind;
 			}
-			Raise();
 			Task.Delay(timeoutMillis).ContinueWith(_ =>
 			{
 				lock (gate)
-				{
-					if (id != toastId)
-						return;
-					Toast = ToastKind = null;
-				}
-				Raise();
+					if (id == toastId)
+						Toast = ToastKind = null;
 			});
 		}
 
-		public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null)
+		public Task AlertAsync(string message, string title, string okText)
 		{
 			var ok = okText ?? "OK";
-			return Show(new PendingDialog { Kind = "Alert", Title = title, Message = message, Cancel = ok, Buttons = new[] { ok } }, cancelToken);
+			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { ok } }, null);
 		}
 
 		/// <summary>Completes with the chosen button, or with the cancel text when cancelled.</summary>
-		public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
+		public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken, params string[] buttons)
 		{
 			var all = new List<string>();
 			if (destructive != null)
 				all.Add(destructive);
-			all.AddRange(buttons ?? new string[0]);
+			all.AddRange(buttons);
 			if (cancel != null)
 				all.Add(cancel);
-			return Show(new PendingDialog { Kind = "ActionSheet", Title = title, Cancel = cancel, Destructive = destructive, Buttons = all }, cancelToken);
+			return Show(new PendingDialog { Title = title, Cancel = cancel, Buttons = all }, cancelToken);
 		}
 
 		Task<string> Show(PendingDialog dialog, CancellationToken? cancelToken)
 		{
 			lock (gate)
 				dialogs.Add(dialog);
-			Raise();
 			cancelToken?.Register(() => Close(dialog, dialog.Cancel));
-			return dialog.Result;
+			return dialog.Result.Task;
 		}
 	}
 }

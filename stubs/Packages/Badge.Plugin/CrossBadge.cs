@@ -1,17 +1,12 @@
 // Stands in for Badge.Plugin: the number on the app icon, which the app only clears.
 namespace Badge.Plugin
 {
-	public interface IBadge
-	{
-		void ClearBadge();
-	}
-
 	public static class CrossBadge
 	{
 		public static PhoneBadge Current { get; } = new PhoneBadge();
 	}
 
-	public class PhoneBadge : IBadge
+	public class PhoneBadge
 	{
 		public int Count { get; set; }
 

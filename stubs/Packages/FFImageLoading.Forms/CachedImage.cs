@@ -6,7 +6,8 @@ using Xamarin.Forms;
 
 namespace FFImageLoading.Work
 {
-	public enum LoadingPriority { Lowest = -10, Low = -5, Normal = 0, High = 5, Highest = 10 }
+	/// <summary>The app only casts a number to it.</summary>
+	public enum LoadingPriority { }
 }
 
 namespace FFImageLoading.Forms

@@ -83,8 +83,7 @@ namespace PanCardView
 			currentView = null;
 			if (item == null || ItemTemplate == null)
 				return;
-			var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
-			var content = template.CreateContent();
+			var content = ItemTemplate.CreateContent();
 			currentView = content as View ?? (content as ViewCell)?.View;
 			if (currentView == null)
 				return;

@@ -21,7 +21,7 @@ namespace PanCardView.Controls
 
 		public Style SelectedIndicatorStyle { get; set; }
 		public Style UnselectedIndicatorStyle { get; set; }
-		/// <summary>Template of one dot; an IndicatorItemView when not set.</summary>
+		/// <summary>Template of one dot.</summary>
 		public DataTemplate ItemTemplate { get; set; }
 
 		public IndicatorsControl()
@@ -56,7 +56,7 @@ namespace PanCardView.Controls
 			while (Children.Count > count)
 				Children.RemoveAt(Children.Count - 1);
 			while (Children.Count < count)
-				Children.Add(ItemTemplate?.CreateContent() as View ?? new IndicatorItemView());
+				Children.Add((View)ItemTemplate.CreateContent());
 			for (var i = 0; i < count; i++)
 				Children[i].Style = i == cardsView.SelectedIndex ? SelectedIndicatorStyle : UnselectedIndicatorStyle;
 		}

@@ -31,7 +31,7 @@ namespace Plugin.GoogleAnalytics
 		public void SendView(string screenName) => Hit("view " + screenName);
 		public void SendEvent(string category, string action, string label = null, long value = 0) => Hit($"event {category}/{action}/{label}/{value}");
 		public void SendException(string description, bool isFatal) => Hit($"exception {description} fatal={isFatal}");
-		public void SendTiming(TimeSpan time, string category, string variable, string label = null) => Hit($"timing {category}/{variable}/{label} {time.TotalMilliseconds}ms");
+		public void SendTiming(TimeSpan time, string category, string variable, string label) => Hit($"timing {category}/{variable}/{label} {time.TotalMilliseconds}ms");
 	}
 
 	public class GoogleAnalytics

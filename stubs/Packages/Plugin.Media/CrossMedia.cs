@@ -11,7 +11,7 @@ namespace Plugin.Media.Abstractions
 	{
 	}
 
-	public class StoreVideoOptions : StoreCameraMediaOptions
+	public class StoreVideoOptions
 	{
 	}
 
@@ -26,23 +26,10 @@ namespace Plugin.Media.Abstractions
 
 		public Stream GetStream() => File.OpenRead(Path);
 
+		/// <summary>Nothing is held open: each GetStream is the caller's to close.</summary>
 		public void Dispose()
 		{
 		}
-	}
-
-	public interface IMedia
-	{
-		Task<bool> Initialize();
-		bool IsCameraAvailable { get; }
-		bool IsTakePhotoSupported { get; }
-		bool IsTakeVideoSupported { get; }
-		bool IsPickPhotoSupported { get; }
-		bool IsPickVideoSupported { get; }
-		Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options);
-		Task<MediaFile> TakeVideoAsync(StoreVideoOptions options);
-		Task<MediaFile> PickPhotoAsync();
-		Task<MediaFile> PickVideoAsync();
 	}
 }
 
@@ -53,7 +40,7 @@ namespace Plugin.Media
 		public static PhoneMedia Current { get; } = new PhoneMedia();
 	}
 
-	public class PhoneMedia : IMedia
+	public class PhoneMedia
 	{
 		/// <summary>
 		/// The file the next take or pick returns, then cleared; null when the user cancels.

@@ -17,17 +17,8 @@ namespace Plugin.Permissions.Abstractions
 	public enum PermissionStatus
 	{
 		Denied,
-		Disabled,
 		Granted,
-		Restricted,
 		Unknown
-	}
-
-	public interface IPermissions
-	{
-		Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission);
-		Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions);
-		bool OpenAppSettings();
 	}
 }
 
@@ -41,7 +32,7 @@ namespace Plugin.Permissions
 	/// <summary>
 	/// Answers synchronously (callers block on .Result). A request grants what is not set otherwise.
 	/// </summary>
-	public class PhonePermissions : IPermissions
+	public class PhonePermissions
 	{
 		/// <summary>
 		/// Status per permission as the start sets it; a permission not listed is granted.

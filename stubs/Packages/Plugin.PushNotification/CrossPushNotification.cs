@@ -40,18 +40,12 @@ namespace Plugin.PushNotification.Abstractions
 
 namespace Plugin.PushNotification
 {
-	public interface IPushNotification
-	{
-		Task RegisterForPushNotifications();
-		void UnregisterForPushNotifications();
-	}
-
 	public static class CrossPushNotification
 	{
 		public static PhonePushNotification Current { get; } = new PhonePushNotification();
 	}
 
-	public class PhonePushNotification : IPushNotification
+	public class PhonePushNotification
 	{
 		/// <summary>
 		/// The token the push service gives this phone; set by the start.

@@ -10,16 +10,10 @@ namespace Plugin.Settings.Abstractions
 {
 	public interface ISettings
 	{
-		T GetValueOrDefault<T>(string key, T defaultValue = default(T));
+		T GetValueOrDefault<T>(string key, T defaultValue);
+		/// <summary>Lets callers pass a null default without naming the type.</summary>
 		string GetValueOrDefault(string key, string defaultValue);
-		bool GetValueOrDefault(string key, bool defaultValue);
-		int GetValueOrDefault(string key, int defaultValue);
-		DateTime GetValueOrDefault(string key, DateTime defaultValue);
 		bool AddOrUpdateValue<T>(string key, T value);
-		bool AddOrUpdateValue(string key, string value);
-		bool AddOrUpdateValue(string key, bool value);
-		bool AddOrUpdateValue(string key, int value);
-		bool AddOrUpdateValue(string key, DateTime value);
 		void Remove(string key);
 	}
 }
@@ -53,7 +47,7 @@ namespace Plugin.Settings
 			values = File.Exists(path) ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
 		}
 
-		public T GetValueOrDefault<T>(string key, T defaultValue = default(T))
+		public T GetValueOrDefault<T>(string key, T defaultValue)
 		{
 			lock (values)
 				return values.TryGetValue(key, out var json) ? JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) : defaultValue;
@@ -83,12 +77,5 @@ namespace Plugin.Settings
 		}
 
 		public string GetValueOrDefault(string key, string defaultValue) => GetValueOrDefault<string>(key, defaultValue);
-		public bool GetValueOrDefault(string key, bool defaultValue) => GetValueOrDefault<bool>(key, defaultValue);
-		public int GetValueOrDefault(string key, int defaultValue) => GetValueOrDefault<int>(key, defaultValue);
-		public DateTime GetValueOrDefault(string key, DateTime defaultValue) => GetValueOrDefault<DateTime>(key, defaultValue);
-		public bool AddOrUpdateValue(string key, string value) => AddOrUpdateValue<string>(key, value);
-		public bool AddOrUpdateValue(string key, bool value) => AddOrUpdateValue<bool>(key, value);
-		public bool AddOrUpdateValue(string key, int value) => AddOrUpdateValue<int>(key, value);
-		public bool AddOrUpdateValue(string key, DateTime value) => AddOrUpdateValue<DateTime>(key, value);
 	}
 }

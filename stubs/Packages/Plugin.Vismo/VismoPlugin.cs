@@ -23,7 +23,6 @@ namespace Plugin.Vismo.Permissions
 {
 	public enum PermissionStatus
 	{
-		Unknown,
 		Denied,
 		WhenInUse,
 		Always
@@ -32,10 +31,8 @@ namespace Plugin.Vismo.Permissions
 
 namespace Plugin.Vismo.Abstractions
 {
-	// Nothing of it is used; this internal type only makes the imported namespace exist.
-	internal static class NamespaceMarker
-	{
-	}
+	// This internal type only makes the namespace the app imports exist.
+	interface INamespaceAnchor { }
 }
 
 namespace Plugin.Vismo

@@ -1,8 +1,6 @@
 // Stands in for the Rg.Plugins.Popup package (only the members the app calls). A popup is a
-// ContentPage pushed on the app's modal stack (Application.Current.MainPage.Navigation); the
-// popup stack is the PopupPages on that modal stack.
+// ContentPage pushed on the app's modal stack (Application.Current.MainPage.Navigation).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
@@ -17,13 +15,6 @@ namespace Rg.Plugins.Popup.Pages
 
 		/// <summary>Called on a tap outside the content; true closes the popup.</summary>
 		protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
-
-		/// <summary>Entry point for a tap outside the content (what the native renderer would call).</summary>
-		public async Task SendBackgroundClick()
-		{
-			if (OnBackgroundClicked() && PopupNavigation.Instance.PopupStack.LastOrDefault() == this)
-				await PopupNavigation.Instance.PopAsync();
-		}
 	}
 }
 
@@ -33,52 +24,29 @@ namespace Rg.Plugins.Popup.Animations
 	interface IPopupAnimation { }
 }
 
-namespace Rg.Plugins.Popup.Contracts
-{
-	public interface IPopupNavigation
-	{
-		IReadOnlyList<PopupPage> PopupStack { get; }
-		Task PushAsync(PopupPage page, bool animate = true);
-		Task PopAsync(bool animate = true);
-		Task PopAllAsync(bool animate = true);
-	}
-}
-
 namespace Rg.Plugins.Popup.Services
 {
-	using Rg.Plugins.Popup.Contracts;
-
 	public static class PopupNavigation
 	{
-		public static IPopupNavigation Instance { get; } = new ModalPopupNavigation();
+		public static ModalPopupNavigation Instance { get; } = new ModalPopupNavigation();
 
 		public static Task PushAsync(PopupPage page, bool animate = true) => Instance.PushAsync(page, animate);
 
-		public static Task PopAsync(bool animate = true) => Instance.PopAsync(animate);
+		public static Task PopAsync(bool animate) => Instance.PopAsync(animate);
+	}
 
-		sealed class ModalPopupNavigation : IPopupNavigation
+	public sealed class ModalPopupNavigation
+	{
+		static INavigation Navigation => Application.Current?.MainPage?.Navigation;
+
+		public async Task PushAsync(PopupPage page, bool animate = true) => await Navigation.PushModalAsync(page, animate);
+
+		/// <summary>Closes the top popup; it must be the top page of the modal stack.</summary>
+		public async Task PopAsync(bool animate = true)
 		{
-			static INavigation Navigation => Application.Current?.MainPage?.Navigation;
-
-			public IReadOnlyList<PopupPage> PopupStack =>
-				Navigation?.ModalStack.OfType<PopupPage>().ToList() ?? new List<PopupPage>();
-
-			public async Task PushAsync(PopupPage page, bool animate = true) =>
-				await Navigation.PushModalAsync(page, animate);
-
-			/// <summary>Closes the top popup; it must be the top page of the modal stack.</summary>
-			public async Task PopAsync(bool animate = true)
-			{
-				if (!(Navigation?.ModalStack.LastOrDefault() is PopupPage))
-					throw new IndexOutOfRangeException("No popup on top of the modal stack.");
-				await Navigation.PopModalAsync(animate);
-			}
-
-			public async Task PopAllAsync(bool animate = true)
-			{
-				while (Navigation?.ModalStack.LastOrDefault() is PopupPage)
-					await Navigation.PopModalAsync(animate);
-			}
+			if (!(Navigation?.ModalStack.LastOrDefault() is PopupPage))
+				throw new IndexOutOfRangeException("No popup on top of the modal stack.");
+			await Navigation.PopModalAsync(animate);
 		}
 	}
 }
@@ -90,7 +58,6 @@ namespace Rg.Plugins.Popup.Extensions
 		public static Task PushPopupAsync(this INavigation navigation, PopupPage page, bool animate = true) =>
 			PopupNavigation.Instance.PushAsync(page, animate);
 
-		public static Task PopPopupAsync(this INavigation navigation, bool animate = true) =>
-			PopupNavigation.Instance.PopAsync(animate);
+		public static Task PopPopupAsync(this INavigation navigation) => PopupNavigation.Instance.PopAsync();
 	}
 }

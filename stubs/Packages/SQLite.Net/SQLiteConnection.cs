@@ -11,16 +11,16 @@ namespace SQLite.Net
 	/// </summary>
 	public class SQLiteConnection : SQLite.SQLiteConnection
 	{
-		public SQLiteConnection(string databasePath, bool storeDateTimeAsTicks = true) : base(databasePath, storeDateTimeAsTicks)
+		public SQLiteConnection(string databasePath) : base(databasePath)
 		{
 		}
 
 		/// <summary>
 		/// Inserts each object, replacing the row with the same primary key; returns the number of rows written.
 		/// </summary>
-		public int InsertOrReplaceAll(IEnumerable objects, bool runInTransaction = true)
+		public int InsertOrReplaceAll(IEnumerable objects)
 		{
-			return InsertAll(objects, "OR REPLACE", runInTransaction);
+			return InsertAll(objects, "OR REPLACE");
 		}
 	}
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
@@ -27,12 +26,6 @@ namespace SQLiteNetExtensions.Attributes
 	[AttributeUsage(AttributeTargets.Property)]
 	public class OneToManyAttribute : IgnoreAttribute
 	{
-		public OneToManyAttribute(string inverseForeignKey = null)
-		{
-			InverseForeignKey = inverseForeignKey;
-		}
-
-		public string InverseForeignKey { get; }
 		public CascadeOperation CascadeOperations { get; set; }
 	}
 
@@ -71,7 +64,7 @@ namespace SQLiteNetExtensions.Extensions
 				if (attribute == null)
 					continue;
 				var childType = property.PropertyType.GetGenericArguments()[0];
-				var foreignKey = attribute.InverseForeignKey ?? childType.GetRuntimeProperties()
+				var foreignKey = childType.GetRuntimeProperties()
 					.First(p => p.GetCustomAttribute<ForeignKeyAttribute>(true)?.ForeignType == parent).Name;
 				var child = conn.GetMapping(childType);
 				yield return new OneToMany { Property = property, Cascade = attribute.CascadeOperations, Child = child, ForeignKey = child.FindColumnWithPropertyName(foreignKey) };
@@ -85,50 +78,46 @@ namespace SQLiteNetExtensions.Extensions
 
 	public static class ReadOperations
 	{
-		public static List<T> GetAllWithChildren<T>(this SQLiteConnection conn, Expression<Func<T, bool>> filter = null, bool recursive = false) where T : new()
+		public static List<T> GetAllWithChildren<T>(this SQLiteConnection conn) where T : new()
 		{
-			var rows = filter == null ? conn.Table<T>().ToList() : conn.Table<T>().Where(filter).ToList();
+			var rows = conn.Table<T>().ToList();
 			foreach (var row in rows)
-				ReadChildren(conn, row, recursive);
+				ReadChildren(conn, row);
 			return rows;
 		}
 
 		/// <summary>
 		/// Like Get: throws InvalidOperationException when no row has that key.
 		/// </summary>
-		public static T GetWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false) where T : new()
+		public static T GetWithChildren<T>(this SQLiteConnection conn, object pk) where T : new()
 		{
 			var row = conn.Get<T>(pk);
-			ReadChildren(conn, row, recursive);
+			ReadChildren(conn, row);
 			return row;
 		}
 
 		/// <summary>
 		/// Like Find: null when no row has that key.
 		/// </summary>
-		public static T FindWithChildren<T>(this SQLiteConnection conn, object pk, bool recursive = false) where T : new()
+		public static T FindWithChildren<T>(this SQLiteConnection conn, object pk) where T : new()
 		{
 			var row = conn.Find<T>(pk);
 			if (row != null)
-				ReadChildren(conn, row, recursive);
+				ReadChildren(conn, row);
 			return row;
 		}
 
 		/// <summary>
-		/// Fills each [OneToMany] list with the rows pointing at this row; recursive goes on down CascadeRead relations.
+		/// Fills each [OneToMany] list with the rows pointing at this row.
 		/// </summary>
-		static void ReadChildren(SQLiteConnection conn, object element, bool recursive)
+		static void ReadChildren(SQLiteConnection conn, object element)
 		{
 			foreach (var relation in OneToMany.Of(conn, element.GetType()))
 			{
 				var pk = conn.GetMapping(element.GetType()).PK.GetValue(element);
 				var list = (IList)Activator.CreateInstance(relation.Property.PropertyType);
 				foreach (var child in conn.Query(relation.Child, $"select * from \"{relation.Child.TableName}\" where \"{relation.ForeignKey.Name}\" = ?", pk))
-				{
-					if (recursive && relation.Cascades(CascadeOperation.CascadeRead))
-						ReadChildren(conn, child, true);
 					list.Add(child);
-				}
 				relation.Property.SetValue(element, list);
 			}
 		}
@@ -137,14 +126,17 @@ namespace SQLiteNetExtensions.Extensions
 	public static class WriteOperations
 	{
 		/// <summary>
-		/// Writes the row and its CascadeInsert children (their own children too when recursive).
+		/// Writes the row and its CascadeInsert children.
 		/// </summary>
-		public static void InsertOrReplaceWithChildren(this SQLiteConnection conn, object element, bool recursive = false)
+		public static void InsertOrReplaceWithChildren(this SQLiteConnection conn, object element)
 		{
-			conn.RunInTransaction(() => Save(conn, element, recursive, true));
+			conn.RunInTransaction(() => Save(conn, element, false, true));
 		}
 
-		public static void InsertOrReplaceAllWithChildren(this SQLiteConnection conn, IEnumerable elements, bool recursive = false)
+		/// <summary>
+		/// Writes each row and its CascadeInsert children (their own children too when recursive).
+		/// </summary>
+		public static void InsertOrReplaceAllWithChildren(this SQLiteConnection conn, IEnumerable elements, bool recursive)
 		{
 			conn.RunInTransaction(() =>
 			{

@@ -7,19 +7,17 @@ using Xamarin.Forms;
 
 namespace SegmentedControl.FormsPlugin.Abstractions
 {
-	public class SegmentedControlOption : View
+	public class SegmentedControlOption
 	{
 		public string Text { get; set; }
 	}
 
 	public class SegmentedControl : ContentView
 	{
-		public static readonly BindableProperty SelectedSegmentProperty = BindableProperty.Create(nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), 0,
-			BindingMode.TwoWay, propertyChanged: (b, o, n) => ((SegmentedControl)b).OnSelectedSegmentChanged());
-
 		readonly Grid row = new Grid { ColumnSpacing = 0 };
 		readonly ObservableCollection<SegmentedControlOption> children = new ObservableCollection<SegmentedControlOption>();
 		Color tintColor = Color.Default;
+		int selectedSegment;
 
 		public event EventHandler ValueChanged;
 
@@ -31,22 +29,24 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 
 		public IList<SegmentedControlOption> Children => children;
 
+		/// <summary>A change repaints the segments and raises ValueChanged.</summary>
 		public int SelectedSegment
 		{
-			get => (int)GetValue(SelectedSegmentProperty);
-			set => SetValue(SelectedSegmentProperty, value);
+			get => selectedSegment;
+			set
+			{
+				if (value == selectedSegment)
+					return;
+				selectedSegment = value;
+				Paint();
+				ValueChanged?.Invoke(this, EventArgs.Empty);
+			}
 		}
 
 		public Color TintColor
 		{
 			get => tintColor;
 			set { tintColor = value; Paint(); }
-		}
-
-		void OnSelectedSegmentChanged()
-		{
-			Paint();
-			ValueChanged?.Invoke(this, EventArgs.Empty);
 		}
 
 		void Rebuild()
@@ -70,7 +70,7 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 			for (var i = 0; i < row.Children.Count; i++)
 			{
 				var button = (Button)row.Children[i];
-				var selected = i == SelectedSegment;
+				var selected = i == selectedSegment;
 				button.BorderColor = tintColor;
 				button.BackgroundColor = selected ? tintColor : Color.Transparent;
 				button.TextColor = selected ? Color.White : tintColor;

@@ -10,22 +10,17 @@ namespace XFShapeView
 
 	public class ShapeView : ContentView
 	{
-		public static readonly BindableProperty ShapeTypeProperty = Create(nameof(ShapeType), typeof(ShapeType), ShapeType.Box);
-		public static readonly BindableProperty ColorProperty = Create(nameof(Color), typeof(Color), Color.Default);
-		public static readonly BindableProperty BorderWidthProperty = Create(nameof(BorderWidth), typeof(float), 0f);
-		public static readonly BindableProperty CornerRadiusProperty = Create(nameof(CornerRadius), typeof(float), 0f);
-		public static readonly BindableProperty PointsProperty = Create(nameof(Points), typeof(IList<Point>), null);
-
-		static BindableProperty Create(string name, System.Type type, object defaultValue) =>
-			BindableProperty.Create(name, type, typeof(ShapeView), defaultValue, propertyChanged: (b, o, n) => ((ShapeView)b).Redraw());
-
 		readonly ContentView background = new ContentView { InputTransparent = true };
+		ShapeType shapeType;
+		Color color = Color.Default;
+		float borderWidth, cornerRadius;
+		IList<Point> points;
 
-		public ShapeType ShapeType { get => (ShapeType)GetValue(ShapeTypeProperty); set => SetValue(ShapeTypeProperty, value); }
-		public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-		public float BorderWidth { get => (float)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
-		public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
-		public IList<Point> Points { get => (IList<Point>)GetValue(PointsProperty); set => SetValue(PointsProperty, value); }
+		public ShapeType ShapeType { get => shapeType; set { shapeType = value; Redraw(); } }
+		public Color Color { get => color; set { color = value; Redraw(); } }
+		public float BorderWidth { get => borderWidth; set { borderWidth = value; Redraw(); } }
+		public float CornerRadius { get => cornerRadius; set { cornerRadius = value; Redraw(); } }
+		public IList<Point> Points { get => points; set { points = value; Redraw(); } }
 
 		public ShapeView()
 		{

@@ -2,36 +2,24 @@
 // fills and hands to it.
 using System;
 using System.Collections.Generic;
-using Xamarin.Forms;
 
 namespace XLabs.Ioc
 {
-	public interface IResolver
-	{
-		T Resolve<T>() where T : class;
-	}
-
-	public interface IDependencyContainer
-	{
-		IDependencyContainer Register<T>(T instance) where T : class;
-		IResolver GetResolver();
-	}
-
 	/// <summary>
 	/// One instance per service type.
 	/// </summary>
-	public class SimpleContainer : IDependencyContainer, IResolver
+	public class SimpleContainer
 	{
 		readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
-		public IDependencyContainer Register<T>(T instance) where T : class
+		public SimpleContainer Register<T>(T instance) where T : class
 		{
 			lock (services)
 				services[typeof(T)] = instance;
 			return this;
 		}
 
-		public IResolver GetResolver() => this;
+		public SimpleContainer GetResolver() => this;
 
 		public T Resolve<T>() where T : class
 		{
@@ -42,19 +30,19 @@ namespace XLabs.Ioc
 
 	public static class Resolver
 	{
-		static IResolver current;
+		static SimpleContainer current;
 
-		public static void SetResolver(IResolver resolver)
+		public static void SetResolver(SimpleContainer resolver)
 		{
 			current = resolver;
 		}
 
 		/// <summary>
-		/// The registered service; when none is, the one registered with Xamarin.Forms' DependencyService.
+		/// The registered service (null when none is).
 		/// </summary>
 		public static T Resolve<T>() where T : class
 		{
-			return current?.Resolve<T>() ?? DependencyService.Get<T>();
+			return current.Resolve<T>();
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stands in for the Xamarin.Forms.Maps package (only the members the app calls). Map is a plain
-// View that keeps its pins and the region last moved to; no map is drawn. Geocoding goes through
-// Geocoder.GetPositionsForAddressAsyncFunc, which the platform (or a phone stand-in) sets.
+// View that keeps its pins and the region last moved to; no map is drawn. There is no geocoding
+// service here, so an address lookup fails.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -72,20 +72,12 @@ namespace Xamarin.Forms.Maps
 		public void MoveToRegion(MapSpan mapSpan)
 		{
 			VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
-			OnPropertyChanged(nameof(VisibleRegion));
 		}
 	}
 
 	public class Geocoder
 	{
-		/// <summary>The platform's address lookup; Geocoder throws while it is not set.</summary>
-		public static Func<string, Task<IEnumerable<Position>>> GetPositionsForAddressAsyncFunc { get; set; }
-
-		public Task<IEnumerable<Position>> GetPositionsForAddressAsync(string address)
-		{
-			if (GetPositionsForAddressAsyncFunc == null)
-				throw new InvalidOperationException("No geocoder is set (Geocoder.GetPositionsForAddressAsyncFunc).");
-			return GetPositionsForAddressAsyncFunc(address);
-		}
+		public Task<IEnumerable<Position>> GetPositionsForAddressAsync(string address) =>
+			throw new InvalidOperationException("No geocoding service on this phone.");
 	}
 }
