@@ -46,13 +46,12 @@ namespace AssistanceApp.Host
 				.GetResolver());
 
 			// Dialogs, spinner and toasts of the dialog package, and popups over the page beneath.
-			phone.Renderer.OtherDialogs = () => UserDialogs.Instance is UserDialogsImpl impl && impl.Dialog is PendingDialog d
-				? new[] { new Dialog { Title = d.Title, Message = d.Message, Choices = d.Buttons.ToList(), Answer = s => Answer(impl, d, s) } }
+			var dialogs = UserDialogs.Instance;
+			phone.Renderer.OtherDialogs = () => dialogs.Dialog is PendingDialog d
+				? new[] { new Dialog { Title = d.Title, Message = d.Message, Choices = d.Buttons.ToList(), Answer = s => Answer(dialogs, d, s) } }
 				: Enumerable.Empty<Dialog>();
 			phone.Renderer.IsOverlay = page => page is Rg.Plugins.Popup.Pages.PopupPage;
-			phone.Screen.Banners = () => UserDialogs.Instance is UserDialogsImpl impl
-				? new[] { impl.IsLoading ? "loading " + impl.LoadingTitle : null, impl.Toast == null ? null : impl.ToastKind + ": " + impl.Toast }.Where(b => b != null)
-				: Enumerable.Empty<string>();
+			phone.Screen.Banners = () => new[] { dialogs.IsLoading ? "loading " + dialogs.LoadingTitle : null, dialogs.Toast == null ? null : dialogs.ToastKind + ": " + dialogs.Toast }.Where(b => b != null);
 
 			// The jobs the heads ran for the shared code.
 			MessagingCenter.Subscribe<StartSyncTaskMessage>(Services, "StartSyncData", _ =>
