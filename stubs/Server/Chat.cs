@@ -312,9 +312,18 @@ namespace AssistanceServer
 				Add(Current, ChatEventType.End, new ChatEnd { Reason = words.ElementAtOrDefault(1) ?? "Agent" });
 				Current.SessionEnded = true;
 				Current.ClosedDate = Current.Transcripts.Last().EndTime = DateTime.UtcNow;
-				Current.Surveys.Add(new SurveyDetail { ConversationId = Current.ConversationId, SurveyId = "SURVEY-" + Current.ConversationId + "-" + Current.Transcripts.Count, SurveyStatus = SurveyStatus.Sent });
+				var survey = new SurveyDetail { ConversationId = Current.ConversationId, SurveyId = "SURVEY-" + Current.ConversationId + "-" + Current.Transcripts.Count, SurveyStatus = SurveyStatus.Sent };
+				Current.Surveys.Add(survey);
 				Current.Status = ConversationStatus.SURVEY;
 				store.Log("CHAT {0}: ended, survey offered", Current.ConversationId);
+				// The survey reaches the visitor as a chatsurvey push: printed as the JSON that the phone stand-in's push command takes.
+				var push = string.Format("PUSH to {0}: {1}", Current.VisitorName, JsonConvert.SerializeObject(new
+				{
+					alert = "How did we do? Tell us about your chat.",
+					query = JsonConvert.SerializeObject(new { category = "chatsurvey", conversationId = survey.ConversationId, surveyId = survey.SurveyId })
+				}));
+				store.Outbox.Add(push);
+				store.Log(push);
 				return;
 			}
 			Add(Current, ChatEventType.Message, new ChatMessage { ChatMessageSender = "Agent", AgentId = Current.AgentId, SenderName = Current.AgentName, Text = line });

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SELLATIA.MobileSDK;
@@ -119,7 +120,8 @@ namespace AssistanceServer
 	{
 		public string TimeStamp;
 		public JArray Items = new JArray();
-		/// <summary>Items for a given locale, used instead of Items when the request asks for that locale.</summary>
+		/// <summary>Items for a given locale, used instead of Items when the request asks for that locale (for LanguageResource, the
+		/// data file holds only the translated texts; Store merges them over the English ones).</summary>
 		public Dictionary<string, JArray> Locales = new Dictionary<string, JArray>();
 	}
 
@@ -170,7 +172,7 @@ namespace AssistanceServer
 		public readonly Dictionary<string, TokenRecord> AccessTokens = new Dictionary<string, TokenRecord>();
 		public readonly Dictionary<string, TokenRecord> RefreshTokens = new Dictionary<string, TokenRecord>();
 		public readonly Dictionary<string, TokenRecord> ResetTokens = new Dictionary<string, TokenRecord>();
-		/// <summary>The mails the server would have sent, also printed to its console.</summary>
+		/// <summary>The mails and push notifications the server would have sent, also printed to its console.</summary>
 		public readonly List<string> Outbox = new List<string>();
 		readonly TextWriter console;
 
@@ -180,6 +182,16 @@ namespace AssistanceServer
 			this.console = console;
 			foreach (var alert in Data.Alerts.Where(a => a.DateSort == 0))
 				alert.DateSort = long.Parse(ParseTime(alert.LiveAt).ToString("yyyyMMddHHmmss"));
+			// The language resources: the English texts as the app ships them (its appdb.sql, beside the data file: rows
+			// (id, 'name', 'text')), and each locale's translations in place of those texts, so that every language has the whole set.
+			var texts = Data.Content["LanguageResource"];
+			texts.Items = new JArray(Regex.Matches(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dataPath), "appdb.sql")), @"^\((\d+), '((?:[^']|'')*)', '((?:[^']|'')*)'\)", RegexOptions.Multiline)
+				.Select(m => new JObject { ["MessageId"] = int.Parse(m.Groups[1].Value), ["MessageName"] = m.Groups[2].Value.Replace("''", "'"), ["MessageContent"] = m.Groups[3].Value.Replace("''", "'") }));
+			foreach (var locale in texts.Locales.ToList())
+			{
+				var translated = locale.Value.Select(t => (string)t["MessageName"]).ToList();
+				texts.Locales[locale.Key] = new JArray(texts.Items.Where(e => !translated.Contains((string)e["MessageName"])).Concat(locale.Value));
+			}
 		}
 
 		public ServerSettings S => Data.Settings;

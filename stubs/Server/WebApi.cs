@@ -202,7 +202,7 @@ namespace AssistanceServer
 			c.Token();
 			var org = store.Membership(r.membershipNumber);
 			if (org == null || !org.Active)
-				throw new Reply(404, "E0000253", "Membership not found");
+				return store.MembershipResponse(null);
 			var device = store.Device(r.deviceId);
 			device?.MembershipNumber = org.MembershipNumber;
 			return store.MembershipResponse(org);
@@ -308,11 +308,12 @@ namespace AssistanceServer
 
 		#region Passwords
 
-		void SendResetToken(Account user, string why)
+		string SendResetToken(Account user, string why)
 		{
 			var token = Store.NewToken(8);
 			store.ResetTokens[token] = new TokenRecord { UserName = user.UserName, Expires = DateTime.UtcNow.AddMinutes(store.S.ResetTokenMinutes) };
 			store.Mail(user.UserName, string.Format("{0} with reset token {1} (POST {{\"resetToken\":\"{1}\",\"password\":\"...\",\"plain\":\"...\"}} to /mobile/assistance/setPassword)", why, token));
+			return token;
 		}
 
 		public object resetPassword(Call c)
@@ -324,8 +325,7 @@ namespace AssistanceServer
 			{
 				return new SendPasswordResetTokenResponse { StatusCode = "USERNAME_NOT_FOUND" };
 			}
-			SendResetToken(user, "Reset your password");
-			return new SendPasswordResetTokenResponse { StatusCode = "OK" };
+			return new SendPasswordResetTokenResponse { StatusCode = "OK", resetToken = SendResetToken(user, "Reset your password") };
 		}
 
 		public object setPassword(Call c)

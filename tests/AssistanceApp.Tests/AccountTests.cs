@@ -92,6 +92,13 @@ namespace AssistanceApp.Tests
 		}
 
 		[Fact]
+		public void AnUnknownMembershipNumberShowsTheInvalidNumberAlert()
+		{
+			string output = Steps(null, NewPhone(), Register("Max", NewEmail("unknown-co.example")).Concat(new[] { "tap 19 => Page_EnterYourMID", "type 2 11BCPA999999", "tap 4" }).ToArray());
+			Assert.Contains("--- dialog:  | The Membership number you entered is not valid.", After(output, "tap 4"));
+		}
+
+		[Fact]
 		public void RegistrationNeedsAcceptedTermsShowsEveryFieldErrorAndOffersAPasswordResetForAKnownEmail()
 		{
 			string output = Steps(null, NewPhone(), "row 1 2", "tap 4", "tap 5 => Page_Settings_Terms", "tap 1 => Page_LoginByEmail",

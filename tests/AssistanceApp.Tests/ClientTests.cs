@@ -8,6 +8,7 @@ using SELLATIA.MobileSDK;
 using SELLATIA.MobileSDK.Chat;
 using SELLATIA.MobileSDK.Chat.Model;
 using SELLATIA.MobileSDK.Model;
+using SELLATIA.MobileSDK.Model.PushNotifications;
 using Xunit;
 using ChatException = SELLATIA.MobileSDK.Chat.SELLATIAMobileException;
 
@@ -136,6 +137,33 @@ namespace AssistanceApp.Tests
 
 			var listed = await chat.Services.GetConversations(AnnaId, true);
 			Assert.Contains(listed, c => c.ConversationId == first.ConversationId && c.ChatEvents.Any(e => e.EventType == ChatEventType.Message));
+		}
+
+		[Fact]
+		public async Task APasswordResetTokenComesBackToTheCaller()
+		{
+			var (client, _) = await Registered();
+			string token = await client.Session.GetPasswordResetToken("ben.walker@northwind-energy.com");
+			lock (AppRun.Store.Lock)
+				Assert.Equal("ben.walker@northwind-energy.com", AppRun.Store.ResetTokens[token].UserName);
+		}
+
+		/// <summary>The agent's end of a chat prints the chatsurvey push; read as the app reads it, it names the survey the server offered.</summary>
+		[Fact]
+		public async Task AnEndedChatPrintsTheSurveyPushThatNamesItsSurvey()
+		{
+			var (client, _) = await Registered();
+			await Login(client, Anna, "Travel2024!");
+			var chat = new SELLATIAChatClient(() => client.Session.GetUserAccessToken());
+			await chat.Services.InitiateOrConnectToConversation(Request());
+			string conversation = chat.GetCurrentSessionInfo().ConversationId;
+
+			AppRun.Agent("/end");
+			string printed = AppRun.Store.Outbox.Last();
+			Assert.StartsWith("PUSH to Anna Traveller: ", printed);
+			var push = Newtonsoft.Json.JsonConvert.DeserializeObject<PushNotificationPayload>(printed.Substring("PUSH to Anna Traveller: ".Length));
+			Assert.Equal(("chatsurvey", conversation), (push.GetQueryParamValue("category"), push.GetQueryParamValue("conversationId")));
+			Assert.True(await chat.Services.SubmitSurvey(AnnaId, new SurveyDetail { ConversationId = conversation, SurveyId = push.GetQueryParamValue("surveyId"), Rating = "4" }));
 		}
 
 		[Fact]

@@ -96,6 +96,34 @@ namespace AssistanceApp.Tests
 			Assert.Contains("Langue de l'application", menu);
 		}
 
+		/// <summary>French keeps the English texts it has no translation for (the dial still asks), and English comes back whole.</summary>
+		[Fact]
+		public void FrenchThenEnglishAgainShowEveryTextAndTheDialStillAsks()
+		{
+			string run = Anna("tap 1", "row 6 5", "pick 10 2", "back", "tap 1", "row 6 6", "row 8 2", "answer Cancel",
+				"tap 1", "row 6 5", "pick 10 1", "back", "tap 1");
+
+			string[] menus = Steps(run, "tap 1");
+			Assert.Contains("Mon profil", menus[1]);
+			Assert.Contains("9: Feedback", menus[1]);
+			Assert.Contains("answer: 1 Call / 2 Cancel", After(run, "row 8 2"));
+			Assert.Contains("Membership Number: 11BCPA000001", menus[3]);
+			Assert.Contains("2: My Profile", menus[3]);
+		}
+
+		/// <summary>The itinerary's search runs over every segment, the trip headers too, and finds the rail leg or the flight by its number.</summary>
+		[Fact]
+		public void ItinerarySearchFindsTheTripsByRailOrFlightNumber()
+		{
+			string run = Anna("tap 1", "row 6 3", "tap 9", "type 6 rail", "type 6 EA301");
+
+			string rail = Steps(run, "type 6 rail")[0], flight = After(run, "type 6 EA301");
+			Assert.Contains("ListView (1 rows", rail);
+			Assert.Contains("| Example Rail |", rail);
+			Assert.Contains("ListView (1 rows", flight);
+			Assert.Contains("| Example Air EA301 |", flight);
+		}
+
 		[Fact]
 		public void TheAppStartsInThePhonesLanguageWhenItHasItElseSaysSo()
 		{
