@@ -1,6 +1,8 @@
 namespace AssistanceApp
 {
-    // Names of the Gotham font family, under the names the pages use.
+    /// <summary>
+    /// Names of the Gotham font family, under the names the pages use.
+    /// </summary>
     public static class FontNames
     {
         public const string BookFont = "Gotham-Book";

@@ -37,7 +37,8 @@ namespace SELLATIA.MobileSDK
 		{
 			lock (sync)
 			{
-				return Entries.TryGetValue(key, out var value) ? value : defaultValue;
+				string value;
+				return Entries.TryGetValue(key, out value) ? value : defaultValue;
 			}
 		}
 
@@ -118,7 +119,8 @@ namespace SELLATIA.MobileSDK
 		{
 			lock (entries)
 			{
-				return entries.TryGetValue(key, out var value) ? value : defaultValue;
+				string value;
+				return entries.TryGetValue(key, out value) ? value : defaultValue;
 			}
 		}
 

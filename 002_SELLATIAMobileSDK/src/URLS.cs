@@ -9,57 +9,229 @@ namespace SELLATIA.MobileSDK
 	/// </summary>
 	public static class URLS
 	{
-		public static string WebAPIServer => SELLATIAClient.webAPIServer;
+		public static string WebAPIServer
+		{
+			get { return SELLATIAClient.webAPIServer; }
+		}
 
 		/// <summary>
 		/// Country guide pages: {0} country ID, {1} membership number, {2} language.
 		/// The base address already carries membnum={1}&amp;langid={2}&amp;.
 		/// </summary>
-		public static string CountryGuideMedicalURL => SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=medical";
-		public static string CountryGuideSecurityURL => SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=security";
-		public static string CountryGuideTravelURL => SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=travel";
-		public static string CountryGuideCityURL => SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=city";
+		public static string CountryGuideMedicalURL
+		{
+			get { return SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=medical"; }
+		}
 
-		public static string WEBAPI_setCheckIn => SELLATIAClient.checkInAPIServer + Path();
+		public static string CountryGuideSecurityURL
+		{
+			get { return SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=security"; }
+		}
 
-		public static string WEBAPI_UpdateLogin => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_confirmPushNotification => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_countryAlerts => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_createLogin => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_createUserProfile => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_currentCountryCode => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getAlert => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getContentLanguages => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getCountryGuide => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getDeviceToken => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getHelp => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getInterfaceLanguages => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getMembershipNumber => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getNotificationSettings => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getSecurityQuestions => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getTTProfile => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getTravelItinerary => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getUserAccessToken => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_getUserProfile => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_globalAlerts => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_insertProfileChangeAuditLog => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_login => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_logout => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_membershipInfoByEmail => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_membershipInformation => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_refreshToken => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_resetPassword => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_selectLoginByUsername => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_sendFeedback => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_setCurrentCountryAndGetAlerts => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_setDeviceInfo => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_setPassword => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_setSecurityQuestions => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_synchronize => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_updateNotificationSettings => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_updateSecurityQuestions => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_updateUserProfile => SELLATIAClient.webAPIServer + Path();
-		public static string WEBAPI_validateSecurityQuestions => SELLATIAClient.webAPIServer + Path();
+		public static string CountryGuideTravelURL
+		{
+			get { return SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=travel"; }
+		}
+
+		public static string CountryGuideCityURL
+		{
+			get { return SELLATIAClient.countryGuideBaseURL + "countryid={0}&section=city"; }
+		}
+
+		public static string WEBAPI_setCheckIn
+		{
+			get { return SELLATIAClient.checkInAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_UpdateLogin
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_confirmPushNotification
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_countryAlerts
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_createLogin
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_createUserProfile
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_currentCountryCode
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getAlert
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getContentLanguages
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getCountryGuide
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getDeviceToken
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getHelp
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getInterfaceLanguages
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getMembershipNumber
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getNotificationSettings
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getSecurityQuestions
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getTTProfile
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getTravelItinerary
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getUserAccessToken
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_getUserProfile
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_globalAlerts
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_insertProfileChangeAuditLog
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_login
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_logout
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_membershipInfoByEmail
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_membershipInformation
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_refreshToken
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_resetPassword
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_selectLoginByUsername
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_sendFeedback
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_setCurrentCountryAndGetAlerts
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_setDeviceInfo
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_setPassword
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_setSecurityQuestions
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_synchronize
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_updateNotificationSettings
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_updateSecurityQuestions
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_updateUserProfile
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
+
+		public static string WEBAPI_validateSecurityQuestions
+		{
+			get { return SELLATIAClient.webAPIServer + Path(); }
+		}
 
 		static string Path([CallerMemberName] string name = null)
 		{

@@ -143,9 +143,7 @@ namespace SELLATIA.MobileSDK.Chat
 		/// Maps a refused call by the error body {"errorCode", "message"} first, then by status:
 		/// invalid chat session / session codes, then 401/403 (or the authentication codes), then
 		/// missing-parameter and not-found codes; anything else is an HTTPException carrying the
-		/// body's code (E0000000 when there is none). A body code always ends up in ErrorCode; a
-		/// body that is only the "CONTACT NOT FOUND." message (JSON or plain text) counts as
-		/// ContactNotFound.
+		/// body's code (E0000000 when there is none). A body code always ends up in ErrorCode.
 		/// </summary>
 		static SELLATIAMobileException ToChatException(ApiException ex)
 		{
@@ -162,8 +160,6 @@ namespace SELLATIA.MobileSDK.Chat
 			var message = (string)body?["message"] ?? ex.Content;
 			if (string.IsNullOrEmpty(message))
 				message = ex.Message;
-			if (string.IsNullOrEmpty(code) && string.Equals(message.Trim(), SELLATIAMobileChatErrorCodes.ErrorMessage_ContactNotFound, StringComparison.OrdinalIgnoreCase))
-				code = SELLATIAMobileChatErrorCodes.ContactNotFound;
 
 			SELLATIAMobileException result;
 			switch (code)
@@ -211,7 +207,11 @@ namespace SELLATIA.MobileSDK.Chat
 				CreatedDate = response.CreatedDate,
 				Surveys = response.Surveys,
 				ChatEvents = transcripts.Where(t => t.ChatEvents != null).SelectMany(t => t.ChatEvents).Select(e => new ChatEvent(e.EventType, e.Details)).ToList(),
-				LastTranscriptEndTime = transcripts.Select(t => DateTime.TryParse(t.EndTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var end) ? end : default).DefaultIfEmpty().Max()
+				LastTranscriptEndTime = transcripts.Select(t =>
+				{
+					DateTime end;
+					return DateTime.TryParse(t.EndTime, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out end) ? end : default(DateTime);
+				}).DefaultIfEmpty().Max()
 			};
 		}
 

@@ -691,7 +691,6 @@ namespace AssistanceServer
 				return new SetCheckInResponse { Success = false };
 			}
 			Keep(D.CheckIns, r, "CHECK-IN");
-			D.CheckIns.Last()["LocatedCountry"] = store.CountryAt(lat, lon)?.CountryName;
 			return new SetCheckInResponse { Success = true };
 		}
 

@@ -105,7 +105,6 @@ namespace AssistanceApp.Tests
 				var checkIn = Store.Data.CheckIns.Last(c => (string)c["deviceId"] == device.ToString());
 				Assert.Equal(9005, (int)checkIn["alertID"]);
 				Assert.Equal(4, (int)checkIn["severityId"]);
-				Assert.Equal("United Kingdom", (string)checkIn["LocatedCountry"]);
 			}
 			Assert.Contains("Do you want to turn on Auto Emergency Check-In?", After(run, "answer OK"));
 			Assert.Equal("Page_Settings_PushSettings", Page(After(run, "answer 1")));

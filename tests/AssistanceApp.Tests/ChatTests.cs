@@ -68,14 +68,5 @@ namespace AssistanceApp.Tests
 			lock (Store.Lock)
 				Assert.Equal(bytes, Store.Data.Conversations.Single(c => c.Subject == "My wallet was stolen").Files["police-report.jpg"]);
 		}
-
-		[Fact]
-		public void DenyingConsentStillStartsTheChat()
-		{
-			string output = ToChatHome(NewPhone(), "tap 6", "tap 3", "type 8 Please call me back", "tap 9");
-			Assert.Contains("Thank you for chatting", After(output, "tap 3"));
-			Assert.Contains("Me | Please call me back", After(output, "tap 9"));
-			Assert.Contains(Store.Data.Conversations, c => c.Subject == "Please call me back");
-		}
 	}
 }

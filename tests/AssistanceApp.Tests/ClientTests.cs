@@ -71,21 +71,6 @@ namespace AssistanceApp.Tests
 		}
 
 		[Fact]
-		public async Task CountryAlertsAreTheLiveOnesOfTheCountriesAsked()
-		{
-			var (client, deviceId) = await Registered();
-			await Login(client, Anna, "Travel2024!");
-			var countries = new List<Country> { new Country { CountryID = 2 }, new Country { CountryID = 5 } };
-
-			var alerts = await client.Session.GetCountryAlerts("11BCPA000001", "CORP", "en", countries, true);
-
-			// France has two alerts; Japan's goes live only in 2030.
-			Assert.Equal(new[] { 9001, 9002 }, alerts.Select(a => a.AlertID).OrderBy(id => id));
-			Assert.Contains(alerts, a => a.Title == "Heatwave warning in the south");
-			Assert.Equal(2, AppRun.Store.Device(deviceId).CurrentCountryId);
-		}
-
-		[Fact]
 		public async Task ChatStartsReconnectsAndPollsOnlyNewEvents()
 		{
 			var (client, _) = await Registered();

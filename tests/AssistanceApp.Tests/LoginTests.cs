@@ -5,13 +5,6 @@ using static AssistanceApp.Tests.AppRun;
 
 namespace AssistanceApp.Tests
 {
-	/// <summary>Changes server settings every session sees, so it runs alone.</summary>
-	[CollectionDefinition("ServerSettings", DisableParallelization = true)]
-	public class ServerSettingsCollection
-	{
-	}
-
-	[Collection("ServerSettings")]
 	public class LoginTests
 	{
 		const string Ben = "ben.walker@northwind-energy.com", BenPassword = "Northwind2024!";

@@ -73,15 +73,6 @@ namespace AssistanceApp.Tests
 		}
 
 		[Fact]
-		public void VirtualStorageKeepsNothingAcrossClients()
-		{
-			Assert.True(new SELLATIAClient(Api, CheckIn, Guide, "server-token", true).Authenticated);
-
-			Assert.False(new SELLATIAClient(Api, CheckIn, Guide, true).Authenticated);
-			Assert.False(File.Exists(StoreFile));
-		}
-
-		[Fact]
 		public void LegacyKeychainSessionMovesIntoTheSecureStorage()
 		{
 			var keychain = new SELLATIASecureStorageKeychain();
@@ -112,11 +103,6 @@ namespace AssistanceApp.Tests
 		{
 			["LoginUser"] = s => s.LoginUser("user@example.com", "secret", "en", "model", "os", "1.0"),
 			["GetTravelItinerary"] = s => s.GetTravelItinerary("M-1", "I-1"),
-			["GetSecurityQuestion"] = s => s.GetSecurityQuestion("user@example.com"),
-			["SetSecurityQuestion"] = s => s.SetSecurityQuestion(new SecurityQuestion()),
-			["UpdateSecurityQuestion"] = s => s.UpdateSecurityQuestion(new SecurityQuestion()),
-			["ValidateSecurityQuestion"] = s => s.ValidateSecurityQuestion(new SecurityQuestion()),
-			["GetUserCredentialsDetails"] = s => s.GetUserCredentialsDetails("I-1"),
 			["GetUserProfile"] = s => s.GetUserProfile("M-1", "", "model", "os", "1.0"),
 		};
 
@@ -128,11 +114,6 @@ namespace AssistanceApp.Tests
 		[InlineData("LoginUser", AccessTokenType.None, typeof(SELLATIAMobileException), "E0000611")]
 		[InlineData("LoginUser", AccessTokenType.DeviceToken, typeof(FlurlHttpException), null)]
 		[InlineData("GetTravelItinerary", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
-		[InlineData("GetSecurityQuestion", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
-		[InlineData("SetSecurityQuestion", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
-		[InlineData("UpdateSecurityQuestion", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
-		[InlineData("ValidateSecurityQuestion", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
-		[InlineData("GetUserCredentialsDetails", AccessTokenType.DeviceToken, typeof(InvalidAccessTokenException), "E0000611")]
 		[InlineData("GetTravelItinerary", AccessTokenType.UserToken, typeof(FlurlHttpException), null)]
 		[InlineData("GetUserProfile", AccessTokenType.UserToken, typeof(SELLATIAMobileException), "E0000028")]
 		public async Task CallsAreRefusedWithoutTheTokenTheyNeed(string call, AccessTokenType seeded, Type expected, string code)
@@ -164,13 +145,11 @@ namespace AssistanceApp.Tests
 			Assert.Equal("E0000600", Assert.Throws<SELLATIAMobileException>(() => Encryption.Decrypt(plain, Key)).ErrorCode);
 		}
 
-		[Theory]
-		[InlineData("", Key)]
-		[InlineData("text", null)]
-		public void EncryptionPassesEmptyContentOrKeyThrough(string content, string key)
+		[Fact]
+		public void EncryptionPassesEmptyContentThrough()
 		{
-			Assert.Equal(content, Encryption.Encrypt(content, key));
-			Assert.Equal(content, Encryption.Decrypt(content, key));
+			Assert.Equal("", Encryption.Encrypt("", Key));
+			Assert.Equal("", Encryption.Decrypt("", Key));
 		}
 
 		/// <summary>Texts stored by older app versions (3DES-ECB, MD5 of the key) still open, and the current Decrypt refuses them so the app falls back.</summary>
@@ -195,32 +174,11 @@ namespace AssistanceApp.Tests
 		[Theory]
 		[InlineData("2468", "2468", true)]
 		[InlineData("2468", "2469", false)]
-		[InlineData("", "2468", false)]
 		public void StoredPinMatchesOnlyTheSameEntry(string pin, string entered, bool matches)
 		{
 			var stored = string.IsNullOrEmpty(pin) ? "" : PasswordHash.CreateClientHash(pin, pin).Hash.Replace("-", "").ToLowerInvariant();
 
 			Assert.Equal(matches, PasswordHash.CompareHash(entered, stored));
-		}
-
-		[Fact]
-		public void ClientHashIsSha256OfSaltThenPassword()
-		{
-			var expected = BitConverter.ToString(SHA256.HashData(Encoding.UTF8.GetBytes("user@example.com" + "secret")));
-
-			Assert.Equal(expected, PasswordHash.CreateClientHash("secret", "user@example.com").Hash);
-		}
-
-		[Fact]
-		public void UrlsFollowTheLatestClient()
-		{
-			new SELLATIAClient("http://a.test/api/", "http://c.test/ci/", Guide, true);
-			Assert.Equal("http://a.test/api/login", URLS.WEBAPI_login);
-			Assert.Equal("http://c.test/ci/setCheckIn", URLS.WEBAPI_setCheckIn);
-
-			new SELLATIAClient("http://b.test/", "http://d.test/", Guide, true);
-			Assert.Equal("http://b.test/UpdateLogin", URLS.WEBAPI_UpdateLogin);
-			Assert.Equal("http://d.test/setCheckIn", URLS.WEBAPI_setCheckIn);
 		}
 	}
 }

@@ -20,15 +20,11 @@ namespace AssistanceApp.Services
                 using (var reader = new StreamReader(typeof(AppDatabase).Assembly.GetManifestResourceStream("AssistanceApp.Data.appdb.sql")))
                     script = reader.ReadToEnd();
 
-                // Built under another name and moved into place, so a failed run leaves no half-made file.
-                var building = path + ".new";
-                File.Delete(building);
-                using (var db = new SQLite.Net.SQLiteConnection(building))
+                using (var db = new SQLite.Net.SQLiteConnection(path))
                 {
                     if (SQLitePCL.raw.sqlite3_exec(db.Handle, script) != SQLitePCL.raw.SQLITE_OK)
                         throw new InvalidOperationException("appdb.sql: " + SQLitePCL.raw.sqlite3_errmsg(db.Handle).utf8_to_string());
                 }
-                File.Move(building, path);
             }
             return new SQLite.Net.SQLiteConnection(path);
         }

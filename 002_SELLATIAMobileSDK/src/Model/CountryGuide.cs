@@ -16,9 +16,20 @@ namespace SELLATIA.MobileSDK.Model
 		public string TravelRootURL { get; set; }
 		public string CityRootURL { get; set; }
 
-		public List<CountryGuideSection> MedicalSections => SectionsOfType("M");
-		public List<CountryGuideSection> SecuritySections => SectionsOfType("S");
-		public List<CountryGuideSection> TravelSections => SectionsOfType("T");
+		public List<CountryGuideSection> MedicalSections
+		{
+			get { return SectionsOfType("M"); }
+		}
+
+		public List<CountryGuideSection> SecuritySections
+		{
+			get { return SectionsOfType("S"); }
+		}
+
+		public List<CountryGuideSection> TravelSections
+		{
+			get { return SectionsOfType("T"); }
+		}
 
 		List<CountryGuideSection> SectionsOfType(string sectionType)
 		{

@@ -41,8 +41,15 @@ namespace SELLATIA.MobileSDK.Model
 		/// <summary>
 		/// Six decimals, with a point whatever the culture, e.g. "51.507400".
 		/// </summary>
-		public string LatitudeFormatted => Latitude.ToString("F6", CultureInfo.InvariantCulture);
-		public string LongitudeFormatted => Longitude.ToString("F6", CultureInfo.InvariantCulture);
+		public string LatitudeFormatted
+		{
+			get { return Latitude.ToString("F6", CultureInfo.InvariantCulture); }
+		}
+
+		public string LongitudeFormatted
+		{
+			get { return Longitude.ToString("F6", CultureInfo.InvariantCulture); }
+		}
 	}
 
 	/// <summary>

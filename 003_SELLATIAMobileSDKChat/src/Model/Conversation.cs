@@ -36,33 +36,54 @@ namespace SELLATIA.MobileSDK.Chat.Model
 
 		public bool IsNew { get; set; }
 
-		public bool IsClosed => Status == ConversationStatus.Closed;
+		public bool IsClosed
+		{
+			get { return Status == ConversationStatus.Closed; }
+		}
 
 		/// <summary>
 		/// Subject, or the case number while there is no subject.
 		/// </summary>
-		public string MessageTitle => string.IsNullOrEmpty(Subject) ? CaseNumber : Subject;
+		public string MessageTitle
+		{
+			get { return string.IsNullOrEmpty(Subject) ? CaseNumber : Subject; }
+		}
 
 		/// <summary>
 		/// The latest text message event (any of the message event kinds), or null.
 		/// </summary>
-		public ChatEvent LastMessageAsEvent => ChatEvents?.LastOrDefault(IsMessage);
+		public ChatEvent LastMessageAsEvent
+		{
+			get { return ChatEvents?.LastOrDefault(IsMessage); }
+		}
 
-		public int UnreadMessageCount => ChatEvents?.Count(e => !e.IsRead && IsMessage(e)) ?? 0;
+		public int UnreadMessageCount
+		{
+			get { return ChatEvents?.Count(e => !e.IsRead && IsMessage(e)) ?? 0; }
+		}
 
 		/// <summary>
 		/// Bound by name in the conversation list cell.
 		/// </summary>
-		public DateTime LastCommunicatedDate => LastMessageAsEvent?.Timestamp ?? CreatedDate;
+		public DateTime LastCommunicatedDate
+		{
+			get { return LastMessageAsEvent?.Timestamp ?? CreatedDate; }
+		}
 
 		/// <summary>
 		/// Bound by name in the conversation list cell.
 		/// </summary>
-		public string LastMessageText => LastMessageAsEvent?.GetEventDetailAsObject<ChatMessage>().Text;
+		public string LastMessageText
+		{
+			get { return LastMessageAsEvent?.GetEventDetailAsObject<ChatMessage>().Text; }
+		}
 
 		/// <summary>
 		/// Message, NewMessage and VisitorMessage are other names of ChatMessage.
 		/// </summary>
-		static bool IsMessage(ChatEvent chatEvent) => chatEvent.EventType == ChatEventType.ChatMessage;
+		static bool IsMessage(ChatEvent chatEvent)
+		{
+			return chatEvent.EventType == ChatEventType.ChatMessage;
+		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for Badge.Plugin: the number on the app icon, which the app only clears.
+// Stands in for Badge.Plugin: the number on the app icon, which the app only clears (no icon here).
 namespace Badge.Plugin
 {
 	public static class CrossBadge
@@ -8,11 +8,8 @@ namespace Badge.Plugin
 
 	public class PhoneBadge
 	{
-		public int Count { get; set; }
-
 		public void ClearBadge()
 		{
-			Count = 0;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stands in for the FFImageLoading.Forms package (only the members the app calls): CachedImage is
-// a plain Xamarin.Forms Image; CacheDuration becomes the cache validity of a URI source and the
-// other tuning knobs are kept but have no effect.
+// a plain Xamarin.Forms Image; its tuning knobs are kept but have no effect.
 using System;
 using Xamarin.Forms;
 
@@ -14,13 +13,7 @@ namespace FFImageLoading.Forms
 {
 	public class CachedImage : Image
 	{
-		TimeSpan? cacheDuration;
-
-		public TimeSpan? CacheDuration
-		{
-			get => cacheDuration;
-			set { cacheDuration = value; ApplyCacheDuration(); }
-		}
+		public TimeSpan? CacheDuration { get; set; }
 		public int? LoadingDelay { get; set; }
 		public FFImageLoading.Work.LoadingPriority LoadingPriority { get; set; }
 		public bool DownsampleToViewSize { get; set; }
@@ -29,19 +22,6 @@ namespace FFImageLoading.Forms
 		public bool? BitmapOptimizations { get; set; }
 		public ImageSource LoadingPlaceholder { get; set; }
 		public ImageSource ErrorPlaceholder { get; set; }
-
-		protected override void OnPropertyChanged(string propertyName = null)
-		{
-			base.OnPropertyChanged(propertyName);
-			if (propertyName == SourceProperty.PropertyName)
-				ApplyCacheDuration();
-		}
-
-		void ApplyCacheDuration()
-		{
-			if (cacheDuration.HasValue && Source is UriImageSource uri)
-				uri.CacheValidity = cacheDuration.Value;
-		}
 	}
 }
 

@@ -1,5 +1,5 @@
-// Stands in for Microsoft.AppCenter (with Analytics and Crashes): keeps what the app reports (no App Center
-// here). Only the members the app calls.
+// Stands in for Microsoft.AppCenter (with Analytics and Crashes): keeps the errors the app reports, which the
+// phone stand-in prints, and drops its events (no App Center here). Only the members the app calls.
 using System;
 using System.Collections.Generic;
 
@@ -20,15 +20,8 @@ namespace Microsoft.AppCenter.Analytics
 {
 	public static class Analytics
 	{
-		/// <summary>
-		/// Events tracked, in order, with their properties (null when none were given).
-		/// </summary>
-		public static readonly List<(string Name, IDictionary<string, string> Properties)> Events = new List<(string, IDictionary<string, string>)>();
-
 		public static void TrackEvent(string name, IDictionary<string, string> properties = null)
 		{
-			lock (Events)
-				Events.Add((name, properties));
 		}
 	}
 }

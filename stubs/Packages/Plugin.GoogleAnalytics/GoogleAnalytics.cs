@@ -1,7 +1,6 @@
-// Stands in for Plugin.GoogleAnalytics: keeps the hits the app sends (no analytics service here). Only the
-// members the app calls.
+// Stands in for Plugin.GoogleAnalytics: takes the hits the app sends and drops them (no analytics service
+// here). Only the members the app calls.
 using System;
-using System.Collections.Generic;
 
 namespace Plugin.GoogleAnalytics
 {
@@ -14,24 +13,13 @@ namespace Plugin.GoogleAnalytics
 
 	public class Tracker
 	{
-		/// <summary>
-		/// Every hit sent, one line each, e.g. "event Background/DataSync/Content/0".
-		/// </summary>
-		public readonly List<string> Hits = new List<string>();
-
 		public string UserId { get; set; }
 
-		void Hit(string line)
-		{
-			lock (Hits)
-				Hits.Add(line);
-		}
-
-		public void SetCustomDimension(int index, string value) => Hit($"dimension {index}={value}");
-		public void SendView(string screenName) => Hit("view " + screenName);
-		public void SendEvent(string category, string action, string label = null, long value = 0) => Hit($"event {category}/{action}/{label}/{value}");
-		public void SendException(string description, bool isFatal) => Hit($"exception {description} fatal={isFatal}");
-		public void SendTiming(TimeSpan time, string category, string variable, string label) => Hit($"timing {category}/{variable}/{label} {time.TotalMilliseconds}ms");
+		public void SetCustomDimension(int index, string value) { }
+		public void SendView(string screenName) { }
+		public void SendEvent(string category, string action, string label = null, long value = 0) { }
+		public void SendException(string description, bool isFatal) { }
+		public void SendTiming(TimeSpan time, string category, string variable, string label) { }
 	}
 
 	public class GoogleAnalytics

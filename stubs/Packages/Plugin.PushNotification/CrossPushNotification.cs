@@ -52,8 +52,6 @@ namespace Plugin.PushNotification
 		/// </summary>
 		public string Token { get; set; }
 
-		public bool IsRegistered { get; private set; }
-
 		public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
 
 		/// <summary>
@@ -61,7 +59,6 @@ namespace Plugin.PushNotification
 		/// </summary>
 		public Task RegisterForPushNotifications()
 		{
-			IsRegistered = true;
 			if (!string.IsNullOrEmpty(Token))
 				OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(Token));
 			return Task.CompletedTask;
@@ -69,7 +66,6 @@ namespace Plugin.PushNotification
 
 		public void UnregisterForPushNotifications()
 		{
-			IsRegistered = false;
 		}
 	}
 }

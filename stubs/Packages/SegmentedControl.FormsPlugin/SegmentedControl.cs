@@ -16,7 +16,6 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 	{
 		readonly Grid row = new Grid { ColumnSpacing = 0 };
 		readonly ObservableCollection<SegmentedControlOption> children = new ObservableCollection<SegmentedControlOption>();
-		Color tintColor = Color.Default;
 		int selectedSegment;
 
 		public event EventHandler ValueChanged;
@@ -29,7 +28,7 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 
 		public IList<SegmentedControlOption> Children => children;
 
-		/// <summary>A change repaints the segments and raises ValueChanged.</summary>
+		/// <summary>A change raises ValueChanged.</summary>
 		public int SelectedSegment
 		{
 			get => selectedSegment;
@@ -38,16 +37,11 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 				if (value == selectedSegment)
 					return;
 				selectedSegment = value;
-				Paint();
 				ValueChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
 
-		public Color TintColor
-		{
-			get => tintColor;
-			set { tintColor = value; Paint(); }
-		}
+		public Color TintColor { get; set; }
 
 		void Rebuild()
 		{
@@ -60,20 +54,6 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 				button.Clicked += (s, e) => SelectedSegment = index;
 				row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 				row.Children.Add(button, i, 0);
-			}
-			Paint();
-		}
-
-		/// <summary>The selected segment is filled with the tint colour, the others outlined.</summary>
-		void Paint()
-		{
-			for (var i = 0; i < row.Children.Count; i++)
-			{
-				var button = (Button)row.Children[i];
-				var selected = i == selectedSegment;
-				button.BorderColor = tintColor;
-				button.BackgroundColor = selected ? tintColor : Color.Transparent;
-				button.TextColor = selected ? Color.White : tintColor;
 			}
 		}
 	}
