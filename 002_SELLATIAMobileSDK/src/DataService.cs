@@ -155,7 +155,7 @@ namespace SELLATIA.MobileSDK
 		/// <param name="authorizedTokenType"></param>
 		void ValidateAccessTokenType(AccessTokenType authorizedTokenType = AccessTokenType.DeviceToken)
 		{
-			if (Tokens == null || Tokens.AccessToken == null)
+			if (Tokens == null || Tokens.AccessToken == null || Tokens.TokenType == AccessTokenType.Server)
 			{
 				if (Tokens != null && Tokens.TokenType == AccessTokenType.Server && string.IsNullOrEmpty(Tokens.AccessToken))
 				{
@@ -194,11 +194,12 @@ namespace SELLATIA.MobileSDK
 
 		async Task BeforeCallAsync(HttpCall call)
 		{
-			if (call.Request.Headers.Contains("Authorization"))
+			if (call.FlurlRequest.Headers.ContainsKey("Authorization"))
 			{
 				if (Tokens == null)
 				{
 					await AuthenticateDevice(true);
+					call.FlurlRequest.WithOAuthBearerToken(BearerToken);
 					return;
 				}
 
@@ -222,6 +223,7 @@ namespace SELLATIA.MobileSDK
 								await HandleUserTokenRefresh();
 								break;
 						}
+						call.FlurlRequest.WithOAuthBearerToken(BearerToken);
 					}
 				}
 				catch (Exception x)
@@ -251,14 +253,17 @@ namespace SELLATIA.MobileSDK
 				}
 				await refreshUserTokenLock.WaitAsync(1000 * 15);
 
-				//Take Snapshot of important profile items
-				var oldPasswordChangedDate = Tokens.PasswordUpdatedDate;
-				var oldSecurityQuestionChangedDate = Tokens.SecurityQuestionUpdatedDate;
-				var oldIndividualId = Tokens.IndividualId;
-				var oldMembershipNumber = Tokens.MembershipNumber;
+				DateTime oldPasswordChangedDate, oldSecurityQuestionChangedDate;
+				string oldIndividualId, oldMembershipNumber;
 
 				try
 				{
+					//Take Snapshot of important profile items
+					oldPasswordChangedDate = Tokens.PasswordUpdatedDate;
+					oldSecurityQuestionChangedDate = Tokens.SecurityQuestionUpdatedDate;
+					oldIndividualId = Tokens.IndividualId;
+					oldMembershipNumber = Tokens.MembershipNumber;
+
 					if (!Tokens.AccessTokenIsExpired && !Tokens.RefreshTokenIsExpired)
 					{
 						LogManager.ShowDebug("TOKEN: HANDLE_USER_TOKEN_REFRESH: Tokens are no longer expired. Exiting.");
@@ -1736,6 +1741,7 @@ namespace SELLATIA.MobileSDK
 		{
 			var tokens = new IdentityTokens()
 			{
+				TokenType = AccessTokenType.Server,
 				AccessToken = token,
 				AccessTokenExpiresInMins = ((60 * 24 * 365) * 10) //10 YEARS!!
 			};

@@ -43,7 +43,8 @@ namespace AssistanceServer
 
 	public class ServerSettings
 	{
-		public int DeviceTokenMinutes = 60;
+		/// <summary>May be a fraction, to try renewal with a token that expires in seconds (the SDK is told whole minutes and takes five off).</summary>
+		public double DeviceTokenMinutes = 60;
 		public int UserTokenMinutes = 60;
 		/// <summary>The SDK takes six hours off a refresh token's life, so this must exceed 360.</summary>
 		public int RefreshTokenMinutes = 10080;
@@ -252,7 +253,7 @@ namespace AssistanceServer
 		public IdentityTokens Issue(AccessTokenType type, int deviceId, Account user)
 		{
 			var minutes = type == AccessTokenType.UserToken ? S.UserTokenMinutes : S.DeviceTokenMinutes;
-			var tokens = new IdentityTokens { AccessToken = NewToken(), TokenType = type, AccessTokenExpiresInMins = minutes };
+			var tokens = new IdentityTokens { AccessToken = NewToken(), TokenType = type, AccessTokenExpiresInMins = (int)minutes };
 			AccessTokens[tokens.AccessToken] = new TokenRecord { Type = type, DeviceId = deviceId, UserName = user?.UserName, Expires = DateTime.UtcNow.AddMinutes(minutes) };
 			if (user != null)
 			{

@@ -83,6 +83,27 @@ namespace AssistanceApp.Tests
 			Assert.Equal(new[] { 9001, 9002 }, alerts.Select(a => a.AlertID).OrderBy(id => id));
 			Assert.Contains(alerts, a => a.Title == "Heatwave warning in the south");
 			Assert.Equal(2, AppRun.Store.Device(deviceId).CurrentCountryId);
+			// The one special advisory, which applies everywhere.
+			Assert.Equal("Cholera outbreak advisory", Assert.Single(await client.Session.GetGlobalAlert("11BCPA000001", "en")).Title);
+		}
+
+		/// <summary>A token the server no longer takes is renewed before the call that finds it expired, and goes out with that call.</summary>
+		[Fact]
+		public async Task ExpiredTokenIsRenewedBeforeTheCall()
+		{
+			var settings = AppRun.Store.Data.Settings;
+			settings.DeviceTokenMinutes = 0.05;
+			try
+			{
+				var (client, _) = await Registered();
+				await Task.Delay(3000);
+
+				Assert.NotEmpty(await client.Session.GetInterfaceLanguages());
+			}
+			finally
+			{
+				settings.DeviceTokenMinutes = 60;
+			}
 		}
 
 		[Fact]

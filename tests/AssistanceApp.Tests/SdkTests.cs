@@ -153,6 +153,14 @@ namespace AssistanceApp.Tests
 		}
 
 		[Fact]
+		public async Task ServerTokenWithoutRegisteredDeviceIsRefused()
+		{
+			var client = new SELLATIAClient(Api, CheckIn, Guide, "server-token", true);
+
+			Assert.Equal("E0000611", (await Assert.ThrowsAsync<SELLATIAMobileException>(() => client.Session.GetGlobalAlert("M-1", "en"))).ErrorCode);
+		}
+
+		[Fact]
 		public void EncryptionOpensOnlyWithItsKey()
 		{
 			const string plain = "{\"user\":\"someone\"}";

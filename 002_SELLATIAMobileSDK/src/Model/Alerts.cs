@@ -55,7 +55,7 @@ namespace SELLATIA.MobileSDK.Model
 	/// <summary>
 	/// A special advisory that applies everywhere.
 	/// </summary>
-	public class GlobalAlertSpecialAdvisory
+	public class GlobalAlertSpecialAdvisory : Alert
 	{
 	}
 }
