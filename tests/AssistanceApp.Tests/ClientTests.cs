@@ -71,6 +71,25 @@ namespace AssistanceApp.Tests
 			Assert.Equal(Anna, AppRun.Store.Device(deviceId).LoggedInUser);
 		}
 
+		/// <summary>A token the server no longer takes is renewed before the call that finds it expired, and goes out with that call.</summary>
+		[Fact]
+		public async Task ExpiredTokenIsRenewedBeforeTheCall()
+		{
+			var settings = AppRun.Store.Data.Settings;
+			settings.DeviceTokenMinutes = 0.05;
+			try
+			{
+				var (client, _) = await Registered();
+				await Task.Delay(3000);
+
+				Assert.NotEmpty(await client.Session.GetInterfaceLanguages());
+			}
+			finally
+			{
+				settings.DeviceTokenMinutes = 60;
+			}
+		}
+
 		[Fact]
 		public async Task ChatStartsReconnectsAndPollsOnlyNewEvents()
 		{
