@@ -32,7 +32,7 @@ namespace AssistanceApp
 		public Page_CheckInX() :base(Phrases.Phrase_Map) {
 			// Starts from the cached location so the map has a centre before a fresh fix arrives;
 			// this shares the cached object, so later edits to Latitude/Longitude also change the
-			// cache.
+			// cache (until a search puts the page on a copy).
 			currentPosition = Service.LocalCache.CurrentLocation;
 
 		}
@@ -108,7 +108,9 @@ namespace AssistanceApp
 						map.Pins.Add(new Pin { Label = addressQuery, Position = firstResult, Address = addressQuery });
 
 						// The searched point becomes the check-in position, replacing any detected
-						// location.
+						// location. It goes on a copy of the cached location, so a location update
+						// before the check-in does not move it back.
+						currentPosition = Newtonsoft.Json.JsonConvert.DeserializeObject<Location>(Newtonsoft.Json.JsonConvert.SerializeObject(currentPosition));
 						currentPosition.Latitude = firstResult.Latitude;
 						currentPosition.Longitude = firstResult.Longitude;
 					}

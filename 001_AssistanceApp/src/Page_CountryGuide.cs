@@ -9,7 +9,8 @@ namespace AssistanceApp
 {
     /// <summary>
     /// Shows a country guide in a web view. The scheme and host of the given URL are replaced with
-    /// a fixed host, and a language id is added when there is no query.
+    /// a fixed host (which follows ASSISTANCE_SERVER, as Service's base addresses do), and a
+    /// language id is added when there is no query.
     /// </summary>
     public class Page_CountryGuide : Page_Base
     {
@@ -26,7 +27,7 @@ namespace AssistanceApp
                 var uriURL = new Uri(strURL);
                 // Only the PathAndQuery part is kept, so any fragment, port or other host in the
                 // input is dropped.
-                CountryGuideURL = string.Format("{0}{1}", "https://countryguides.example", uriURL.PathAndQuery);
+                CountryGuideURL = Service.ServerUrl(string.Format("{0}{1}", "https://countryguides.example", uriURL.PathAndQuery));
             }
         }
 

@@ -216,7 +216,7 @@ namespace AssistanceApp
         /// The url with its scheme and host taken from the ASSISTANCE_SERVER environment variable
         /// when that is set (e.g. http://127.0.0.1:5080), else the url as written.
         /// </summary>
-        static string ServerUrl(string url)
+        internal static string ServerUrl(string url)
         {
             var server = Environment.GetEnvironmentVariable("ASSISTANCE_SERVER");
             return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + url.Substring(url.IndexOf('/', url.IndexOf("//") + 2));

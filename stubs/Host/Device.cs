@@ -74,9 +74,17 @@ namespace AssistanceApp.Host
 			CrossPushNotification.Current.Token = "push-" + Services.DeviceId;
 			CrossPushNotification.Current.OnTokenRefresh += PushNotificationService.OnTokenRefresh;
 			phone.Commands["push"] = Push;
-			// "network off" takes the phone offline, "network on" brings it back.
-			phone.Commands["network"] = state => Services.XDevice.Network.Status = state == "off"
+			// "network off" takes the phone offline, "network on" brings it back; the phone keeps the state
+			// in its data folder, so the next start is offline too.
+			var network = Path.Combine(phone.DataFolder, "network");
+			Action<string> connect = state => Services.XDevice.Network.Status = state == "off"
 				? XLabs.Platform.Services.NetworkStatus.NotReachable : XLabs.Platform.Services.NetworkStatus.ReachableViaWiFiNetwork;
+			connect(File.Exists(network) ? File.ReadAllText(network).Trim() : "on");
+			phone.Commands["network"] = state =>
+			{
+				File.WriteAllText(network, state);
+				connect(state);
+			};
 			// "location wheninuse" (or always, denied) sets what the user allowed the app in the phone's settings.
 			phone.Commands["location"] = allowed =>
 			{
@@ -98,8 +106,27 @@ namespace AssistanceApp.Host
 			}));
 			// The phone has a location fix, in London (the app expects to know the country it is in).
 			Plugin.Vismo.VismoPlugin.Current.Position = new Plugin.Vismo.Location.DeviceLocation { Latitude = 51.5074, Longitude = -0.1278, CountryCode = "GB", HasValidPosition = true };
+			// Each report of the location SDK is handed to the app, which reads the position again.
+			Plugin.Vismo.VismoPlugin.Current.Reported += () => phone.Loop.Post(() => _ = Service.LocationService.RefreshLocation(), quiet: true);
+			// "move LATITUDE LONGITUDE COUNTRYCODE" takes the phone there.
+			phone.Commands["move"] = where =>
+			{
+				var at = where.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				Plugin.Vismo.VismoPlugin.Current.MoveTo(new Plugin.Vismo.Location.DeviceLocation { Latitude = double.Parse(at[0], CultureInfo.InvariantCulture),
+					Longitude = double.Parse(at[1], CultureInfo.InvariantCulture), CountryCode = at[2].ToUpperInvariant(), HasValidPosition = true });
+			};
 			App.AppLaunchState = "Launched";
 			App.PUSH_SILENT_MODE = false;
+		}
+
+		/// <summary>
+		/// A start from a tapped notification: what a head sets before it loads the app (the payload kept
+		/// where the push service reads it, and the flag the home page reads to open it).
+		/// </summary>
+		public static void OpenedFrom(string json)
+		{
+			new PushNotificationService().NotificationPayload = json;
+			App.processingPushNotification = true;
 		}
 
 		static bool Answer(UserDialogsImpl impl, PendingDialog dialog, string answer)

@@ -1,14 +1,17 @@
 // Phone stand-in: the Xamarin.Forms platform that a platform head and its renderers provide (UI thread,
-// IPlatformServices, screen info, Appearing/Disappearing, dialogs), without a screen.
+// IPlatformServices, screen info, Appearing/Disappearing, dialogs, web views), without a screen.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -59,12 +62,12 @@ namespace AssistanceApp.Host
 
 		public bool OnLoop => Thread.CurrentThread == Thread;
 
-		public T Invoke<T>(Func<T> f)
+		public T Invoke<T>(Func<T> f, bool quiet = false)
 		{
 			if (OnLoop)
 				return f();
 			var done = new TaskCompletionSource<T>();
-			Post(() => { try { done.SetResult(f()); } catch (Exception e) { done.SetException(e); } });
+			Post(() => { try { done.SetResult(f()); } catch (Exception e) { done.SetException(e); } }, quiet);
 			return done.Task.GetAwaiter().GetResult();
 		}
 
@@ -291,6 +294,95 @@ namespace AssistanceApp.Host
 					((IPageController)page).SendAppearing();
 				}
 			}
+		}
+	}
+
+	/// <summary>
+	/// What a platform's web view does: shows an HTML source, loads a URL source (or a followed link's
+	/// page) from the network, and for a followed link raises Navigating, then, unless cancelled, loads
+	/// the page and raises Navigated.
+	/// </summary>
+	public sealed class WebViews
+	{
+		/// <summary>The page a web view shows: its source's, or a followed link's.</summary>
+		sealed class Shown
+		{
+			public WebViewSource Source;
+			public bool Followed;
+			public string Url, Html, Error;
+		}
+
+		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
+		readonly ConditionalWeakTable<WebView, Shown> pages = new ConditionalWeakTable<WebView, Shown>();
+
+		/// <summary>The page's text and its links (a page not loaded yet: its URL and state; loading starts). Runs on the UI thread.</summary>
+		public string Text(WebView web, out List<string> links)
+		{
+			var page = Page(web);
+			var html = !page.Followed && web.Source is HtmlWebViewSource source ? source.Html ?? "" : page.Html;
+			links = new List<string>();
+			if (html == null)
+				return string.IsNullOrEmpty(page.Url) ? "" : page.Url + (page.Error == null ? " (loading)" : " (cannot load: " + page.Error + ")");
+			foreach (Match link in Regex.Matches(html, "<a\\s[^>]*?href\\s*=\\s*[\"']?([^\"'\\s>]+)", RegexOptions.IgnoreCase))
+			{
+				var href = WebUtility.HtmlDecode(link.Groups[1].Value);
+				links.Add(!Uri.IsWellFormedUriString(href, UriKind.Absolute) && Uri.TryCreate(page.Url, UriKind.Absolute, out var at) ? new Uri(at, href).AbsoluteUri : href);
+			}
+			return Regex.Replace(Regex.Replace(html, "<(head|script|style)\\b[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim();
+		}
+
+		/// <summary>Follows link I of the web view. Runs on the UI thread.</summary>
+		public void Follow(WebView web, int index)
+		{
+			Text(web, out var links);
+			if (index < 0 || index >= links.Count)
+				throw new ArgumentException("no link " + index);
+			var url = links[index];
+			var source = new UrlWebViewSource { Url = url };
+			var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+			((IWebViewController)web).SendNavigating(navigating);
+			if (navigating.Cancel)
+				return;
+			var page = Page(web);
+			page.Followed = true;
+			Load(page, url, loaded => ((IWebViewController)web).SendNavigated(
+				new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, loaded ? WebNavigationResult.Success : WebNavigationResult.Failure)));
+		}
+
+		/// <summary>The web view's page; a new source replaces it (a URL source starts loading).</summary>
+		Shown Page(WebView web)
+		{
+			var page = pages.GetOrCreateValue(web);
+			if (page.Source != web.Source)
+			{
+				page.Source = web.Source;
+				page.Followed = false;
+				Load(page, (web.Source as UrlWebViewSource)?.Url, null);
+				if (web.Source is HtmlWebViewSource html)
+					page.Url = html.BaseUrl;
+			}
+			return page;
+		}
+
+		/// <summary>Loads the URL's page in the background (the UI thread counts it as running work), then calls back on the UI thread.</summary>
+		void Load(Shown page, string url, Action<bool> loaded)
+		{
+			page.Url = url;
+			page.Html = page.Error = null;
+			if (string.IsNullOrEmpty(url))
+				return;
+			var ui = SynchronizationContext.Current;
+			ui.OperationStarted();
+			Task.Run(() => http.GetStringAsync(url)).ContinueWith(t => ui.Post(_ =>
+			{
+				if (page.Url == url)
+				{
+					page.Html = t.IsFaulted ? null : t.Result;
+					page.Error = t.IsFaulted ? t.Exception.GetBaseException().Message : null;
+				}
+				loaded?.Invoke(!t.IsFaulted);
+				ui.OperationCompleted();
+			}, null));
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace AssistanceApp.Host
 		public string DataFolder { get; }
 		/// <summary>The screen as last printed.</summary>
 		public string LastScreen { get; private set; } = "";
-		/// <summary>Commands added by the device part (push, network, location, resume).</summary>
+		/// <summary>Commands added by the device part (push, network, location, move, resume).</summary>
 		public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
 		readonly TextWriter output = Console.Out;
 		readonly object printing = new object();
@@ -55,12 +55,17 @@ namespace AssistanceApp.Host
 				output.WriteLine("* " + line);
 		}
 
-		/// <summary>Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart; returns the settled screen.</summary>
-		public string Start()
+		/// <summary>
+		/// Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart;
+		/// returns the settled screen. With a push payload, the app starts from that tapped notification.
+		/// </summary>
+		public string Start(string push = null)
 		{
 			Loop.Invoke(() =>
 			{
 				Head.Install(this);
+				if (push != null)
+					Head.OpenedFrom(push);
 				App = new App();
 				Application.Current = App;
 				// As a platform's PushModalAsync and PopModalAsync do, the pages covered and uncovered get
@@ -85,14 +90,20 @@ namespace AssistanceApp.Host
 
 		/// <summary>
 		/// Waits until the app is idle (or waits for an answer), then prints the screen if it changed.
+		/// Drawing the screen can start work (a web view loads its page), which it also waits for.
 		/// Between commands, a watcher prints any change once the UI thread is quiet.
 		/// </summary>
 		public string Settle()
 		{
 			var until = DateTime.UtcNow.AddSeconds(30);
-			while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until)
-				Thread.Sleep(20);
-			return PrintIfChanged(true) ?? LastScreen;
+			while (true)
+			{
+				while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until)
+					Thread.Sleep(20);
+				Loop.Invoke(Screen.Render, quiet: true);
+				if (Loop.Idle(Renderer.Dialogs.Count > 0) || DateTime.UtcNow >= until)
+					return PrintIfChanged(true) ?? LastScreen;
+			}
 		}
 
 		string PrintIfChanged(bool settled)
@@ -138,6 +149,8 @@ namespace AssistanceApp.Host
 						output.WriteLine(LastScreen = Loop.Invoke(Screen.Render));
 				else if (verb == "sleep")
 					Loop.Invoke(App.SendSleep);
+				else if (verb == "wait")
+					Thread.Sleep(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)));
 				else
 					Loop.Invoke(() => Screen.Do(verb, parts.Skip(1).ToArray()));
 			}
@@ -153,7 +166,9 @@ namespace AssistanceApp.Host
 		public static int Main(string[] args)
 		{
 			var phone = new Phone();
-			phone.Start();
+			// "--push JSON" starts the app from a tapped notification with that payload.
+			int push = Array.IndexOf(args, "--push");
+			phone.Start(push >= 0 && push + 1 < args.Length ? args[push + 1] : null);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 			{

@@ -1,5 +1,5 @@
 // Phone stand-in: the text screen. Prints the page on top with its controls numbered, and acts on
-// them as a finger would (tap, type, pick, toggle, row, back, answer).
+// them as a finger would (tap, type, search, pick, toggle, row, link, back, up, answer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +14,9 @@ namespace AssistanceApp.Host
 	{
 		readonly Renderer renderer;
 		readonly List<object> items = new List<object>();
+		/// <summary>The web views on the screen, numbered apart from the items ([w1], [w2], ...).</summary>
+		readonly List<WebView> webs = new List<WebView>();
+		readonly WebViews webViews = new WebViews();
 		readonly StringBuilder text = new StringBuilder();
 		/// <summary>Lines for things a renderer would show over the page (loading indicators, toasts); set by the host.</summary>
 		public Func<IEnumerable<string>> Banners = () => Enumerable.Empty<string>();
@@ -24,6 +27,7 @@ namespace AssistanceApp.Host
 		public string Render()
 		{
 			items.Clear();
+			webs.Clear();
 			text.Clear();
 			var shown = renderer.ShownPages();
 			var top = shown.LastOrDefault(p => !(p is IPageContainer<Page>) && !(p is FlyoutPage)) ?? shown.LastOrDefault();
@@ -95,7 +99,7 @@ namespace AssistanceApp.Host
 					Item(depth, element, "button " + (element is Button button ? Quote(button.Text) : "(" + ((ImageButton)element).Source + ")"));
 					return;
 				case Switch toggle:
-					Item(depth, toggle, "switch " + (toggle.IsToggled ? "on" : "off"));
+					Item(depth, toggle, "switch " + (toggle.IsToggled ? "on" : "off") + (toggle.IsEnabled ? "" : " (disabled)"));
 					return;
 				case Picker picker:
 					var names = picker.Items;
@@ -103,9 +107,10 @@ namespace AssistanceApp.Host
 						+ "  [" + string.Join(", ", names.Take(8).Select((n, i) => i + " " + n)) + (names.Count > 8 ? ", ... " + names.Count + " in all" : "") + "]");
 					return;
 				case WebView web:
-					var source = web.Source is HtmlWebViewSource html ? Regex.Replace(Regex.Replace(html.Html ?? "", "<(script|style)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim()
-						: (web.Source as UrlWebViewSource)?.Url;
-					Line(depth, "web: " + (source?.Length > 400 ? source.Substring(0, 400) + "..." : source));
+					webs.Add(web);
+					var page = webViews.Text(web, out var links);
+					Line(depth, "[w" + webs.Count + "] web: " + (page.Length > 400 ? page.Substring(0, 400) + "..." : page)
+						+ (links.Count > 0 ? "  (links: " + string.Join(", ", links.Select((l, i) => i + " " + l)) + ")" : ""));
 					return;
 				case ActivityIndicator spinner:
 					if (spinner.IsRunning)
@@ -189,6 +194,11 @@ namespace AssistanceApp.Host
 				case "tap":
 					Tap(Target(args[0]));
 					return;
+				case "search":
+					if (!(Target(args[0]) is SearchBar bar))
+						throw new ArgumentException("item " + args[0] + " is not a search bar");
+					((ISearchBarController)bar).OnSearchButtonPressed();
+					return;
 				case "type":
 					var field = Target(args[0]);
 					var typed = string.Join(" ", args.Skip(1));
@@ -210,13 +220,21 @@ namespace AssistanceApp.Host
 				case "toggle":
 					if (!(Target(args[0]) is Switch toggle))
 						throw new ArgumentException("item " + args[0] + " is not a switch");
-					toggle.IsToggled = !toggle.IsToggled;
+					Toggle(toggle);
 					return;
 				case "row":
 					Row(Target(args[0]), int.Parse(args[1]));
 					return;
+				case "link":
+					if (!int.TryParse(args[0].TrimStart('w'), out var w) || w < 1 || w > webs.Count)
+						throw new ArgumentException("no web view " + args[0] + " on the screen");
+					webViews.Follow(webs[w - 1], int.Parse(args[1]));
+					return;
 				case "back":
 					Back();
+					return;
+				case "up":
+					Up();
 					return;
 				case "answer":
 					var dialog = renderer.Dialogs.LastOrDefault() ?? throw new ArgumentException("no dialog open");
@@ -233,7 +251,7 @@ namespace AssistanceApp.Host
 			{
 				case IButtonController button: button.SendClicked(); return;
 				case Xamarin.Forms.MenuItem menu: ((IMenuItemController)menu).Activate(); return;
-				case Switch s: s.IsToggled = !s.IsToggled; return;
+				case Switch s: Toggle(s); return;
 				case FlyoutPage flyout: flyout.IsPresented = !flyout.IsPresented; return;
 				case Page tab when tab.Parent is TabbedPage tabs: tabs.CurrentPage = tab; return;
 				case Cell cell: Row(cell.Parent, cell.Parent is ListView l ? Cells(l).FindIndex(c => c.cell == cell) : ((TableView)cell.Parent).Root.SelectMany(x => x).ToList().IndexOf(cell)); return;
@@ -253,6 +271,14 @@ namespace AssistanceApp.Host
 				}
 			}
 			throw new ArgumentException("nothing to tap there");
+		}
+
+		/// <summary>Flips a switch; a disabled one does not move.</summary>
+		static void Toggle(Switch toggle)
+		{
+			if (!toggle.IsEnabled)
+				throw new ArgumentException("the switch is disabled");
+			toggle.IsToggled = !toggle.IsToggled;
 		}
 
 		static void Row(object owner, int index)
@@ -300,6 +326,16 @@ namespace AssistanceApp.Host
 				flyout.IsPresented = false;
 			else if (!top.SendBackButtonPressed() && modals.Count > 0)
 				_ = main.Navigation.PopModalAsync();
+		}
+
+		/// <summary>The navigation bar's back arrow: pops the navigation page shown on top, when its bar shows the arrow.</summary>
+		void Up()
+		{
+			var shown = renderer.ShownPages();
+			var nav = renderer.IsOverlay(shown.Last()) ? null : shown.OfType<NavigationPage>().LastOrDefault();
+			if (nav == null || nav.StackDepth < 2 || !NavigationPage.GetHasNavigationBar(nav.CurrentPage) || !NavigationPage.GetHasBackButton(nav.CurrentPage))
+				throw new ArgumentException("no back arrow on the screen");
+			_ = nav.PopAsync();
 		}
 	}
 }

@@ -122,7 +122,7 @@ namespace AssistanceServer
 		}
 	}
 
-	/// <summary>The country-guide pages the app opens in its web view.</summary>
+	/// <summary>The country-guide pages the app opens in its web view; each ends with the link that closes it.</summary>
 	public static class Guide
 	{
 		/// <summary>A country's sections in order, a country's own section replacing the general one of the same number.</summary>
@@ -158,6 +158,6 @@ namespace AssistanceServer
 		}
 
 		static string Html(string title, string body) =>
-			string.Format("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{0}</title></head><body><h1>{0}</h1>{1}</body></html>", WebUtility.HtmlEncode(title), body);
+			string.Format("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{0}</title></head><body><h1>{0}</h1>{1}<p><a href=\"isosassistance://countryguide\">Close</a></p></body></html>", WebUtility.HtmlEncode(title), body);
 	}
 }

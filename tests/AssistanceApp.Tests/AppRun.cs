@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
@@ -89,10 +90,15 @@ namespace AssistanceApp.Tests
 		public static string Run(string phone, params string[] commands) => RunAt(null, phone, commands);
 
 		/// <summary>Like Run, with the app pointed at the given server address instead (e.g. one nobody answers at).</summary>
-		public static string RunAt(string serverUrl, string phone, params string[] commands)
+		public static string RunAt(string serverUrl, string phone, params string[] commands) => Launch(serverUrl, phone, new string[0], commands);
+
+		/// <summary>Like Run, the app started from a tapped notification with the given payload (the stand-in's --push).</summary>
+		public static string RunFromPush(string push, string phone, params string[] commands) => Launch(null, phone, new[] { "--push", push }, commands);
+
+		static string Launch(string serverUrl, string phone, string[] options, string[] commands)
 		{
 			_ = server.Value;
-			var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "AssistanceApp.Host.dll"))
+			var start = new ProcessStartInfo("dotnet", options.Prepend(Path.Combine(AppContext.BaseDirectory, "AssistanceApp.Host.dll")))
 			{
 				RedirectStandardInput = true,
 				RedirectStandardOutput = true,

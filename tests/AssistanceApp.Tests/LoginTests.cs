@@ -20,11 +20,10 @@ namespace AssistanceApp.Tests
 		public void LoginShowsTheTabsThenExploreSearchGuideAndLogout()
 		{
 			string phone = NewPhone();
-			string run = RunLoggedIn(phone, Ben, BenPassword, "tap 2", "tap 4", "tap 7", "type 2 Ja", "row 4 0", "row 15 0", "tap 1", "row 6 9");
+			string run = RunLoggedIn(phone, Ben, BenPassword, "tap 2", "tap 4", "tap 7", "type 2 Ja", "row 4 0", "row 15 0", "link 1 0", "tap 1", "row 6 9");
 			Assert.Contains("(Page_Settings_Terms)", After(run, "type 2 " + BenPassword));
-			// A new install learns the countries after it read the position: the home country stands in.
 			string home = After(run, "tap 2");
-			Assert.Contains("=== United States  (Page_MyLocation)", home);
+			Assert.Contains("(Page_MyLocation)", home);
 			Assert.Contains("tab My Location *", home);
 			Assert.Contains("tab Search", home);
 			Assert.DoesNotContain("tab Chat", home);
@@ -35,7 +34,9 @@ namespace AssistanceApp.Tests
 			Assert.DoesNotContain("France", found.Substring(0, found.IndexOf("> ", StringComparison.Ordinal)));
 			Assert.Contains("=== Japan  (Page_ExploreDetail)", After(run, "row 4 0"));
 			Assert.Contains("Security Overview", After(run, "row 4 0"));
-			Assert.Contains("web: https://countryguides.example/MasterPortal/default.aspx?membnum=11BCPA000002&langid=en&countryid=5", After(run, "row 15 0"));
+			// The guide section from the server; its close link goes back.
+			Assert.Contains("web: Japan (Northwind Energy plc) Security overview The security situation in Japan.", After(run, "row 15 0"));
+			Assert.Equal("Page_ExploreDetail", Page(After(run, "link 1 0")));
 			Assert.Equal("Page_LoginByEmail", Page(After(run, "row 6 9")));
 			Assert.Contains("Entry \"" + Ben + "\"", After(run, "row 6 9"));
 

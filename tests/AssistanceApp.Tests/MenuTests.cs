@@ -122,14 +122,15 @@ namespace AssistanceApp.Tests
 				"row 6 4", "row 7 1", "back", "back",
 				"row 6 5", "row 20 0", "back", "back",
 				"row 6 0", "type 19 2025550199", "tap 23", "answer OK",
-				"tap 3", "answer Call");
+				"wait 4", "tap 3", "answer Call");
 
 			Assert.Contains("=== Settings  (Page_Settings)", After(run, "tap 5"));
 			Assert.Contains("1: Kenya | , | Nairobi", After(run, "row 6 4"));
 			Assert.Contains("(Page_ClinicDetail)", After(run, "row 7 1"));
 			Assert.Contains("web: https://www.assistance.example/help-centre", After(run, "row 20 0"));
 			Assert.Contains("--- dialog: Alert | Your profile has been updated.", After(run, "tap 23"));
-			Assert.Contains("* opened tel:+442079460000", After(run, "answer Call"));
+			// By then the phone has reported its position again, after the first sync brought the countries.
+			Assert.Contains("* opened tel:+442079460100", After(run, "answer Call"));
 			lock (Store.Lock)
 				Assert.Equal("2025550199", Store.Data.Profiles.Single(p => p.IndividualId == "500002").Profile.MobileNumber);
 		}

@@ -1,5 +1,8 @@
 // Stands in for the Vismo location SDK: a phone whose position (with its country) and location permission
-// the start sets, and which keeps the device id, push token and settings the app hands it.
+// the start sets, which keeps the device id, push token and settings the app hands it, and which reports
+// its position while monitoring (when monitoring starts, then every few seconds, and when it moves).
+using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Vismo.Location;
 using Plugin.Vismo.Permissions;
@@ -72,6 +75,12 @@ namespace Plugin.Vismo
 		public bool LocationBasedAlertsEnabled { get; private set; }
 		public bool Monitoring { get; private set; }
 
+		/// <summary>Raised on a worker thread each time the phone reports its position while monitoring.</summary>
+		public event Action Reported;
+		/// <summary>How often a monitoring phone reports.</summary>
+		static readonly TimeSpan ReportEvery = TimeSpan.FromSeconds(3);
+		Timer reporting;
+
 		/// <summary>
 		/// A copy of the current position, or one without a valid position when there is no fix.
 		/// </summary>
@@ -106,13 +115,30 @@ namespace Plugin.Vismo
 		public Task StartMonitoringLocationAsync()
 		{
 			Monitoring = true;
+			if (reporting == null)
+				reporting = new Timer(_ => Report(), null, TimeSpan.Zero, ReportEvery);
 			return Task.CompletedTask;
 		}
 
 		public Task StopMonitoringLocationAsync()
 		{
 			Monitoring = false;
+			reporting?.Dispose();
+			reporting = null;
 			return Task.CompletedTask;
+		}
+
+		/// <summary>The phone is moved there; while monitoring it reports the new position at once.</summary>
+		public void MoveTo(DeviceLocation position)
+		{
+			Position = position;
+			Report();
+		}
+
+		void Report()
+		{
+			if (Monitoring)
+				Reported?.Invoke();
 		}
 
 		public void OnSleep()

@@ -1,9 +1,11 @@
 // Stands in for the Xamarin.Forms.Maps package (only the members the app calls). Map is a plain
 // View that keeps its pins and the region last moved to; no map is drawn. There is no geocoding
-// service here, so an address lookup fails.
+// service here: an address lookup finds the cities of a small list (those the replacement server's
+// data names) that the address names.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Xamarin.Forms.Maps
@@ -77,7 +79,18 @@ namespace Xamarin.Forms.Maps
 
 	public class Geocoder
 	{
+		static readonly Dictionary<string, Position> cities = new Dictionary<string, Position>
+		{
+			["London"] = new Position(51.5074, -0.1278),
+			["Paris"] = new Position(48.8566, 2.3522),
+			["Philadelphia"] = new Position(39.9526, -75.1652),
+			["Singapore"] = new Position(1.3048, 103.8318),
+			["Nairobi"] = new Position(-1.2921, 36.8219),
+			["Johannesburg"] = new Position(-26.2041, 28.0473),
+		};
+
+		/// <summary>The positions of the listed cities that the address names (none for any other address).</summary>
 		public Task<IEnumerable<Position>> GetPositionsForAddressAsync(string address) =>
-			throw new InvalidOperationException("No geocoding service on this phone.");
+			Task.FromResult(cities.Where(c => (address ?? "").IndexOf(c.Key, StringComparison.OrdinalIgnoreCase) >= 0).Select(c => c.Value));
 	}
 }
