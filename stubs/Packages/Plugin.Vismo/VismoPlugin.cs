@@ -1,5 +1,5 @@
 // Stands in for the Vismo location SDK: a phone whose position (with its country) and location permission
-// the start sets, which keeps the device id, push token and settings the app hands it, and which reports
+// the start sets, which takes the device id, push token and settings the app hands it, and which reports
 // its position while monitoring (when monitoring starts, then every few seconds, and when it moves).
 using System;
 using System.Threading;
@@ -70,9 +70,6 @@ namespace Plugin.Vismo
 		public DeviceLocation Position { get; set; }
 
 		public PermissionStatus Permission { get; set; } = PermissionStatus.Always;
-		public int DeviceIdentifier { get; private set; }
-		public string PushToken { get; private set; }
-		public bool LocationBasedAlertsEnabled { get; private set; }
 		public bool Monitoring { get; private set; }
 
 		/// <summary>Raised on a worker thread each time the phone reports its position while monitoring.</summary>
@@ -96,19 +93,16 @@ namespace Plugin.Vismo
 
 		public Task SetDeviceIdentifierAsync(int deviceIdentifier)
 		{
-			DeviceIdentifier = deviceIdentifier;
 			return Task.CompletedTask;
 		}
 
 		public Task SetPushTokenAsync(string pushToken)
 		{
-			PushToken = pushToken;
 			return Task.CompletedTask;
 		}
 
 		public Task SetLocationBasedAlertsEnabled(bool enabled)
 		{
-			LocationBasedAlertsEnabled = enabled;
 			return Task.CompletedTask;
 		}
 

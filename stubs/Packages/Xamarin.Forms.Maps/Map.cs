@@ -1,5 +1,5 @@
 // Stands in for the Xamarin.Forms.Maps package (only the members the app calls). Map is a plain
-// View that keeps its pins and the region last moved to; no map is drawn. There is no geocoding
+// View that keeps its pins; no map is drawn. There is no geocoding
 // service here: an address lookup finds the cities of a small list (those the replacement server's
 // data names) that the address names.
 using System;
@@ -24,37 +24,16 @@ namespace Xamarin.Forms.Maps
 
 	public struct Distance
 	{
-		const double MetersPerMile = 1609.344;
-
-		public Distance(double meters) { Meters = meters; }
-
-		public double Meters { get; }
-
-		public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
+		public static Distance FromMiles(double miles) => new Distance();
 	}
 
 	public sealed class MapSpan
 	{
-		const double EarthRadiusMeters = 6371000;
-
 		public MapSpan(Position center, double latitudeDegrees, double longitudeDegrees)
 		{
-			Center = center;
-			LatitudeDegrees = latitudeDegrees;
-			LongitudeDegrees = longitudeDegrees;
 		}
 
-		public Position Center { get; }
-		public double LatitudeDegrees { get; }
-		public double LongitudeDegrees { get; }
-
-		/// <summary>The span whose height and width are twice the radius around center.</summary>
-		public static MapSpan FromCenterAndRadius(Position center, Distance radius)
-		{
-			var latitudeDegrees = radius.Meters / EarthRadiusMeters * 180 / Math.PI;
-			var longitudeDegrees = latitudeDegrees / Math.Max(Math.Cos(center.Latitude * Math.PI / 180), 1e-6);
-			return new MapSpan(center, 2 * latitudeDegrees, Math.Min(2 * longitudeDegrees, 360));
-		}
+		public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan(center, 0, 0);
 	}
 
 	public class Pin
@@ -68,12 +47,8 @@ namespace Xamarin.Forms.Maps
 	{
 		public bool IsShowingUser { get; set; }
 		public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
-		/// <summary>The region last passed to MoveToRegion.</summary>
-		public MapSpan VisibleRegion { get; private set; }
-
 		public void MoveToRegion(MapSpan mapSpan)
 		{
-			VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
 		}
 	}
 
