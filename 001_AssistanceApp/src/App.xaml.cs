@@ -1130,9 +1130,9 @@ namespace AssistanceApp
             };
             try
             {
-                // Open modals are popped first so the PIN page is the only modal. Any failure is
-                // logged and the PIN page may not appear.
-                foreach (var item in Application.Current.MainPage.Navigation.ModalStack)
+                // Open modals are popped first, over a copy of the stack that each pop changes, so
+                // the PIN page is the only modal. Any failure is logged.
+                foreach (var item in Application.Current.MainPage.Navigation.ModalStack.ToList())
                 {
                     await Current.MainPage.Navigation.PopModalAsync();
                 }

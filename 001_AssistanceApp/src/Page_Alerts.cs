@@ -117,6 +117,7 @@ namespace AssistanceApp
             stack.Padding = new Thickness(10, 0, 10, 0);
 
 
+            stack.Children.Add(AllUnreadBar);
             stack.Children.Add(lblEmptyAlertMsg);
             stack.Children.Add(lblOfflineMsg);
             // At this point alerts still holds the previous load (empty on first show), so the

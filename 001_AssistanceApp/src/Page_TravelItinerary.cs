@@ -186,6 +186,7 @@ namespace AssistanceApp
                 {
                     content,
                     Separator(20),
+                    lblOfflineMsg,
                     lblEmptyTavelItineraryMsg,
                     imgItineraryBar,
                     lvTravelItinerary,

@@ -23,7 +23,7 @@ namespace AssistanceApp.Tests
 			string phone = NewPhone();
 			string run = RunLoggedIn(phone, Anna, AnnaPassword,
 				"tap 2", "location wheninuse", "tap 5", "toggle 6", "sleep", "location always", "resume", "tap 5",
-				"toggle 2", "tap 9", "tap 14", "row 6 0", "back");
+				"toggle 2", "tap 9", "tap 14", "tap 7", "show", "row 8 0", "back", "tap 6");
 
 			// After the terms, the auto emergency popup; "Continue to Settings" opens the alert settings, where
 			// auto emergency check-in needs location always: the overlay lists it until it is allowed.
@@ -44,14 +44,16 @@ namespace AssistanceApp.Tests
 			Assert.False(saved.PushNotificationsOptIn);
 			Assert.False(saved.LocationFinder);
 
-			// The country's alerts, then one alert.
+			// The country's alerts, then one alert: Unread lists it until it is read, All lists it still.
 			string list = After(run, "tap 14");
 			Assert.Equal("Page_Alerts", Page(list));
 			Assert.Contains("Active Alerts for United Kingdom", list);
-			Assert.Contains("0: NOTICE | Large demonstration in central London", list);
-			string detail = After(run, "row 6 0");
+			Assert.Contains("0: NOTICE | Large demonstration in central London", After(run, "show").Split("> row 8 0")[0]);
+			string detail = After(run, "row 8 0");
 			Assert.Equal("Page_AlertDetail", Page(detail));
 			Assert.Contains("web: Expect road closures around Westminster.", detail);
+			Assert.Contains("ListView (0 rows", After(run, "back").Split("> tap 6")[0]);
+			Assert.Contains("0: NOTICE | Large demonstration in central London", After(run, "tap 6"));
 		}
 
 		[Fact]

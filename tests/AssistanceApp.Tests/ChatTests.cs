@@ -1,4 +1,6 @@
 using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static AssistanceApp.Tests.AppRun;
 
@@ -14,8 +16,9 @@ namespace AssistanceApp.Tests
 
 		/// <summary>
 		/// The chat tab's gates (password, security answer, new PIN), a new chat with consent, the
-		/// agent's answer through polling, the end of the chat and its survey; on the next launch
-		/// the PIN gate and the security question changed behind it.
+		/// agent's answer through polling, the end of the chat and, back on the chat list, its survey;
+		/// on the next launch the PIN gate and the security question changed behind it; after 20 idle
+		/// minutes, the PIN on resume over an open page, and the answered survey not offered again.
 		/// </summary>
 		[Fact]
 		public void ChatFromTheGatesThroughTheAgentsAnswerToTheSurvey()
@@ -25,8 +28,8 @@ namespace AssistanceApp.Tests
 				+ "\\\",\\\"surveyId\\\":\\\"SURVEY-" + conversation + "-1\\\"}\"}";
 			string phone = NewPhone();
 			string output = ToChatHome(phone, "tap 6", "tap 4", "type 8 I lost my passport", "tap 9",
-				"@Hello Anna, I can help with that.", "show", "@/end", "show", push, "answer 1",
-				"tap 11", "tap 22", "type 26 Quick and kind", "tap 27");
+				"@Hello Anna, I can help with that.", "show", "@/end", "show", "back", push, "answer 1",
+				"tap 11", "tap 22", "type 26 Quick and kind", "tap 27", "back");
 
 			Assert.Equal("Page_ChatLogin", Page(After(output, "type 3 Travel2024!")));
 			Assert.Contains("What was the name of your first pet?", After(output, "type 3 Rex"));
@@ -41,8 +44,6 @@ namespace AssistanceApp.Tests
 			Assert.Equal("Page_Survey", Page(After(output, "tap 11")));
 			var chat = Store.Data.Conversations.Single(c => c.ConversationId == conversation);
 			Assert.Equal("I lost my passport", chat.Subject);
-			var survey = chat.Surveys.Single();
-			Assert.Equal(("5", "10", "Quick and kind"), (survey.Rating, survey.LikelyToRecommend, survey.Feedback));
 
 			// Next launch: the chat tab asks for the PIN; its "Change Security Question" takes the PIN,
 			// then the question and the answer twice.
@@ -50,6 +51,21 @@ namespace AssistanceApp.Tests
 			Assert.Contains("Enter Security PIN", After(next, "tap 4"));
 			Assert.Equal("Page_SecurityQuestion", Page(After(next, "type 2 2580")));
 			Assert.Contains("Your security question has been changed.", After(next, "answer 1"));
+
+			// 20 idle minutes (the time the chat pages stored on leaving, set back), an alert open: the
+			// agent's message, opened from the tray on resume, asks for the PIN, then shows the chat,
+			// whose answered survey is not offered again; the server keeps the answers.
+			string settings = System.IO.Path.Combine(phone, "Settings.json");
+			var values = JObject.Parse(System.IO.File.ReadAllText(settings));
+			values["Chat_InactivityStartTime"] = JsonConvert.SerializeObject(System.DateTime.UtcNow.AddMinutes(-20));
+			System.IO.File.WriteAllText(settings, values.ToString());
+			string later = Run(phone, "push {\"alert\":\"Rail strike in France\",\"query\":\"9001\"}", "answer View", "sleep",
+				"push {\"alert\":\"Alex wrote\",\"query\":\"{\\\"category\\\":\\\"chatmessage\\\",\\\"conversationId\\\":\\\"" + conversation + "\\\"}\"}", "resume", "type 2 2580");
+			Assert.Contains("Enter Security PIN", After(later, "resume"));
+			Assert.Contains("(Page_Chat)", After(later, "type 2 2580"));
+			Assert.DoesNotContain("Page_Survey", After(later, "type 2 2580"));
+			var survey = chat.Surveys.Single();
+			Assert.Equal((SELLATIA.MobileSDK.Chat.Model.SurveyStatus.Completed, "5", "10", "Quick and kind"), (survey.SurveyStatus, survey.Rating, survey.LikelyToRecommend, survey.Feedback));
 		}
 
 		/// <summary>In a chat, the camera button's "Pick Image" sends the picked photo: the server keeps it, the app says so.</summary>

@@ -27,7 +27,7 @@ namespace AssistanceApp.Tests
 				"tap 1", "row 6 8", "back",
 				"tap 1", "tap 9", "back",
 				"tap 1", "row 6 6", "row 8 2", "answer Call", "back",
-				"tap 1", "row 6 3", "tap 9");
+				"tap 1", "row 6 3", "tap 9", "back", "network off", "tap 1", "row 6 3");
 
 			// Company resources: the membership block and the custom links, which open in the browser.
 			string menu = Steps(run, "tap 1")[0];
@@ -61,6 +61,9 @@ namespace AssistanceApp.Tests
 			string trips = Steps(run, "tap 9")[2];
 			Assert.Contains("Example Air EA301", trips);
 			Assert.DoesNotContain("Hotel Exemple", trips);
+			// Offline, it says its trips are the ones saved on the phone, and when they were.
+			Assert.Matches("\"No network connection\\. Please check your connection and try again\\. Showing the data saved on this device, last updated [^\"]*"
+				+ DateTime.Now.Year + "[^\"]*\\.\"", Steps(run, "row 6 3")[1]);
 		}
 
 		[Fact]

@@ -2183,7 +2183,16 @@ namespace AssistanceApp.Services
             {
                 db.Delete(oldCon, true);
             }
-            db.InsertOrReplaceWithChildren(new Conversation_ORM(conversation));
+            var newCon = new Conversation_ORM(conversation);
+            // An answered survey keeps its stored status: the conversation may hold it as it was
+            // loaded, before the answer.
+            foreach (var survey in newCon.Surveys)
+            {
+                var stored = oldCon?.Surveys.Find(s => s.SurveyId == survey.SurveyId);
+                if (stored != null && stored.SurveyStatus != SurveyStatus.Sent)
+                    survey.SurveyStatus = stored.SurveyStatus;
+            }
+            db.InsertOrReplaceWithChildren(newCon);
         }
 
 
