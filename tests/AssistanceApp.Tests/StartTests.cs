@@ -40,7 +40,7 @@ namespace AssistanceApp.Tests
 			string phone = NewPhone();
 			RunLoggedIn(phone, "anna.traveller@example-travel.com", "Travel2024!", "tap 2", "tap 5", "tap 9", "wait 4", "tap 8", "network off");
 			string offline = Run(phone, "tap 3", "tap 9", "tap 1", "row 6 4", "toggle 7", "network on");
-			Assert.Contains("No data connection. Showing the alerts saved on this device.", After(offline, "tap 9"));
+			Assert.Contains("No data connection. Showing the data saved on this device, last updated", After(offline, "tap 9"));
 			Assert.Contains("0: NOTICE | United Kingdom:Large demonstration in central London", After(offline, "tap 9"));
 			Assert.Contains("[7] switch on (disabled)", After(offline, "row 6 4"));
 			Assert.Contains("! the switch is disabled", After(offline, "toggle 7"));
