@@ -308,4 +308,5 @@ INSERT INTO "AppMessage" ("MessageId", "MessageName", "MessageContent") VALUES
 (277, 'Phrase_UpgradeFailedMessage', 'The upgrade could not be completed. Please log in again.'),
 (278, 'Phrase_UpgradeOffline', 'Please connect to the internet to complete the upgrade.'),
 (279, 'Phrase_UnableToDetectLocation', 'Your location could not be detected.'),
-(280, 'Phrase_LocationOff', 'Location services are turned off. Open Settings to turn them on?');
+(280, 'Phrase_LocationOff', 'Location services are turned off. Open Settings to turn them on?'),
+(281, 'Phrase_ErrorGettingItinerary', 'Your itinerary could not be loaded. Please try again later.');

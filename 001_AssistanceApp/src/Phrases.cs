@@ -384,11 +384,7 @@ namespace AssistanceApp
         /// would need its own key.
         /// </summary>
         public static string Phrase_CachedItineraryData { get { return string.Format(Phrase_CachedData, Xamarin.Forms.DependencyService.Get<IAppService>().ConvertUTCToLocalTimeZone(Service.LocalCache.Settings.LastFullSyncDate)); } }
-        /// <summary>
-        /// Reads the Phrase_CachedData key directly, without formatting. Any {0} in the translation
-        /// is shown as literal text.
-        /// </summary>
-        public static string Phrase_ErrorGettingItinerary { get { return GetString("Phrase_CachedData", ""); } }
+        public static string Phrase_ErrorGettingItinerary { get { return GetString("Phrase_ErrorGettingItinerary", ""); } }
         public static string Phrase_LinkHelpTroubleLog { get { return GetString("Phrase_LinkHelpTroubleLog", ""); } }
         public static string Phrase_Travel_Departs { get { return GetString("Phrase_Travel_Departs", ""); } }
         public static string Phrase_Travel_Arrives { get { return GetString("Phrase_Travel_Arrives", ""); } }
