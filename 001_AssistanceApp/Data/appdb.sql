@@ -1,8 +1,6 @@
--- The database the app ships with, in its plainest form: the tables the app reads but never creates
--- (as their classes in src/Services/ORMMappers declare them), the content types the first sync asks for
--- (2000-01-01 = never synced), the interface languages offered before the first sync (the start matches the
--- phone's language against them), and the English texts of the phrases that have no built-in text in Phrases.cs.
--- Run once on a new database file by AssistanceApp.Services.AppDatabase.Open.
+-- The database the app ships with: the tables the app reads but never creates (as src/Services/ORMMappers
+-- declares them), the content types the first sync asks for (2000-01-01 = never synced), the interface
+-- languages offered before the first sync and the English texts of the phrases without a built-in text.
 CREATE TABLE "AppMessage" ("MessageId" integer, "MessageName" varchar primary key not null, "MessageContent" varchar);
 CREATE TABLE "ContentType" ("ContentType" varchar primary key not null, "UpdateDate" varchar);
 CREATE TABLE "AssistanceCenter" ("CenterID" integer, "CenterName" varchar, "PhoneNumber" varchar);

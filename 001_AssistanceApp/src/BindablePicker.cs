@@ -6,9 +6,8 @@ using Xamarin.Forms;
 namespace AssistanceApp
 {
     /// <summary>
-    /// Picker over a list of objects: each row shows the item's DisplayMemberPath member, and
-    /// SelectedValue is the selected item's SelectedValuePath member. Members may be properties
-    /// or fields.
+    /// Picker over a list of objects: each row shows the item's DisplayMemberPath property, and
+    /// SelectedValue is the selected item's SelectedValuePath property.
     /// </summary>
     public class BindablePicker : Picker
     {
@@ -40,10 +39,7 @@ namespace AssistanceApp
         static object Member(object item, string path)
         {
             if (item == null || string.IsNullOrEmpty(path)) return item;
-            var type = item.GetType();
-            var property = type.GetProperty(path);
-            if (property != null) return property.GetValue(item);
-            return type.GetField(path)?.GetValue(item);
+            return item.GetType().GetProperty(path)?.GetValue(item);
         }
     }
 }

@@ -6,10 +6,8 @@ using Xamarin.Forms;
 namespace AssistanceApp
 {
     /// <summary>
-    /// Shown instead of the home tabs to a user logged in by membership number (CreateAccount),
-    /// who is asked to register an account, and to a user whose profile is incomplete
-    /// (CompleteProfile), who is asked to complete it. Both go on to Page_Register in the matching
-    /// mode; a membership user may instead log in with an existing account.
+    /// Shown instead of the home tabs to a user logged in by membership number (CreateAccount) or
+    /// with an incomplete profile (CompleteProfile); both go on to Page_Register.
     /// </summary>
     public class Page_CreateAnAccountScreen : Page_Base
     {

@@ -3,10 +3,8 @@ using SELLATIA.MobileSDK.Model;
 namespace AssistanceApp
 {
 	/// <summary>
-	/// Root of the "My Location" tab: the country detail page for the country the user is in.
-	/// Page_ExploreDetail shows LocalCache.SelectedLocation, so this page points the selected
-	/// location at the current location's country before the base page reads it: when it is built
-	/// and each time it appears. The country picker on the page still switches it for the visit.
+	/// Root of the "My Location" tab: Page_ExploreDetail for the country the user is in, selected
+	/// before the base page reads it, when built and each time it appears.
 	/// </summary>
 	public class Page_MyLocation : Page_ExploreDetail
 	{
@@ -20,8 +18,7 @@ namespace AssistanceApp
 		}
 
 		/// <summary>
-		/// While no current country is known (a new install learns the countries only in its first
-		/// sync, after the position was read), a selected country stays, else the user's country of
+		/// While no current country is known, a selected country stays, else the country of
 		/// residence stands in; false when neither is known.
 		/// </summary>
 		static bool SelectCurrentCountry()

@@ -140,10 +140,8 @@ namespace SELLATIA.MobileSDK.Chat
 		}
 
 		/// <summary>
-		/// Maps a refused call by the error body {"errorCode", "message"} first, then by status:
-		/// invalid chat session / session codes, then 401/403 (or the authentication codes), then
-		/// missing-parameter and not-found codes; anything else is an HTTPException carrying the
-		/// body's code (E0000000 when there is none). A body code always ends up in ErrorCode.
+		/// Maps a refused call by the body's errorCode, then by status; a body code always ends up in
+		/// ErrorCode.
 		/// </summary>
 		static SELLATIAMobileException ToChatException(ApiException ex)
 		{

@@ -81,6 +81,14 @@ namespace AssistanceServer
 			return user;
 		}
 
+		/// <summary>The caller's conversation of the given id; 404 with the given code when there is none.</summary>
+		ChatConversation Own(Call c, string conversationId, string code)
+		{
+			Caller(c, c.Query("universal_id"));
+			return D.Conversations.FirstOrDefault(x => x.ConversationId == conversationId && x.UniversalId == c.Query("universal_id"))
+				?? throw new Reply(404, code, "Conversation not found");
+		}
+
 		ChatConversation BySession(Call c)
 		{
 			var headers = c.Headers;
@@ -176,10 +184,7 @@ namespace AssistanceServer
 		/// <summary>PUT /conversations: a new session in an existing conversation of the caller.</summary>
 		public object Connect(Call c)
 		{
-			var r = c.Body<ConversationRequest>();
-			Caller(c, c.Query("universal_id"));
-			var conversation = D.Conversations.FirstOrDefault(x => x.ConversationId == r.ConversationId && x.UniversalId == c.Query("universal_id"))
-				?? throw new Reply(404, "E0001251", "Conversation not found");
+			var conversation = Own(c, c.Body<ConversationRequest>().ConversationId, "E0001251");
 			store.Log("CHAT {0}: {1} reconnected", conversation.ConversationId, conversation.VisitorName);
 			NewSession(conversation);
 			return ConversationReply(conversation);
@@ -221,22 +226,19 @@ namespace AssistanceServer
 		/// <summary>GET /conversations/{id}: one conversation with all its events.</summary>
 		public object One(Call c)
 		{
-			Caller(c, c.Query("universal_id"));
-			var conversation = D.Conversations.FirstOrDefault(x => x.ConversationId == c.Path[0] && x.UniversalId == c.Query("universal_id"));
-			return Describe(conversation ?? throw new Reply(404, "E0000008", "Conversation not found"), true);
+			return Describe(Own(c, c.Path[0], "E0000008"), true);
 		}
 
 		/// <summary>POST /messages: the visitor's message in the session's conversation.</summary>
 		public object Send(Call c)
 		{
-			var headers = c.Headers;
 			var conversation = BySession(c);
 			if (conversation.SessionEnded)
 				throw new Reply(410, "E0001353", "The chat session has ended");
 			var text = JObject.Parse(c.Raw ?? "{}")["text"]?.ToString();
 			if (string.IsNullOrEmpty(text))
 				throw new Reply(400, "E0000028", "Message text missing");
-			int.TryParse(headers["X-SEQUENCE"], out var sequence);
+			int.TryParse(c.Headers["X-SEQUENCE"], out var sequence);
 			conversation.Subject ??= text.Length > 60 ? text.Substring(0, 60) : text;
 			Add(conversation, ChatEventType.Message, new ChatMessage { UserId = conversation.UniversalId, ChatMessageSender = "Visitor", SenderName = conversation.VisitorName, Text = text }, true, sequence);
 			store.Log("CHAT {0} #{1} {2}: {3}", conversation.ConversationId, sequence, conversation.VisitorName, text);
@@ -246,9 +248,8 @@ namespace AssistanceServer
 		/// <summary>GET /messages: the events after the sequence number the app already has.</summary>
 		public object Poll(Call c)
 		{
-			var headers = c.Headers;
 			var conversation = BySession(c);
-			if (!int.TryParse(headers["X-MESSAGES-SEQUENCE"], out var after))
+			if (!int.TryParse(c.Headers["X-MESSAGES-SEQUENCE"], out var after))
 				after = -1;
 			// Only the current session's events: a reconnected session does not replay the end of an earlier one.
 			var events = conversation.Events.Where(e => e.Sequence > after && !e.FromVisitor && e.Transcript == conversation.Transcripts.Count - 1)
@@ -260,9 +261,7 @@ namespace AssistanceServer
 		public object Upload(Call c)
 		{
 			var form = c.Form ?? throw new Reply(400, "E0000028", "Multipart form expected");
-			Caller(c, c.Query("universal_id"));
-			var conversation = D.Conversations.FirstOrDefault(x => x.ConversationId == form["conversationId"] && x.UniversalId == c.Query("universal_id"))
-				?? throw new Reply(404, "E0000008", "Conversation not found");
+			var conversation = Own(c, form["conversationId"], "E0000008");
 			var file = form.Files.GetFile("file") ?? throw new Reply(400, "E0000028", "File missing");
 			var name = string.IsNullOrEmpty(form["fileName"]) ? file.FileName : form["fileName"].ToString();
 			using (var kept = new MemoryStream())
@@ -279,9 +278,7 @@ namespace AssistanceServer
 		public object Survey(Call c)
 		{
 			var r = c.Body<SurveyDetail>();
-			Caller(c, c.Query("universal_id"));
-			var conversation = D.Conversations.FirstOrDefault(x => x.ConversationId == r.ConversationId && x.UniversalId == c.Query("universal_id"))
-				?? throw new Reply(404, "E0001251", "Conversation not found");
+			var conversation = Own(c, r.ConversationId, "E0001251");
 			var index = conversation.Surveys.FindIndex(s => s.SurveyId == r.SurveyId);
 			if (index < 0)
 				throw new Reply(404, "E0001251", "Survey not found");

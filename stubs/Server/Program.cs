@@ -1,8 +1,6 @@
 // Replacement server: stands in for the maker's web API and check-in API (<server>/mobile/assistance/),
 // the country-guide pages (<server>/MasterPortal/default.aspx) and the live-chat API
 // (<server>/api/exp), answering from its data file (data.json beside the program).
-//   dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080
-// Lines typed at its console are the chat agent's side (see Chat.AgentLine).
 using System;
 using System.Collections.Generic;
 using System.IO;

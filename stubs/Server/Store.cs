@@ -44,16 +44,16 @@ namespace AssistanceServer
 
 	public class ServerSettings
 	{
-		/// <summary>May be a fraction, to try renewal with a token that expires in seconds (the SDK is told whole minutes and takes five off).</summary>
-		public double DeviceTokenMinutes = 60;
-		public int UserTokenMinutes = 60;
+		/// <summary>May be a fraction, to try renewal with a token that expires in seconds.</summary>
+		public double DeviceTokenMinutes;
+		public int UserTokenMinutes;
 		/// <summary>The SDK takes six hours off a refresh token's life, so this must exceed 360.</summary>
-		public int RefreshTokenMinutes = 10080;
-		public int ResetTokenMinutes = 60;
+		public int RefreshTokenMinutes;
+		public int ResetTokenMinutes;
 		/// <summary>App versions below this one are told to upgrade.</summary>
-		public string MinimumAppVersion = "0.0";
-		public int MinimumPasswordLength = 8;
-		public NotificationSettings DefaultNotificationSettings = new NotificationSettings { PushNotificationsOptIn = true, SendMedical = true, SendSecurity = true };
+		public string MinimumAppVersion;
+		public int MinimumPasswordLength;
+		public NotificationSettings DefaultNotificationSettings;
 	}
 
 	public class Organisation
@@ -68,7 +68,7 @@ namespace AssistanceServer
 		public List<string> ContentLanguages = new List<string>();
 	}
 
-	/// <summary>A login. PasswordHash is what the SDK sends as LoginRequest.password: PasswordHash.CreateClientHash(password, lower-case username), hex without dashes, lower case.</summary>
+	/// <summary>A login; PasswordHash as Store.HashPassword makes it.</summary>
 	public class Account
 	{
 		public string UserName;
@@ -121,8 +121,7 @@ namespace AssistanceServer
 	{
 		public string TimeStamp;
 		public JArray Items = new JArray();
-		/// <summary>Items for a given locale, used instead of Items when the request asks for that locale (for LanguageResource, the
-		/// data file holds only the translated texts; Store merges them over the English ones).</summary>
+		/// <summary>Items for a locale the request asks for (LanguageResource: translations that Store merges over the English texts).</summary>
 		public Dictionary<string, JArray> Locales = new Dictionary<string, JArray>();
 	}
 
@@ -153,7 +152,6 @@ namespace AssistanceServer
 		public JObject Info;
 		public string MembershipNumber;
 		public string LoggedInUser;
-		public int CurrentCountryId;
 		public NotificationSettings NotificationSettings;
 	}
 
@@ -165,7 +163,7 @@ namespace AssistanceServer
 		public DateTime Expires;
 	}
 
-	/// <summary>Loads and saves the data, issues random tokens and computes what the handlers share.</summary>
+	/// <summary>Loads the data, issues random tokens and computes what the handlers share.</summary>
 	public class Store
 	{
 		public ServerData Data;
@@ -183,8 +181,7 @@ namespace AssistanceServer
 			this.console = console;
 			foreach (var alert in Data.Alerts.Where(a => a.DateSort == 0))
 				alert.DateSort = long.Parse(ParseTime(alert.LiveAt).ToString("yyyyMMddHHmmss"));
-			// The language resources: the English texts as the app ships them (its appdb.sql, beside the data file: rows
-			// (id, 'name', 'text')), and each locale's translations in place of those texts, so that every language has the whole set.
+			// The English texts as the app ships them (appdb.sql rows (id, 'name', 'text')), each locale's translations over them.
 			var texts = Data.Content["LanguageResource"];
 			texts.Items = new JArray(Regex.Matches(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dataPath), "appdb.sql")), @"^\((\d+), '((?:[^']|'')*)', '((?:[^']|'')*)'\)", RegexOptions.Multiline)
 				.Select(m => new JObject { ["MessageId"] = int.Parse(m.Groups[1].Value), ["MessageName"] = m.Groups[2].Value.Replace("''", "'"), ["MessageContent"] = m.Groups[3].Value.Replace("''", "'") }));
@@ -251,7 +248,7 @@ namespace AssistanceServer
 		}
 
 		public static bool IsEmail(string text) =>
-			!string.IsNullOrWhiteSpace(text) && System.Text.RegularExpressions.Regex.IsMatch(text.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+			!string.IsNullOrWhiteSpace(text) && Regex.IsMatch(text.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 
 		public CountryRecord CountryAt(double lat, double lon) => Data.Countries.FirstOrDefault(c => c.Contains(lat, lon));
 

@@ -84,7 +84,6 @@ namespace AssistanceServer
 				{
 					device = new DeviceRecord { DeviceId = D.Devices.Count == 0 ? 1001 : D.Devices.Max(d => d.DeviceId) + 1 };
 					D.Devices.Add(device);
-					store.Log("DEVICE {0} registered ({1} {2})", device.DeviceId, r.platform, r.model);
 				}
 				device.CodeChallenge = r.codeChallenge;
 				device.AccessCode = Store.NewToken(16);
@@ -149,7 +148,6 @@ namespace AssistanceServer
 					device.LoggedInUser = user.UserName;
 					device.MembershipNumber = user.MembershipNumber;
 				}
-				store.Log("LOGIN {0} on device {1}", user.UserName, r.deviceId);
 			}
 			return response;
 		}
@@ -188,7 +186,6 @@ namespace AssistanceServer
 				store.RefreshTokens.Remove(r.refreshToken);
 			var device = store.Device(token.DeviceId);
 			device?.LoggedInUser = null;
-			store.Log("LOGOUT {0} on device {1}", token.UserName ?? r.membershipId, token.DeviceId);
 			return new LogoutResponse { Success = true };
 		}
 
@@ -276,7 +273,6 @@ namespace AssistanceServer
 				D.Users.Add(user);
 				SendResetToken(user, "Welcome. Set your password");
 			}
-			store.Log("CREATE LOGIN {0} ({1}): {2}", r.username, r.membershipNumber, status);
 			return new CreateLoginResponse { StatusCode = status };
 		}
 
@@ -345,7 +341,6 @@ namespace AssistanceServer
 			user.PasswordHash = Store.HashPassword(user.UserName, r.plain);
 			// Tokens already issued stay valid: the app sees the new PasswordUpdatedDate on its next credentials check and signs the user out.
 			user.PasswordUpdatedDate = DateTime.UtcNow;
-			store.Log("PASSWORD set for {0}", user.UserName);
 			return new SetPasswordResponse { StatusCode = "OK" };
 		}
 
@@ -435,7 +430,6 @@ namespace AssistanceServer
 			record.UserName = user?.UserName ?? record.UserName;
 			Fill(record.Profile, r.firstName, r.lastName, r.mobileNumberCountryCode, r.mobileNumber, r.emailAddress, r.countryOfResidence, r.optInToLocationTracking);
 			user?.IndividualId = record.IndividualId;
-			store.Log("PROFILE {0} created for {1} {2} ({3})", record.IndividualId, r.firstName, r.lastName, org.MembershipNumber);
 			return new CreateUserProfileResponse { IndividualID = record.IndividualId };
 		}
 
@@ -531,23 +525,15 @@ namespace AssistanceServer
 			return new GetCountryInfoByLocationResponse { CountryID = found?.CountryID.ToString() ?? "" };
 		}
 
-		public object countryAlerts(Call c) => Alerts(c, false);
-
-		public object setCurrentCountryAndGetAlerts(Call c) => Alerts(c, true);
-
-		object Alerts(Call c, bool setCurrent)
+		public object countryAlerts(Call c)
 		{
 			var r = c.Body<CountryAlertRequest>();
 			c.Token();
 			var ids = (r.countries ?? new CountryAlertRequest.Country[0]).Select(x => x.countryId).ToList();
-			var device = store.Device(r.deviceId);
-			if (setCurrent && device != null && ids.Count > 0)
-			{
-				device.CurrentCountryId = ids[0];
-				store.Log("DEVICE {0} now in {1}", device.DeviceId, store.Country(ids[0])?.CountryName ?? ids[0].ToString());
-			}
 			return new CountryAlertResponse { Alerts = store.LiveAlerts().Where(a => ids.Contains(a.CountryID)).ToList() };
 		}
+
+		public object setCurrentCountryAndGetAlerts(Call c) => countryAlerts(c);
 
 		public object getAlert(Call c)
 		{

@@ -4,8 +4,7 @@ using System.IO;
 namespace AssistanceApp.Services
 {
     /// <summary>
-    /// The database the app ships with: Data/appdb.sql (the tables nothing in the code creates, the content
-    /// types to sync and the English phrase texts), run once to make a new database file.
+    /// The database the app ships with: Data/appdb.sql, run once to make a new database file.
     /// </summary>
     public static class AppDatabase
     {
