@@ -13,7 +13,6 @@ using AssistanceApp.Services.Analytics;
 using AssistanceApp.Services.Push;
 using Newtonsoft.Json;
 using Plugin.PushNotification;
-using Plugin.Settings;
 using Xamarin.Forms;
 
 namespace AssistanceApp.Host
@@ -29,7 +28,7 @@ namespace AssistanceApp.Host
 		public static void Install(Phone phone)
 		{
 			Phone = phone;
-			Services.DataFolder = CrossSettings.Folder = phone.DataFolder;
+			Services.DataFolder = phone.DataFolder;
 			DependencyService.RegisterSingleton<IDevice>(Services);
 			DependencyService.RegisterSingleton<ILocalize>(Services);
 			DependencyService.RegisterSingleton<IAppService>(Services);
@@ -42,16 +41,15 @@ namespace AssistanceApp.Host
 			DependencyService.RegisterSingleton<IAnalyticsImplementation>(new NoAnalytics());
 			XLabs.Ioc.Resolver.SetResolver(new XLabs.Ioc.SimpleContainer()
 				.Register<XLabs.Platform.Device.IDevice>(Services.XDevice)
-				.Register<ILocalNotificationService>(Services)
-				.GetResolver());
+				.Register<ILocalNotificationService>(Services));
 
 			// Dialogs, spinner and toasts of the dialog package, and popups over the page beneath.
 			var dialogs = UserDialogs.Instance;
 			phone.Renderer.OtherDialogs = () => dialogs.Dialog is PendingDialog d
-				? new[] { new Dialog { Title = d.Title, Message = d.Message, Choices = d.Buttons.ToList(), Answer = s => Answer(dialogs, d, s) } }
+				? new[] { new Dialog { Title = d.Title, Message = d.Message, Choices = d.Buttons.ToList(), Choose = dialogs.Answer } }
 				: Enumerable.Empty<Dialog>();
 			phone.Renderer.IsOverlay = page => page is Rg.Plugins.Popup.Pages.PopupPage;
-			phone.Screen.Banners = () => new[] { dialogs.IsLoading ? "loading " + dialogs.LoadingTitle : null, dialogs.Toast == null ? null : dialogs.ToastKind + ": " + dialogs.Toast }.Where(b => b != null);
+			phone.Screen.Banners = () => new[] { dialogs.LoadingTitle != null ? "loading " + dialogs.LoadingTitle : null, dialogs.Toast == null ? null : dialogs.ToastKind + ": " + dialogs.Toast }.Where(b => b != null);
 
 			// The jobs the heads ran for the shared code.
 			MessagingCenter.Subscribe<StartSyncTaskMessage>(Services, "StartSyncData", _ =>
@@ -116,7 +114,6 @@ namespace AssistanceApp.Host
 					Longitude = double.Parse(at[1], CultureInfo.InvariantCulture), CountryCode = at[2].ToUpperInvariant(), HasValidPosition = true });
 			};
 			App.AppLaunchState = "Launched";
-			App.PUSH_SILENT_MODE = false;
 		}
 
 		/// <summary>
@@ -127,14 +124,6 @@ namespace AssistanceApp.Host
 		{
 			new PushNotificationService().NotificationPayload = json;
 			App.processingPushNotification = true;
-		}
-
-		static bool Answer(UserDialogsImpl impl, PendingDialog dialog, string answer)
-		{
-			if (!Renderer.Matches(answer, dialog.Buttons.ToList(), out var choice))
-				return false;
-			impl.Answer(choice);
-			return true;
 		}
 
 		/// <summary>Hands a notification to the app; the console waits for its handling (short of a dialog) to end.</summary>

@@ -124,12 +124,8 @@ namespace AssistanceApp.Host
 		public void QuitApplication() { }
 		public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
 
-		public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
-		{
-			NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Medium => 14, NamedSize.Large => 18,
-			NamedSize.Body => 16, NamedSize.Caption => 12, NamedSize.Header => 22, NamedSize.Title => 24,
-			NamedSize.Subtitle => 18, _ => 14
-		};
+		/// <summary>One size for all: no text is measured or drawn here.</summary>
+		public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
 
 		/// <summary>Runs the callback on the UI thread after each interval while it returns true.</summary>
 		public void StartTimer(TimeSpan interval, Func<bool> callback) =>
@@ -164,12 +160,11 @@ namespace AssistanceApp.Host
 		public IResourceDictionary GetSystemResources() => new ResourceDictionary();
 	}
 
-	/// <summary>Application.Properties store, kept for the life of the process.</summary>
+	/// <summary>Application.Properties store: the app never reads them, so none are kept.</summary>
 	class PropertiesStore : IDeserializer
 	{
-		IDictionary<string, object> saved = new Dictionary<string, object>();
-		public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>(saved));
-		public Task SerializePropertiesAsync(IDictionary<string, object> properties) { saved = new Dictionary<string, object>(properties); return Task.CompletedTask; }
+		public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult<IDictionary<string, object>>(new Dictionary<string, object>());
+		public Task SerializePropertiesAsync(IDictionary<string, object> properties) => Task.CompletedTask;
 	}
 
 	/// <summary>A question waiting for the user: a message with its choices.</summary>
@@ -177,8 +172,19 @@ namespace AssistanceApp.Host
 	{
 		public string Title, Message;
 		public List<string> Choices = new List<string>();
-		/// <summary>Receives the chosen choice; returns false if it is not one.</summary>
-		public Func<string, bool> Answer;
+		/// <summary>Receives the chosen choice.</summary>
+		public Action<string> Choose;
+
+		/// <summary>Chooses the choice named by its text (any case) or by its number from 1; false if none is named.</summary>
+		public bool Answer(string answer)
+		{
+			var choice = Choices.FirstOrDefault(c => string.Equals(c.Trim(), answer.Trim(), StringComparison.OrdinalIgnoreCase));
+			if (choice == null && int.TryParse(answer, out var n) && n >= 1 && n <= Choices.Count)
+				choice = Choices[n - 1];
+			if (choice != null)
+				Choose(choice);
+			return choice != null;
+		}
 	}
 
 	/// <summary>
@@ -212,26 +218,14 @@ namespace AssistanceApp.Host
 
 		void Open(Dialog dialog, Action<string> result)
 		{
-			dialog.Answer = answer =>
+			dialog.Choose = choice =>
 			{
-				if (!Matches(answer, dialog.Choices, out var choice))
-					return false;
 				lock (pageDialogs)
 					pageDialogs.Remove(dialog);
 				result(choice);
-				return true;
 			};
 			lock (pageDialogs)
 				pageDialogs.Add(dialog);
-		}
-
-		/// <summary>The choice named by its text (any case) or by its number from 1.</summary>
-		public static bool Matches(string answer, IList<string> choices, out string choice)
-		{
-			choice = choices.FirstOrDefault(c => string.Equals(c.Trim(), answer.Trim(), StringComparison.OrdinalIgnoreCase));
-			if (choice == null && int.TryParse(answer, out var n) && n >= 1 && n <= choices.Count)
-				choice = choices[n - 1];
-			return choice != null;
 		}
 
 		/// <summary>

@@ -56,10 +56,10 @@ namespace AssistanceApp.Host
 		}
 
 		/// <summary>
-		/// Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart;
-		/// returns the settled screen. With a push payload, the app starts from that tapped notification.
+		/// Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart.
+		/// With a push payload, the app starts from that tapped notification.
 		/// </summary>
-		public string Start(string push = null)
+		public void Start(string push = null)
 		{
 			Loop.Invoke(() =>
 			{
@@ -85,7 +85,7 @@ namespace AssistanceApp.Host
 					output.WriteLine(LastScreen = Screen.Render());
 			});
 			watcher = new Timer(_ => PrintIfChanged(false), null, 250, 250);
-			return Settle();
+			Settle();
 		}
 
 		/// <summary>
@@ -93,30 +93,29 @@ namespace AssistanceApp.Host
 		/// Drawing the screen can start work (a web view loads its page), which it also waits for.
 		/// Between commands, a watcher prints any change once the UI thread is quiet.
 		/// </summary>
-		public string Settle()
+		public void Settle()
 		{
 			var until = DateTime.UtcNow.AddSeconds(30);
-			while (true)
+			do
 			{
 				while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until)
 					Thread.Sleep(20);
 				Loop.Invoke(Screen.Render, quiet: true);
-				if (Loop.Idle(Renderer.Dialogs.Count > 0) || DateTime.UtcNow >= until)
-					return PrintIfChanged(true) ?? LastScreen;
 			}
+			while (!Loop.Idle(Renderer.Dialogs.Count > 0) && DateTime.UtcNow < until);
+			PrintIfChanged(true);
 		}
 
-		string PrintIfChanged(bool settled)
+		void PrintIfChanged(bool settled)
 		{
 			lock (printing)
 			{
 				NoteErrors();
 				if (!settled && !Loop.Quiet)
-					return null;
+					return;
 				var screen = Loop.Invoke(Screen.Render);
 				if (screen != LastScreen)
 					output.WriteLine(LastScreen = screen);
-				return screen;
 			}
 		}
 
@@ -127,18 +126,18 @@ namespace AssistanceApp.Host
 			lock (errors)
 				for (; errorsNoted < errors.Count; errorsNoted++)
 				{
-					var e = errors[errorsNoted].Error;
+					var e = errors[errorsNoted];
 					var at = e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
 					Note("error " + e.GetType().Name + ": " + e.Message + (at == null ? "" : " " + at));
 				}
 		}
 
-		/// <summary>Runs one console command and returns the settled screen.</summary>
-		public string Send(string command)
+		/// <summary>Runs one console command, then waits for the app to settle.</summary>
+		public void Send(string command)
 		{
 			var parts = (command ?? "").Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (parts.Length == 0)
-				return LastScreen;
+				return;
 			var verb = parts[0].ToLowerInvariant();
 			try
 			{
@@ -158,7 +157,8 @@ namespace AssistanceApp.Host
 			{
 				Note("! " + e.Message);
 			}
-			return verb == "show" ? LastScreen : Settle();
+			if (verb != "show")
+				Settle();
 		}
 
 		public void Stop() => watcher?.Dispose();

@@ -25,7 +25,6 @@ namespace Acr.UserDialogs
 		internal readonly TaskCompletionSource<string> Result = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 		public string Title { get; internal set; }
 		public string Message { get; internal set; }
-		internal string Cancel;
 		public IReadOnlyList<string> Buttons { get; internal set; }
 	}
 
@@ -38,7 +37,6 @@ namespace Acr.UserDialogs
 
 		/// <summary>Spinner title while a loading spinner is shown (may be ""), null when hidden.</summary>
 		public string LoadingTitle { get; private set; }
-		public bool IsLoading => LoadingTitle != null;
 		/// <summary>Current toast text and its kind ("Error" or "Success"); null once it timed out.</summary>
 		public string Toast { get; private set; }
 		public string ToastKind { get; private set; }
@@ -48,24 +46,15 @@ namespace Acr.UserDialogs
 		/// <summary>Answers the top dialog with one of its Buttons.</summary>
 		public void Answer(string button)
 		{
-			var dialog = Dialog ?? throw new InvalidOperationException("No dialog is pending.");
-			if (!dialog.Buttons.Contains(button))
-				throw new ArgumentException($"'{button}' is not a button of the pending dialog.", nameof(button));
-			Close(dialog, button);
-		}
-
-		void Close(PendingDialog dialog, string button)
-		{
+			var dialog = Dialog;
 			lock (gate)
-				if (!dialogs.Remove(dialog))
-					return;
+				dialogs.Remove(dialog);
 			dialog.Result.TrySetResult(button);
 		}
 
 		public IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true)
 		{
-			if (show)
-				ShowLoading(title);
+			ShowLoading(title);
 			return new Hider(this);
 		}
 
@@ -104,10 +93,10 @@ namespace Acr.UserDialogs
 		public Task AlertAsync(string message, string title, string okText)
 		{
 			var ok = okText ?? "OK";
-			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { ok } }, null);
+			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { ok } });
 		}
 
-		/// <summary>Completes with the chosen button, or with the cancel text when cancelled.</summary>
+		/// <summary>Completes with the chosen button.</summary>
 		public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken, params string[] buttons)
 		{
 			var all = new List<string>();
@@ -116,14 +105,13 @@ namespace Acr.UserDialogs
 			all.AddRange(buttons);
 			if (cancel != null)
 				all.Add(cancel);
-			return Show(new PendingDialog { Title = title, Cancel = cancel, Buttons = all }, cancelToken);
+			return Show(new PendingDialog { Title = title, Buttons = all });
 		}
 
-		Task<string> Show(PendingDialog dialog, CancellationToken? cancelToken)
+		Task<string> Show(PendingDialog dialog)
 		{
 			lock (gate)
 				dialogs.Add(dialog);
-			cancelToken?.Register(() => Close(dialog, dialog.Cancel));
 			return dialog.Result.Task;
 		}
 	}

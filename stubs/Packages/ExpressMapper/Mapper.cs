@@ -35,22 +35,18 @@ namespace ExpressMapper
 
 		public static TN Map<T, TN>(T src)
 		{
-			if (src == null)
-				return default(TN);
 			Dictionary<string, Func<object, object>> custom;
 			lock (members)
 				members.TryGetValue((typeof(T), typeof(TN)), out custom);
 			object result = Activator.CreateInstance<TN>();
 			foreach (var to in typeof(TN).GetProperties())
 			{
-				if (to.GetSetMethod() == null)
-					continue;
-				if (custom != null && custom.TryGetValue(to.Name, out var read))
+				if (custom.TryGetValue(to.Name, out var read))
 					to.SetValue(result, read(src));
 				else
 				{
 					var from = typeof(T).GetProperty(to.Name);
-					if (from?.GetGetMethod() != null)
+					if (from != null)
 						to.SetValue(result, from.GetValue(src));
 				}
 			}

@@ -31,14 +31,14 @@ namespace Microsoft.AppCenter.Crashes
 	public static class Crashes
 	{
 		/// <summary>
-		/// Errors reported, in order, with their properties (null when none were given).
+		/// Errors reported, in order.
 		/// </summary>
-		public static readonly List<(Exception Error, IDictionary<string, string> Properties)> Errors = new List<(Exception, IDictionary<string, string>)>();
+		public static readonly List<Exception> Errors = new List<Exception>();
 
 		public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
 		{
 			lock (Errors)
-				Errors.Add((exception, properties));
+				Errors.Add(exception);
 		}
 	}
 }

@@ -88,8 +88,6 @@ namespace PanCardView
 			if (currentView == null)
 				return;
 			currentView.BindingContext = item;
-			SetLayoutFlags(currentView, AbsoluteLayoutFlags.All);
-			SetLayoutBounds(currentView, new Rectangle(0, 0, 1, 1));
 			Children.Insert(0, currentView);
 		}
 	}

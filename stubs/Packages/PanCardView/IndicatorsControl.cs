@@ -24,15 +24,6 @@ namespace PanCardView.Controls
 		/// <summary>Template of one dot.</summary>
 		public DataTemplate ItemTemplate { get; set; }
 
-		public IndicatorsControl()
-		{
-			Orientation = StackOrientation.Horizontal;
-			HorizontalOptions = LayoutOptions.Center;
-			InputTransparent = true;
-			AbsoluteLayout.SetLayoutFlags(this, AbsoluteLayoutFlags.PositionProportional);
-			AbsoluteLayout.SetLayoutBounds(this, new Rectangle(.5, 1, -1, -1));
-		}
-
 		protected override void OnParentSet()
 		{
 			base.OnParentSet();
@@ -67,18 +58,7 @@ namespace PanCardView.Controls.Styles
 {
 	public static class DefaultIndicatorItemStyles
 	{
-		/// <summary>A round 10-unit white dot.</summary>
-		public static Style DefaultSelectedIndicatorItemStyle { get; } = new Style(typeof(Frame))
-		{
-			Setters =
-			{
-				new Setter { Property = Frame.HasShadowProperty, Value = false },
-				new Setter { Property = Frame.PaddingProperty, Value = new Thickness(0) },
-				new Setter { Property = Frame.CornerRadiusProperty, Value = 5f },
-				new Setter { Property = VisualElement.WidthRequestProperty, Value = 10.0 },
-				new Setter { Property = VisualElement.HeightRequestProperty, Value = 10.0 },
-				new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.White },
-			}
-		};
+		/// <summary>The dot's look: nothing is drawn here, so it sets nothing.</summary>
+		public static Style DefaultSelectedIndicatorItemStyle { get; } = new Style(typeof(Frame));
 	}
 }

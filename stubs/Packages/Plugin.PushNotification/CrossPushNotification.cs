@@ -55,12 +55,11 @@ namespace Plugin.PushNotification
 		public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
 
 		/// <summary>
-		/// Registers and, when there is a token, reports it as the push service does after registration.
+		/// Registers and reports the token, as the push service does after registration.
 		/// </summary>
 		public Task RegisterForPushNotifications()
 		{
-			if (!string.IsNullOrEmpty(Token))
-				OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(Token));
+			OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(Token));
 			return Task.CompletedTask;
 		}
 

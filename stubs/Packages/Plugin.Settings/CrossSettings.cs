@@ -25,12 +25,10 @@ namespace Plugin.Settings
 		static ISettings current;
 
 		/// <summary>
-		/// Where Settings.json is kept; LocalApplicationData unless the start sets it before the first use.
+		/// Settings.json in LocalApplicationData (the phone stand-in points it at the phone's data folder).
 		/// </summary>
-		public static string Folder { get; set; }
-
 		public static ISettings Current => current ?? (current = new FileSettings(Path.Combine(
-			Folder ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Settings.json")));
+			Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Settings.json")));
 	}
 
 	/// <summary>
@@ -72,7 +70,6 @@ namespace Plugin.Settings
 
 		void Save()
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, JsonConvert.SerializeObject(values, Formatting.Indented));
 		}
 

@@ -65,12 +65,11 @@ namespace Plugin.Vismo
 		public bool IsInitialized => true;
 
 		/// <summary>
-		/// Where the phone is; null when it has no fix.
+		/// Where the phone is; a move replaces it.
 		/// </summary>
 		public DeviceLocation Position { get; set; }
 
 		public PermissionStatus Permission { get; set; } = PermissionStatus.Always;
-		public bool Monitoring { get; private set; }
 
 		/// <summary>Raised on a worker thread each time the phone reports its position while monitoring.</summary>
 		public event Action Reported;
@@ -78,14 +77,7 @@ namespace Plugin.Vismo
 		static readonly TimeSpan ReportEvery = TimeSpan.FromSeconds(3);
 		Timer reporting;
 
-		/// <summary>
-		/// A copy of the current position, or one without a valid position when there is no fix.
-		/// </summary>
-		public Task<DeviceLocation> GetPositionAsync(LocationOptions options)
-		{
-			var p = Position;
-			return Task.FromResult(p == null ? new DeviceLocation() : new DeviceLocation { Latitude = p.Latitude, Longitude = p.Longitude, CountryCode = p.CountryCode, HasValidPosition = p.HasValidPosition });
-		}
+		public Task<DeviceLocation> GetPositionAsync(LocationOptions options) => Task.FromResult(Position);
 
 		public Task<PermissionStatus> CheckLocationPermissionStatusAsync() => Task.FromResult(Permission);
 
@@ -108,7 +100,6 @@ namespace Plugin.Vismo
 
 		public Task StartMonitoringLocationAsync()
 		{
-			Monitoring = true;
 			if (reporting == null)
 				reporting = new Timer(_ => Report(), null, TimeSpan.Zero, ReportEvery);
 			return Task.CompletedTask;
@@ -116,7 +107,6 @@ namespace Plugin.Vismo
 
 		public Task StopMonitoringLocationAsync()
 		{
-			Monitoring = false;
 			reporting?.Dispose();
 			reporting = null;
 			return Task.CompletedTask;
@@ -131,7 +121,7 @@ namespace Plugin.Vismo
 
 		void Report()
 		{
-			if (Monitoring)
+			if (reporting != null)
 				Reported?.Invoke();
 		}
 

@@ -1,7 +1,5 @@
-// Stands in for SQLite.Net-PCL: the connection type and attributes the app uses, handed to sqlite-net-pcl.
-// sqlite-net recognises [PrimaryKey] and [AutoIncrement] only by their exact types, so the app maps those
-// two names onto SQLite.PrimaryKeyAttribute/SQLite.AutoIncrementAttribute (global using aliases); Table
-// and Ignore are honoured through inheritance and are declared here.
+// Stands in for SQLite.Net-PCL: the connection type and attributes the app uses, handed to sqlite-net-pcl
+// ([PrimaryKey] and [AutoIncrement] are sqlite-net's own, through the app's global using aliases).
 using System.Collections;
 
 namespace SQLite.Net

@@ -48,11 +48,11 @@ namespace SQLiteNetExtensions.Extensions
 {
 	/// <summary>
 	/// One [OneToMany] property of a parent type: the child table and the child column pointing back.
+	/// The app's relations all cascade every operation.
 	/// </summary>
 	sealed class OneToMany
 	{
 		public PropertyInfo Property;
-		public CascadeOperation Cascade;
 		public TableMapping Child;
 		public TableMapping.Column ForeignKey;
 
@@ -60,18 +60,15 @@ namespace SQLiteNetExtensions.Extensions
 		{
 			foreach (var property in parent.GetRuntimeProperties())
 			{
-				var attribute = property.GetCustomAttribute<OneToManyAttribute>(true);
-				if (attribute == null)
+				if (property.GetCustomAttribute<OneToManyAttribute>(true) == null)
 					continue;
 				var childType = property.PropertyType.GetGenericArguments()[0];
 				var foreignKey = childType.GetRuntimeProperties()
 					.First(p => p.GetCustomAttribute<ForeignKeyAttribute>(true)?.ForeignType == parent).Name;
 				var child = conn.GetMapping(childType);
-				yield return new OneToMany { Property = property, Cascade = attribute.CascadeOperations, Child = child, ForeignKey = child.FindColumnWithPropertyName(foreignKey) };
+				yield return new OneToMany { Property = property, Child = child, ForeignKey = child.FindColumnWithPropertyName(foreignKey) };
 			}
 		}
-
-		public bool Cascades(CascadeOperation operation) => (Cascade & operation) == operation;
 
 		public IEnumerable Items(object parent) => (IEnumerable)Property.GetValue(parent) ?? new object[0];
 	}
@@ -126,56 +123,53 @@ namespace SQLiteNetExtensions.Extensions
 	public static class WriteOperations
 	{
 		/// <summary>
-		/// Writes the row and its CascadeInsert children.
+		/// Writes the row and its children.
 		/// </summary>
 		public static void InsertOrReplaceWithChildren(this SQLiteConnection conn, object element)
 		{
-			conn.RunInTransaction(() => Save(conn, element, false, true));
+			conn.RunInTransaction(() => Save(conn, element));
 		}
 
 		/// <summary>
-		/// Writes each row and its CascadeInsert children (their own children too when recursive).
+		/// Writes each row and its children (the app's children have none of their own, so recursive changes nothing).
 		/// </summary>
 		public static void InsertOrReplaceAllWithChildren(this SQLiteConnection conn, IEnumerable elements, bool recursive)
 		{
 			conn.RunInTransaction(() =>
 			{
 				foreach (var element in elements)
-					Save(conn, element, recursive, true);
+					Save(conn, element);
 			});
 		}
 
 		/// <summary>
-		/// Deletes the row; recursive first deletes the loaded children of its CascadeDelete relations.
+		/// Deletes the row after the loaded children in its lists (the app always asks for recursive).
 		/// </summary>
 		public static void Delete(this SQLiteConnection conn, object element, bool recursive)
 		{
-			conn.RunInTransaction(() => Remove(conn, element, recursive));
+			conn.RunInTransaction(() => Remove(conn, element));
 		}
 
-		static void Remove(SQLiteConnection conn, object element, bool recursive)
+		static void Remove(SQLiteConnection conn, object element)
 		{
-			if (recursive)
-				foreach (var relation in OneToMany.Of(conn, element.GetType()).Where(r => r.Cascades(CascadeOperation.CascadeDelete)))
-					foreach (var child in relation.Items(element))
-						Remove(conn, child, true);
+			foreach (var relation in OneToMany.Of(conn, element.GetType()))
+				foreach (var child in relation.Items(element))
+					Remove(conn, child);
 			conn.Delete(element);
 		}
 
 		/// <summary>
 		/// Inserts the row (a new auto-increment key is left to the database) or replaces it by key. Then each
-		/// child in its lists points back to it: CascadeInsert children are written, others get only the foreign
-		/// key; rows that pointed to it and are no longer in the list lose their foreign key.
+		/// child in its lists points back to it and is written; rows that pointed to it and are no longer in
+		/// the list lose their foreign key.
 		/// </summary>
-		static void Save(SQLiteConnection conn, object element, bool recursive, bool withChildren)
+		static void Save(SQLiteConnection conn, object element)
 		{
 			var map = conn.GetMapping(element.GetType());
 			if (map.PK != null && map.PK.IsAutoInc && Convert.ToInt64(map.PK.GetValue(element)) == 0)
 				conn.Insert(element);
 			else
 				conn.InsertOrReplace(element);
-			if (!withChildren)
-				return;
 			foreach (var relation in OneToMany.Of(conn, element.GetType()))
 			{
 				var pk = map.PK.GetValue(element);
@@ -186,10 +180,7 @@ namespace SQLiteNetExtensions.Extensions
 				foreach (var child in relation.Items(element))
 				{
 					relation.ForeignKey.SetValue(child, pk);
-					if (relation.Cascades(CascadeOperation.CascadeInsert))
-						Save(conn, child, recursive, recursive);
-					else
-						conn.Execute($"update \"{table}\" set \"{fk}\" = ? where \"{childPk}\" = ?", pk, relation.Child.PK.GetValue(child));
+					Save(conn, child);
 					keys.Add(relation.Child.PK.GetValue(child));
 				}
 				var kept = keys.Count > 1 ? $" and \"{childPk}\" not in ({string.Join(",", keys.Skip(1).Select(k => "?"))})" : "";

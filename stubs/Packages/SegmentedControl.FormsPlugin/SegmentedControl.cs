@@ -14,7 +14,7 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 
 	public class SegmentedControl : ContentView
 	{
-		readonly Grid row = new Grid { ColumnSpacing = 0 };
+		readonly Grid row = new Grid();
 		readonly ObservableCollection<SegmentedControlOption> children = new ObservableCollection<SegmentedControlOption>();
 		int selectedSegment;
 
@@ -46,13 +46,11 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 		void Rebuild()
 		{
 			row.Children.Clear();
-			row.ColumnDefinitions.Clear();
 			for (var i = 0; i < children.Count; i++)
 			{
 				var index = i;
-				var button = new Button { Text = children[i].Text, BorderWidth = 1, CornerRadius = 0 };
+				var button = new Button { Text = children[i].Text };
 				button.Clicked += (s, e) => SelectedSegment = index;
-				row.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 				row.Children.Add(button, i, 0);
 			}
 		}

@@ -7,18 +7,14 @@ namespace XLabs.Forms.Controls
 {
 	public class ExtendedLabel : Label
 	{
-		/// <summary>Underlines the text (used for links).</summary>
-		public bool IsUnderline
-		{
-			get => TextDecorations.HasFlag(TextDecorations.Underline);
-			set => TextDecorations = value ? TextDecorations | TextDecorations.Underline : TextDecorations & ~TextDecorations.Underline;
-		}
+		/// <summary>Underlines the text (used for links); kept as a value here, as nothing is drawn.</summary>
+		public bool IsUnderline { get; set; }
 	}
 
 	public class ExtendedEntry : Entry
 	{
 		/// <summary>Native border on or off; cosmetic only, kept as a value here.</summary>
-		public bool HasBorder { get; set; } = true;
+		public bool HasBorder { get; set; }
 	}
 
 	/// <summary>Label whose tap opens NavigateUri (when it is an absolute URI).</summary>

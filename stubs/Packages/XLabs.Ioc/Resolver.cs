@@ -19,8 +19,6 @@ namespace XLabs.Ioc
 			return this;
 		}
 
-		public SimpleContainer GetResolver() => this;
-
 		public T Resolve<T>() where T : class
 		{
 			lock (services)

@@ -27,7 +27,7 @@ namespace XLabs.Platform.Device
 
 	public class PhoneDevice : IDevice
 	{
-		public string Name { get; set; } = "Phone";
+		public string Name { get; set; }
 		public string FirmwareVersion { get; } = "10";
 		public string HardwareVersion { get; } = "Headless";
 		public PhoneDisplay Display { get; } = new PhoneDisplay();
