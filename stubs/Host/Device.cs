@@ -72,8 +72,7 @@ namespace AssistanceApp.Host
 			CrossPushNotification.Current.Token = "push-" + Services.DeviceId;
 			CrossPushNotification.Current.OnTokenRefresh += PushNotificationService.OnTokenRefresh;
 			phone.Commands["push"] = Push;
-			// "network off" takes the phone offline, "network on" brings it back; the phone keeps the state
-			// in its data folder, so the next start is offline too.
+			// "network off" or "on"; kept in the data folder, so the next start is offline too.
 			var network = Path.Combine(phone.DataFolder, "network");
 			Action<string> connect = state => Services.XDevice.Network.Status = state == "off"
 				? XLabs.Platform.Services.NetworkStatus.NotReachable : XLabs.Platform.Services.NetworkStatus.ReachableViaWiFiNetwork;
@@ -83,7 +82,7 @@ namespace AssistanceApp.Host
 				File.WriteAllText(network, state);
 				connect(state);
 			};
-			// "location wheninuse" (or always, denied) sets what the user allowed the app in the phone's settings.
+			// "location wheninuse" (or always, denied): what the user allowed in the phone's settings.
 			phone.Commands["location"] = allowed =>
 			{
 				var status = Enum.Parse<Plugin.Vismo.Permissions.PermissionStatus>(allowed, true);
@@ -102,7 +101,7 @@ namespace AssistanceApp.Host
 					Hand(PushNotificationType.Background, data);
 				tray.Clear();
 			}));
-			// The phone has a location fix, in London (the app expects to know the country it is in).
+			// The phone has a location fix, in London.
 			Plugin.Vismo.VismoPlugin.Current.Position = new Plugin.Vismo.Location.DeviceLocation { Latitude = 51.5074, Longitude = -0.1278, CountryCode = "GB", HasValidPosition = true };
 			// Each report of the location SDK is handed to the app, which reads the position again.
 			Plugin.Vismo.VismoPlugin.Current.Reported += () => phone.Loop.Post(() => _ = Service.LocationService.RefreshLocation(), quiet: true);
@@ -116,10 +115,7 @@ namespace AssistanceApp.Host
 			App.AppLaunchState = "Launched";
 		}
 
-		/// <summary>
-		/// A start from a tapped notification: what a head sets before it loads the app (the payload kept
-		/// where the push service reads it, and the flag the home page reads to open it).
-		/// </summary>
+		/// <summary>A start from a tapped notification: what a head sets before it loads the app.</summary>
 		public static void OpenedFrom(string json)
 		{
 			new PushNotificationService().NotificationPayload = json;
@@ -139,10 +135,7 @@ namespace AssistanceApp.Host
 				});
 		}
 
-		/// <summary>
-		/// A push notification arrives: handed to the app at once in the foreground, else shown in the
-		/// tray and opened on resume.
-		/// </summary>
+		/// <summary>A push arrives: handed to the app in the foreground, else kept in the tray until resume.</summary>
 		static void Push(string json)
 		{
 			var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
@@ -164,7 +157,7 @@ namespace AssistanceApp.Host
 		ILocalNotificationService, IFileUploadService
 	{
 		public string DataFolder;
-		/// <summary>The XLabs device: the stand-in screen; its Network.Status takes the phone offline; its firmware stays an Android version number (the PIN page parses it).</summary>
+		/// <summary>The XLabs device; its firmware stays an Android version number (the PIN page parses it).</summary>
 		public readonly XLabs.Platform.Device.PhoneDevice XDevice = new XLabs.Platform.Device.PhoneDevice { Name = Environment.MachineName };
 		SQLite.Net.SQLiteConnection db;
 
@@ -186,7 +179,6 @@ namespace AssistanceApp.Host
 		public CultureInfo GetCurrentCultureInfo() => CurrentUICulture.Name == "" ? new CultureInfo("en-US") : CurrentUICulture;
 		public void SetLocale(CultureInfo ci) { CurrentCulture = ci; CurrentUICulture = ci; }
 
-		/// <summary>The app's version in four parts, from its assembly.</summary>
 		public string Version => typeof(App).Assembly.GetName().Version.ToString(4);
 		public bool IsBackgrounded => !App.InForeground;
 		public bool IsNotificationEnabled => true;
@@ -223,7 +215,6 @@ namespace AssistanceApp.Host
 		public void Show(string title, string message, string category = "default", Dictionary<string, string> metaData = null, DateTime? when = null) =>
 			Head.Phone.Note("notification (" + category + "): " + title + " | " + message);
 
-		/// <summary>Uploads the file through the chat client, then calls back on the UI thread.</summary>
 		public void UploadFileToServerAsync(string accessToken, string universalId, string conversationID, string fileName, string filePath, Func<string> onSuccess, Func<string> onFailure)
 		{
 			Task.Run(async () =>
@@ -239,7 +230,7 @@ namespace AssistanceApp.Host
 		}
 	}
 
-	/// <summary>Analytics backend: there is no analytics service here, so what the app reports goes nowhere.</summary>
+	/// <summary>Analytics backend: there is no analytics service here.</summary>
 	public sealed class NoAnalytics : IAnalyticsImplementation
 	{
 		public void Initialize(string userId) { }

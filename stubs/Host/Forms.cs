@@ -73,10 +73,7 @@ namespace AssistanceApp.Host
 
 		public void Invoke(Action a) => Invoke(() => { a(); return 0; });
 
-		/// <summary>
-		/// Nothing queued or running for a moment, and no async void method running unless a dialog
-		/// holds it.
-		/// </summary>
+		/// <summary>Quiet, and no async void method running unless a dialog holds it.</summary>
 		public bool Idle(bool waitingForUser) => Quiet && (operations <= 0 || waitingForUser);
 
 		/// <summary>Nothing queued or running for a moment (async work may still be under way).</summary>
@@ -124,10 +121,8 @@ namespace AssistanceApp.Host
 		public void QuitApplication() { }
 		public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
 
-		/// <summary>One size for all: no text is measured or drawn here.</summary>
 		public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
 
-		/// <summary>Runs the callback on the UI thread after each interval while it returns true.</summary>
 		public void StartTimer(TimeSpan interval, Func<bool> callback) =>
 			Task.Delay(interval).ContinueWith(_ => loop.Post(() =>
 			{
@@ -172,7 +167,6 @@ namespace AssistanceApp.Host
 	{
 		public string Title, Message;
 		public List<string> Choices = new List<string>();
-		/// <summary>Receives the chosen choice.</summary>
 		public Action<string> Choose;
 
 		/// <summary>Chooses the choice named by its text (any case) or by its number from 1; false if none is named.</summary>
@@ -260,7 +254,7 @@ namespace AssistanceApp.Host
 				Collect(container.CurrentPage, pages);
 		}
 
-		/// <summary>Sends Disappearing to pages no longer shown, then Appearing to newly shown ones, until nothing changes.</summary>
+		/// <summary>Sends Disappearing to pages no longer shown, then Appearing to newly shown ones.</summary>
 		public void Reconcile()
 		{
 			// A modal pushed or popped from an Appearing handler is left to the next round.
@@ -291,11 +285,7 @@ namespace AssistanceApp.Host
 		}
 	}
 
-	/// <summary>
-	/// What a platform's web view does: shows an HTML source, loads a URL source (or a followed link's
-	/// page) from the network, and for a followed link raises Navigating, then, unless cancelled, loads
-	/// the page and raises Navigated.
-	/// </summary>
+	/// <summary>What a platform's web view does: shows an HTML source, loads a URL source or a followed link's page.</summary>
 	public sealed class WebViews
 	{
 		/// <summary>The page a web view shows: its source's, or a followed link's.</summary>
@@ -358,7 +348,7 @@ namespace AssistanceApp.Host
 			return page;
 		}
 
-		/// <summary>Loads the URL's page in the background (the UI thread counts it as running work), then calls back on the UI thread.</summary>
+		/// <summary>Loads the URL's page in the background (the UI thread counts it as running work).</summary>
 		void Load(Shown page, string url, Action<bool> loaded)
 		{
 			page.Url = url;

@@ -1,5 +1,5 @@
 // Phone stand-in: the entry point. Sets up the headless Forms platform, starts the app as a platform
-// head does, and runs the console commands (typed, piped from a file, or sent by a test).
+// head does, and runs the console commands.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,11 +17,10 @@ namespace AssistanceApp.Host
 		public Renderer Renderer { get; private set; }
 		public Screen Screen { get; private set; }
 		public Application App { get; private set; }
-		/// <summary>Where the device keeps its files (ASSISTANCE_DATA, else LocalApplicationData/AssistanceApp); LocalApplicationData points here.</summary>
 		public string DataFolder { get; }
 		/// <summary>The screen as last printed.</summary>
 		public string LastScreen { get; private set; } = "";
-		/// <summary>Commands added by the device part (push, network, location, move, resume).</summary>
+		/// <summary>Commands added by the device part.</summary>
 		public readonly Dictionary<string, Action<string>> Commands = new Dictionary<string, Action<string>>();
 		readonly TextWriter output = Console.Out;
 		readonly object printing = new object();
@@ -55,10 +54,7 @@ namespace AssistanceApp.Host
 				output.WriteLine("* " + line);
 		}
 
-		/// <summary>
-		/// Starts the app on the UI thread as a platform head does: the device, then new App(), then OnStart.
-		/// With a push payload, the app starts from that tapped notification.
-		/// </summary>
+		/// <summary>Starts the app on the UI thread as a platform head does; a push payload starts it from that notification.</summary>
 		public void Start(string push = null)
 		{
 			Loop.Invoke(() =>
@@ -72,8 +68,7 @@ namespace AssistanceApp.Host
 				// Disappearing and Appearing before the call returns.
 				App.ModalPushed += (s, e) => Renderer.Reconcile();
 				App.ModalPopped += (s, e) => Renderer.Reconcile();
-				// As a platform given a new main page starts a new navigation model, the old modals are
-				// dropped (they get Disappearing when the renderer next works out the shown pages).
+				// A new main page drops the old modals, as a platform's new navigation model does.
 				App.PropertyChanged += (s, e) =>
 				{
 					if (e.PropertyName == nameof(Application.MainPage))
@@ -91,7 +86,6 @@ namespace AssistanceApp.Host
 		/// <summary>
 		/// Waits until the app is idle (or waits for an answer), then prints the screen if it changed.
 		/// Drawing the screen can start work (a web view loads its page), which it also waits for.
-		/// Between commands, a watcher prints any change once the UI thread is quiet.
 		/// </summary>
 		public void Settle()
 		{
@@ -166,7 +160,6 @@ namespace AssistanceApp.Host
 		public static int Main(string[] args)
 		{
 			var phone = new Phone();
-			// "--push JSON" starts the app from a tapped notification with that payload.
 			int push = Array.IndexOf(args, "--push");
 			phone.Start(push >= 0 && push + 1 < args.Length ? args[push + 1] : null);
 			string line;

@@ -1,12 +1,11 @@
 // Phone stand-in: the text screen. Prints the page on top with its controls numbered, and acts on
-// them as a finger would (tap, type, search, pick, toggle, row, link, back, up, answer).
+// them as a finger would.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 namespace AssistanceApp.Host
 {
@@ -18,7 +17,7 @@ namespace AssistanceApp.Host
 		readonly List<WebView> webs = new List<WebView>();
 		readonly WebViews webViews = new WebViews();
 		readonly StringBuilder text = new StringBuilder();
-		/// <summary>Lines for things a renderer would show over the page (loading indicators, toasts); set by the host.</summary>
+		/// <summary>Lines for things a renderer would show over the page (loading indicators, toasts).</summary>
 		public Func<IEnumerable<string>> Banners = () => Enumerable.Empty<string>();
 
 		public Screen(Renderer renderer) => this.renderer = renderer;
@@ -167,7 +166,7 @@ namespace AssistanceApp.Host
 				Texts(child, texts);
 		}
 
-		/// <summary>The controls inside a row (buttons, switches, entries; in a table's rows also tappable views and lists), numbered.</summary>
+		/// <summary>The controls inside a row, numbered.</summary>
 		void Controls(Element e, int depth, bool inTable)
 		{
 			if (e is VisualElement v && !v.IsVisible)
@@ -273,7 +272,6 @@ namespace AssistanceApp.Host
 			throw new ArgumentException("nothing to tap there");
 		}
 
-		/// <summary>Flips a switch; a disabled one does not move.</summary>
 		static void Toggle(Switch toggle)
 		{
 			if (!toggle.IsEnabled)
@@ -328,7 +326,7 @@ namespace AssistanceApp.Host
 				_ = main.Navigation.PopModalAsync();
 		}
 
-		/// <summary>The navigation bar's back arrow: pops the navigation page shown on top, when its bar shows the arrow.</summary>
+		/// <summary>The navigation bar's back arrow.</summary>
 		void Up()
 		{
 			var shown = renderer.ShownPages();

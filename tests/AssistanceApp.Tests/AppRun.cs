@@ -83,13 +83,10 @@ namespace AssistanceApp.Tests
 			return Run(phone, all.ToArray());
 		}
 
-		/// <summary>
-		/// Starts the app on the phone stand-in with the given data folder, sends the commands one
-		/// by one, then quits; returns everything the console printed.
-		/// </summary>
+		/// <summary>Runs the app on the phone with the commands, then quits; returns everything the console printed.</summary>
 		public static string Run(string phone, params string[] commands) => RunAt(null, phone, commands);
 
-		/// <summary>Like Run, with the app pointed at the given server address instead (e.g. one nobody answers at).</summary>
+		/// <summary>Like Run, with the app pointed at the given server address instead.</summary>
 		public static string RunAt(string serverUrl, string phone, params string[] commands) => Launch(serverUrl, phone, new string[0], commands);
 
 		/// <summary>Like Run, the app started from a tapped notification with the given payload (the stand-in's --push).</summary>
@@ -127,9 +124,8 @@ namespace AssistanceApp.Tests
 		}
 
 		/// <summary>
-		/// A command "@LINE" types LINE as the chat agent once the app has settled after the commands
-		/// before it (the host echoes a command only when it reads it), then leaves the app's polling
-		/// (every 2 s) time to fetch what the agent did.
+		/// A command "@LINE" types LINE as the chat agent once the app has settled (the host echoes a
+		/// command only when it reads it), then leaves the app's polling (every 2 s) time to fetch it.
 		/// </summary>
 		static void AgentWhenSettled(Process process, System.Text.StringBuilder output, string line)
 		{

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Flurl.Http;
 using Newtonsoft.Json;
 using SELLATIA.MobileSDK;
-using SELLATIA.MobileSDK.Model;
 using SELLATIA.MobileSDK.Security;
 using Xunit;
 

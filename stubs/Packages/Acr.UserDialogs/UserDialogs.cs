@@ -16,10 +16,7 @@ namespace Acr.UserDialogs
 		public static UserDialogsImpl Instance { get; } = new UserDialogsImpl();
 	}
 
-	/// <summary>
-	/// A modal dialog waiting for an answer. Buttons lists every choice in display order
-	/// (destructive first, cancel last); UserDialogsImpl.Answer takes one of them.
-	/// </summary>
+	/// <summary>A modal dialog waiting for an answer; Buttons in display order.</summary>
 	public class PendingDialog
 	{
 		internal readonly TaskCompletionSource<string> Result = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -28,7 +25,6 @@ namespace Acr.UserDialogs
 		public IReadOnlyList<string> Buttons { get; internal set; }
 	}
 
-	/// <summary>Observable state instead of native dialogs.</summary>
 	public class UserDialogsImpl
 	{
 		readonly object gate = new object();
@@ -96,7 +92,6 @@ namespace Acr.UserDialogs
 			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { ok } });
 		}
 
-		/// <summary>Completes with the chosen button.</summary>
 		public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken, params string[] buttons)
 		{
 			var all = new List<string>();

@@ -30,9 +30,6 @@ namespace Microsoft.AppCenter.Crashes
 {
 	public static class Crashes
 	{
-		/// <summary>
-		/// Errors reported, in order.
-		/// </summary>
 		public static readonly List<Exception> Errors = new List<Exception>();
 
 		public static void TrackError(Exception exception, IDictionary<string, string> properties = null)

@@ -98,25 +98,22 @@ namespace PanCardView
 
 	public class CoverFlowView : CarouselView
 	{
-		/// <summary>How far neighbouring cards peek in; not drawn here (one card at a time).</summary>
 		public double PositionShiftValue { get; set; }
 	}
 }
 
+// These internal types only make the namespaces the app imports exist.
 namespace PanCardView.EventArgs
 {
-	// This internal type only makes the namespace the app imports exist.
 	interface INamespaceAnchor { }
 }
 
 namespace PanCardView.Extensions
 {
-	// This internal type only makes the namespace the app imports exist.
 	interface INamespaceAnchor { }
 }
 
 namespace PanCardView.Processors
 {
-	// This internal type only makes the namespace the app imports exist.
 	interface INamespaceAnchor { }
 }

@@ -21,7 +21,6 @@ namespace PanCardView.Controls
 
 		public Style SelectedIndicatorStyle { get; set; }
 		public Style UnselectedIndicatorStyle { get; set; }
-		/// <summary>Template of one dot.</summary>
 		public DataTemplate ItemTemplate { get; set; }
 
 		protected override void OnParentSet()

@@ -42,9 +42,6 @@ namespace Plugin.Media
 
 	public class PhoneMedia
 	{
-		/// <summary>
-		/// The file the next take or pick returns, then cleared; null when the user cancels.
-		/// </summary>
 		public string NextFile { get; set; }
 
 		public Task<bool> Initialize() => Task.FromResult(true);

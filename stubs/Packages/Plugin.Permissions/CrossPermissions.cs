@@ -30,13 +30,10 @@ namespace Plugin.Permissions
 	}
 
 	/// <summary>
-	/// Answers synchronously (callers block on .Result). A request grants what is not set otherwise.
+	/// Answers synchronously (callers block on .Result).
 	/// </summary>
 	public class PhonePermissions
 	{
-		/// <summary>
-		/// Status per permission as the start sets it; a permission not listed is granted.
-		/// </summary>
 		public Dictionary<Permission, PermissionStatus> Statuses { get; } = new Dictionary<Permission, PermissionStatus>();
 
 		public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission)
@@ -53,9 +50,6 @@ namespace Plugin.Permissions
 			return result;
 		}
 
-		/// <summary>
-		/// There is no settings screen to show.
-		/// </summary>
 		public bool OpenAppSettings() => false;
 	}
 }

@@ -47,16 +47,10 @@ namespace Plugin.PushNotification
 
 	public class PhonePushNotification
 	{
-		/// <summary>
-		/// The token the push service gives this phone; set by the start.
-		/// </summary>
 		public string Token { get; set; }
 
 		public event EventHandler<PushNotificationTokenEventArgs> OnTokenRefresh;
 
-		/// <summary>
-		/// Registers and reports the token, as the push service does after registration.
-		/// </summary>
 		public Task RegisterForPushNotifications()
 		{
 			OnTokenRefresh?.Invoke(this, new PushNotificationTokenEventArgs(Token));

@@ -1,6 +1,5 @@
-// Stands in for the Vismo location SDK: a phone whose position (with its country) and location permission
-// the start sets, which takes the device id, push token and settings the app hands it, and which reports
-// its position while monitoring (when monitoring starts, then every few seconds, and when it moves).
+// Stands in for the Vismo location SDK: a phone whose position and location permission the start sets,
+// and which reports its position while monitoring (at its start, every few seconds, and on a move).
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -64,16 +63,12 @@ namespace Plugin.Vismo
 	{
 		public bool IsInitialized => true;
 
-		/// <summary>
-		/// Where the phone is; a move replaces it.
-		/// </summary>
 		public DeviceLocation Position { get; set; }
 
 		public PermissionStatus Permission { get; set; } = PermissionStatus.Always;
 
 		/// <summary>Raised on a worker thread each time the phone reports its position while monitoring.</summary>
 		public event Action Reported;
-		/// <summary>How often a monitoring phone reports.</summary>
 		static readonly TimeSpan ReportEvery = TimeSpan.FromSeconds(3);
 		Timer reporting;
 
@@ -112,7 +107,6 @@ namespace Plugin.Vismo
 			return Task.CompletedTask;
 		}
 
-		/// <summary>The phone is moved there; while monitoring it reports the new position at once.</summary>
 		public void MoveTo(DeviceLocation position)
 		{
 			Position = position;

@@ -13,9 +13,6 @@ namespace SQLite.Net
 		{
 		}
 
-		/// <summary>
-		/// Inserts each object, replacing the row with the same primary key; returns the number of rows written.
-		/// </summary>
 		public int InsertOrReplaceAll(IEnumerable objects)
 		{
 			return InsertAll(objects, "OR REPLACE");

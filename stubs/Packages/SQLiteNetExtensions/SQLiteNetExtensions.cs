@@ -122,9 +122,6 @@ namespace SQLiteNetExtensions.Extensions
 
 	public static class WriteOperations
 	{
-		/// <summary>
-		/// Writes the row and its children.
-		/// </summary>
 		public static void InsertOrReplaceWithChildren(this SQLiteConnection conn, object element)
 		{
 			conn.RunInTransaction(() => Save(conn, element));

@@ -28,7 +28,6 @@ namespace SegmentedControl.FormsPlugin.Abstractions
 
 		public IList<SegmentedControlOption> Children => children;
 
-		/// <summary>A change raises ValueChanged.</summary>
 		public int SelectedSegment
 		{
 			get => selectedSegment;

@@ -7,13 +7,11 @@ namespace XLabs.Forms.Controls
 {
 	public class ExtendedLabel : Label
 	{
-		/// <summary>Underlines the text (used for links); kept as a value here, as nothing is drawn.</summary>
 		public bool IsUnderline { get; set; }
 	}
 
 	public class ExtendedEntry : Entry
 	{
-		/// <summary>Native border on or off; cosmetic only, kept as a value here.</summary>
 		public bool HasBorder { get; set; }
 	}
 

@@ -1,7 +1,5 @@
 // Stands in for the Xamarin.Forms.Maps package (only the members the app calls). Map is a plain
-// View that keeps its pins; no map is drawn. There is no geocoding
-// service here: an address lookup finds the cities of a small list (those the replacement server's
-// data names) that the address names.
+// View that keeps its pins; no map is drawn. The geocoder knows the cities the server's data names.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -64,7 +62,7 @@ namespace Xamarin.Forms.Maps
 			["Johannesburg"] = new Position(-26.2041, 28.0473),
 		};
 
-		/// <summary>The positions of the listed cities that the address names (none for any other address).</summary>
+		/// <summary>The positions of the listed cities that the address names.</summary>
 		public Task<IEnumerable<Position>> GetPositionsForAddressAsync(string address) =>
 			Task.FromResult(cities.Where(c => (address ?? "").IndexOf(c.Key, StringComparison.OrdinalIgnoreCase) >= 0).Select(c => c.Value));
 	}
