@@ -177,15 +177,14 @@ namespace AssistanceApp.Tests
 			Assert.Equal("E0000600", Assert.Throws<SELLATIAMobileException>(() => Encryption.Decrypt(legacy, Key)).ErrorCode);
 		}
 
-		/// <summary>The PIN and security answer are stored as Settings stores them: self-salted, lower-case hex, "" when unset.</summary>
-		[Theory]
-		[InlineData("2468", "2468", true)]
-		[InlineData("2468", "2469", false)]
-		public void StoredPinMatchesOnlyTheSameEntry(string pin, string entered, bool matches)
+		/// <summary>The PIN and security answer are stored as Settings stores them: self-salted, lower-case hex.</summary>
+		[Fact]
+		public void StoredPinMatchesOnlyTheSameEntry()
 		{
-			var stored = string.IsNullOrEmpty(pin) ? "" : PasswordHash.CreateClientHash(pin, pin).Hash.Replace("-", "").ToLowerInvariant();
+			var stored = PasswordHash.CreateClientHash("2468", "2468").Hash.Replace("-", "").ToLowerInvariant();
 
-			Assert.Equal(matches, PasswordHash.CompareHash(entered, stored));
+			Assert.True(PasswordHash.CompareHash("2468", stored));
+			Assert.False(PasswordHash.CompareHash("2469", stored));
 		}
 	}
 }
