@@ -1,6 +1,4 @@
-// An example caller of the SDKs against the server that ASSISTANCE_SERVER names (the README says how
-// to run it): registers the device, logs in, lists the alerts of two countries, starts a chat, sends
-// a message and prints the chat events that come back until the chat ends.
+// An example caller of the SDKs against the server that ASSISTANCE_SERVER names (see the README).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

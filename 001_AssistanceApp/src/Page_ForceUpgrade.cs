@@ -43,9 +43,6 @@ namespace AssistanceApp
             };
         }
 
-        /// <summary>
-        /// Neither an outside tap nor back closes the popup.
-        /// </summary>
         protected override bool OnBackgroundClicked()
         {
             return false;

@@ -3,8 +3,7 @@ using SELLATIA.MobileSDK.Model;
 namespace AssistanceApp
 {
 	/// <summary>
-	/// Root of the "My Location" tab: Page_ExploreDetail for the country the user is in, selected
-	/// before the base page reads it, when built and each time it appears.
+	/// Root of the "My Location" tab: Page_ExploreDetail for the country the user is in.
 	/// </summary>
 	public class Page_MyLocation : Page_ExploreDetail
 	{

@@ -1,6 +1,5 @@
-// Namespaces that using directives name but that supply no types. An empty declaration only
-// counts inside its own compilation (it leaves nothing in the assembly), so a project that
-// names them must compile this file too.
+// Namespaces that using directives name but that supply no types. An empty declaration leaves
+// nothing in the assembly, so a project that names them must compile this file too.
 namespace SELLATIA.MobileSDK.Common { }
 namespace SELLATIA.MobileSDK.Diagnostics { }
 namespace SELLATIA.MobileSDK.Exceptions { }

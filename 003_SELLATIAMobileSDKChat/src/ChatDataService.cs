@@ -17,8 +17,7 @@ using SELLATIA.MobileSDK.Chat.Model;
 namespace SELLATIA.MobileSDK.Chat
 {
 	/// <summary>
-	/// The chat calls, made through IChatAPIEndpoints. Every request carries
-	/// "Authorization: Bearer &lt;user access token&gt;". A refused call is thrown as a chat
+	/// The chat calls, made through IChatAPIEndpoints. A refused call is thrown as a chat
 	/// SELLATIAMobileException (see ToChatException).
 	/// </summary>
 	public class ChatDataService

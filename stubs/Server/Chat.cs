@@ -1,6 +1,5 @@
-// Replacement server (stands in for the maker's live-chat API under /api/exp): conversations,
-// sessions, numbered chat events, surveys and file uploads. The agent's side is typed at the
-// server's console: a line of text is the agent's message in the current conversation.
+// Replacement server (stands in for the maker's live-chat API under /api/exp). The agent's side is
+// typed at the server's console (AgentLine).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +31,6 @@ namespace AssistanceServer
 		public List<ChatTranscript> Transcripts = new List<ChatTranscript>();
 		public List<ChatEventRecord> Events = new List<ChatEventRecord>();
 		public List<SurveyDetail> Surveys = new List<SurveyDetail>();
-		/// <summary>The files the visitor sent, by name, with their contents.</summary>
 		public Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
 	}
 
@@ -313,7 +311,7 @@ namespace AssistanceServer
 				Current.Surveys.Add(survey);
 				Current.Status = ConversationStatus.SURVEY;
 				store.Log("CHAT {0}: ended, survey offered", Current.ConversationId);
-				// The survey reaches the visitor as a chatsurvey push: printed as the JSON that the phone stand-in's push command takes.
+				// The survey reaches the visitor as a chatsurvey push, printed as the JSON the stand-in's push command takes.
 				var push = string.Format("PUSH to {0}: {1}", Current.VisitorName, JsonConvert.SerializeObject(new
 				{
 					alert = "How did we do? Tell us about your chat.",

@@ -1,6 +1,5 @@
-// Replacement server: stands in for the maker's web API and check-in API (<server>/mobile/assistance/),
-// the country-guide pages (<server>/MasterPortal/default.aspx) and the live-chat API
-// (<server>/api/exp), answering from its data file (data.json beside the program).
+// Replacement server: stands in for the maker's web API, check-in API, country-guide pages and
+// live-chat API, answering from its data file (data.json beside the program).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -147,7 +146,7 @@ namespace AssistanceServer
 				sections = sections.Where(s => s.SectionID == sectionId).ToList();
 			else if (!string.IsNullOrEmpty(q["section"]))
 			{
-				// The SDK's category pages (URLS.CountryGuide*URL): section=medical|security|travel|city; city is what no category holds.
+				// URLS.CountryGuide*URL: city is what no category holds.
 				var category = q["section"].ToString() switch { "medical" => medical, "security" => security, "travel" => travel, _ => null };
 				sections = sections.Skip(1).Where(s => category?.Contains(s.SectionID) ?? !medical.Concat(security).Concat(travel).Contains(s.SectionID)).ToList();
 			}

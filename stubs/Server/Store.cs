@@ -1,6 +1,5 @@
 // Replacement server (stands in for the maker's web API, check-in API, country-guide pages and
-// live-chat API): the data it answers from, loaded from its data file, and the state it keeps
-// while it runs.
+// live-chat API): the data it answers from and the state it keeps while it runs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,7 +49,6 @@ namespace AssistanceServer
 		/// <summary>The SDK takes six hours off a refresh token's life, so this must exceed 360.</summary>
 		public int RefreshTokenMinutes;
 		public int ResetTokenMinutes;
-		/// <summary>App versions below this one are told to upgrade.</summary>
 		public string MinimumAppVersion;
 		public int MinimumPasswordLength;
 		public NotificationSettings DefaultNotificationSettings;
@@ -121,7 +119,7 @@ namespace AssistanceServer
 	{
 		public string TimeStamp;
 		public JArray Items = new JArray();
-		/// <summary>Items for a locale the request asks for (LanguageResource: translations that Store merges over the English texts).</summary>
+		/// <summary>Items by locale; for LanguageResource, translations that Store merges over the English texts.</summary>
 		public Dictionary<string, JArray> Locales = new Dictionary<string, JArray>();
 	}
 

@@ -1,6 +1,5 @@
 // Replacement server (stands in for the maker's web API and check-in API): one public method per
-// endpoint, named as the path after the base address (the part of URLS.WEBAPI_<Name> after
-// "WEBAPI_"). Request and reply shapes are the SDK's own model classes.
+// endpoint, named as URLS.WEBAPI_<Name> after "WEBAPI_", on the SDK's own model classes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -339,7 +338,7 @@ namespace AssistanceServer
 			}
 			store.ResetTokens.Remove(r.resetToken);
 			user.PasswordHash = Store.HashPassword(user.UserName, r.plain);
-			// Tokens already issued stay valid: the app sees the new PasswordUpdatedDate on its next credentials check and signs the user out.
+			// Issued tokens stay valid: the app signs out when it sees the new PasswordUpdatedDate.
 			user.PasswordUpdatedDate = DateTime.UtcNow;
 			return new SetPasswordResponse { StatusCode = "OK" };
 		}
@@ -454,13 +453,10 @@ namespace AssistanceServer
 			return Keep(D.ProfileChangeLogs, r, "PROFILE CHANGE");
 		}
 
-		/// <summary>Numbers and keeps a request; returns its number.</summary>
+		/// <summary>Keeps a request; returns its number.</summary>
 		int Keep(List<JObject> list, object request, string what)
 		{
-			var entry = JObject.FromObject(request);
-			entry["Number"] = list.Count + 1;
-			entry["ReceivedAt"] = DateTime.UtcNow;
-			list.Add(entry);
+			list.Add(JObject.FromObject(request));
 			store.Log("{0} #{1}: {2}", what, list.Count, JsonConvert.SerializeObject(request));
 			return list.Count;
 		}

@@ -3,8 +3,7 @@ using System.Text.RegularExpressions;
 namespace AssistanceApp.Helpers
 {
     /// <summary>
-    /// Format checks for the e-mail and phone fields of the login, registration, profile and help
-    /// pages.
+    /// Format checks for the e-mail and phone fields.
     /// </summary>
     public static class Validation
     {

@@ -19,7 +19,7 @@ namespace SELLATIA.MobileSDK.Model
 		public string Language { get; set; }
 		public Location CurrentLocation { get; set; }
 		/// <summary>
-		/// A new user starts with an empty membership and profile, which the app fills in field by field.
+		/// Empty at first: the app fills them in field by field.
 		/// </summary>
 		public MembershipInfo Membership { get; set; } = new MembershipInfo();
 		public UserProfile Profile { get; set; } = new UserProfile();

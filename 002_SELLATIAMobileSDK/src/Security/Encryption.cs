@@ -66,7 +66,7 @@ namespace SELLATIA.MobileSDK.Security
 
 		/// <summary>
 		/// The legacy form: Base64 of 3DES-ECB cipher text, keyed with the MD5 of the pass key.
-		/// Only decryption is offered; failure throws like Decrypt.
+		/// Failure throws like Decrypt.
 		/// </summary>
 		public static string DecryptWithDesEde(string content, string key)
 		{

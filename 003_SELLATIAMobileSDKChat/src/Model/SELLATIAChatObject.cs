@@ -1,7 +1,7 @@
 namespace SELLATIA.MobileSDK.Chat.Model
 {
 	/// <summary>
-	/// Common base of the chat model objects; it adds no members.
+	/// Common base of the chat model objects.
 	/// </summary>
 	public class SELLATIAChatObject
 	{
