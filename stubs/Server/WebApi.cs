@@ -338,7 +338,9 @@ namespace AssistanceServer
 			}
 			store.ResetTokens.Remove(r.resetToken);
 			user.PasswordHash = Store.HashPassword(user.UserName, r.plain);
-			// Issued tokens stay valid: the app signs out when it sees the new PasswordUpdatedDate.
+			// The user's access tokens are refused from now; a refresh brings the new PasswordUpdatedDate.
+			foreach (var token in store.AccessTokens.Where(t => t.Value.UserName == user.UserName).Select(t => t.Key).ToList())
+				store.AccessTokens.Remove(token);
 			user.PasswordUpdatedDate = DateTime.UtcNow;
 			return new SetPasswordResponse { StatusCode = "OK" };
 		}

@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 using static AssistanceApp.Tests.AppRun;
 
@@ -71,21 +74,39 @@ namespace AssistanceApp.Tests
 			}
 		}
 
+		/// <summary>Another phone's "Forgot password?", then the mailed token's web page sets the password.</summary>
+		static void SetPasswordElsewhere(string email, string password)
+		{
+			Assert.Contains("We have sent you an email", Run(NewPhone(), "row 1 2", "tap 4", "tap 3", "type 1 " + email, "tap 4", "answer 1"));
+			string token;
+			lock (Store.Lock)
+				token = Regex.Match(Store.Outbox.Last(m => m.Contains(email)), "reset token (\\w+)").Groups[1].Value;
+			using (var http = new HttpClient())
+			{
+				var body = new StringContent("{\"resetToken\":\"" + token + "\",\"plain\":\"" + password + "\"}", Encoding.UTF8, "application/json");
+				Assert.Contains("\"OK\"", http.PostAsync(Url + "/mobile/assistance/setPassword", body).Result.Content.ReadAsStringAsync().Result);
+			}
+		}
+
 		[Fact]
 		public void APasswordChangedElsewhereSignsTheUserOut()
 		{
 			string phone = NewPhone();
 			Assert.Contains("Page_MyLocation", After(RunLoggedIn(phone, Ben, BenPassword, "tap 2"), "tap 2"));
-			// The password changes on the web: the session's token is refused on the next call.
-			lock (Store.Lock)
+			SetPasswordElsewhere(Ben, "Northwind2025!");
+			try
 			{
-				Store.Data.Users.Single(u => u.UserName == Ben).PasswordUpdatedDate = DateTime.UtcNow;
-				foreach (var token in Store.AccessTokens.Values.Where(t => t.UserName == Ben))
-					token.Expires = DateTime.UtcNow;
+				// The session's token is refused on the next call; the old password is refused, the new one logs in.
+				string next = Run(phone, "answer 1", "type 2 " + BenPassword, "tap 4", "answer OK", "type 2 Northwind2025!", "tap 4");
+				Assert.Contains("Your credentials have changed or your account is no longer active.", next);
+				Assert.Equal("Page_LoginByEmail", Page(After(next, "answer 1")));
+				Assert.Contains("dialog: Alert | The email address or password is not correct.", After(next, "type 2 " + BenPassword));
+				Assert.Equal("Page_MyLocation", Page(After(next, "tap 4")));
 			}
-			string next = Run(phone);
-			Assert.Contains("Your credentials have changed or your account is no longer active.", next);
-			Assert.Equal("Page_LoginByEmail", Page(next.Substring(next.LastIndexOf("===", StringComparison.Ordinal))));
+			finally
+			{
+				SetPasswordElsewhere(Ben, BenPassword);
+			}
 		}
 	}
 }
