@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 using static AssistanceApp.Tests.AppRun;
 
@@ -46,21 +43,15 @@ namespace AssistanceApp.Tests
 			Assert.Contains("\"Example Travel Ltd\"", After(output, "tap 19"));
 			Assert.Contains("We have sent an email to " + email, output);
 			Assert.Contains("We have sent you an email with a link to reset your password.", After(output, "type 1 " + email));
-			string token;
 			lock (Store.Lock)
 			{
 				var user = Store.User(email);
 				Assert.Equal(("11BCPA000001", true), (user.MembershipNumber, user.OrgConfirmationStatus));
 				Assert.Equal("Zoe", Store.Data.Profiles.Single(p => p.IndividualId == user.IndividualId).Profile.FirstName);
-				token = Regex.Match(Store.Outbox.Last(m => m.Contains(email)), "Reset your password with reset token (\\w+)").Groups[1].Value;
 			}
 
 			// The link in the mail: the user sets a password on the web page, then logs in with it.
-			using (var http = new HttpClient())
-			{
-				var body = new StringContent("{\"resetToken\":\"" + token + "\",\"plain\":\"Zoe2024!pass\"}", Encoding.UTF8, "application/json");
-				Assert.Contains("\"OK\"", http.PostAsync(Url + "/mobile/assistance/setPassword", body).Result.Content.ReadAsStringAsync().Result);
-			}
+			SetPasswordFromMail(email, "Zoe2024!pass");
 			string login = Run(phone, "type 1 " + email, "type 2 Zoe2024!pass", "tap 4");
 			// Home, with the Find Me overlay of the membership on top.
 			Assert.Equal("Page_EnableAutoEmergency", Page(After(login, "tap 4")));

@@ -83,6 +83,19 @@ namespace AssistanceApp.Tests
 			return Run(phone, all.ToArray());
 		}
 
+		/// <summary>The link in the user's last reset mail: the web page sets the password with its token.</summary>
+		public static void SetPasswordFromMail(string email, string password)
+		{
+			string token;
+			lock (Store.Lock)
+				token = Regex.Match(Store.Outbox.Last(m => m.Contains(email)), "Reset your password with reset token (\\w+)").Groups[1].Value;
+			using (var http = new System.Net.Http.HttpClient())
+			{
+				var body = new System.Net.Http.StringContent("{\"resetToken\":\"" + token + "\",\"plain\":\"" + password + "\"}", System.Text.Encoding.UTF8, "application/json");
+				Assert.Contains("\"OK\"", http.PostAsync(Url + "/mobile/assistance/setPassword", body).Result.Content.ReadAsStringAsync().Result);
+			}
+		}
+
 		/// <summary>Runs the app on the phone with the commands, then quits; returns everything the console printed.</summary>
 		public static string Run(string phone, params string[] commands) => RunAt(null, phone, commands);
 

@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 using static AssistanceApp.Tests.AppRun;
 
@@ -78,14 +75,7 @@ namespace AssistanceApp.Tests
 		static void SetPasswordElsewhere(string email, string password)
 		{
 			Assert.Contains("We have sent you an email", Run(NewPhone(), "row 1 2", "tap 4", "tap 3", "type 1 " + email, "tap 4", "answer 1"));
-			string token;
-			lock (Store.Lock)
-				token = Regex.Match(Store.Outbox.Last(m => m.Contains(email)), "reset token (\\w+)").Groups[1].Value;
-			using (var http = new HttpClient())
-			{
-				var body = new StringContent("{\"resetToken\":\"" + token + "\",\"plain\":\"" + password + "\"}", Encoding.UTF8, "application/json");
-				Assert.Contains("\"OK\"", http.PostAsync(Url + "/mobile/assistance/setPassword", body).Result.Content.ReadAsStringAsync().Result);
-			}
+			SetPasswordFromMail(email, password);
 		}
 
 		[Fact]
