@@ -547,14 +547,19 @@ namespace AssistanceApp
 				    companyResourceList.SelectedItem = null;
 
 					// Spaces are removed from ModuleName before it is used as a URI. A null or
-					// empty name gives an empty string, which the Uri constructor rejects with an
-					// exception.
+					// empty name gives an empty string; a name that is not an absolute URI is
+					// ignored and nothing is opened.
 					string moduleName ="";
 					if (selectedItem.ModuleName != null) 
 					{
 						moduleName = selectedItem.ModuleName.Replace(" ", "");
 					}
-			        Device.OpenUri(new Uri(moduleName));
+			        Uri moduleUri;
+			        if (!Uri.TryCreate(moduleName, UriKind.Absolute, out moduleUri))
+			        {
+				        return;
+			        }
+			        Device.OpenUri(moduleUri);
 
 				};
 
