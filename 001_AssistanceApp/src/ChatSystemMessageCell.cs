@@ -67,6 +67,7 @@ namespace AssistanceApp
             if (BindingContext != null && BindingContext is SELLATIA.MobileSDK.Chat.Model.ChatEvent)
             {
                 var currentSelectedEvent = BindingContext as ChatEvent;
+                this.lblLink.IsVisible = false;
 
                 if (currentSelectedEvent.EventType == ChatEventType.Call)
                 {
@@ -92,8 +93,8 @@ namespace AssistanceApp
                     }
                     else
                     {
-                        // Hidden only when a call event has no detail object; a non-call event
-                        // leaves the label unchanged.
+                        // Hidden when a call event has no detail object; every event starts
+                        // with the label hidden.
                         this.lblLink.IsVisible = false;
                     }
                 }
