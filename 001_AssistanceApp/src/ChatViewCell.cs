@@ -155,6 +155,10 @@ namespace AssistanceApp
                     {
                         lblChatMessage.WidthRequest = 80f;
                     }
+                    else
+                    {
+                        lblChatMessage.WidthRequest = -1;
+                    }
 
                     // The callout is a triangle 20 wide and 10 high: for the user its point is at
                     // bottom right (20,10), for agents at bottom left (0,10), matching the bubble
