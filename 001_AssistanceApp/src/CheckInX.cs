@@ -113,6 +113,7 @@ namespace AssistanceApp
 						currentPosition = Newtonsoft.Json.JsonConvert.DeserializeObject<Location>(Newtonsoft.Json.JsonConvert.SerializeObject(currentPosition));
 						currentPosition.Latitude = firstResult.Latitude;
 						currentPosition.Longitude = firstResult.Longitude;
+						gotUserLocation = false;
 					}
 				} catch (Exception ex) {
 
@@ -158,12 +159,13 @@ namespace AssistanceApp
 					// A (0,0) result is treated as a failed fix and goes to the generic alert
 					// without updating the cache, map or gotUserLocation.
 					var loc = await Service.LocationService.GetCurrentLocation(false);
-					currentPosition.Latitude = loc.Latitude;
-					currentPosition.Longitude = loc.Longitude;
 
-					if (currentPosition.Latitude == 0 && currentPosition.Longitude == 0) {
+					if (loc.Latitude == 0 && loc.Longitude == 0) {
 						throw new Exception("ZeroLatLong");
 					}
+
+					currentPosition.Latitude = loc.Latitude;
+					currentPosition.Longitude = loc.Longitude;
 		
 					// The cache is written only after the zero check, so a failed fix never
 					// overwrites the last good location.
