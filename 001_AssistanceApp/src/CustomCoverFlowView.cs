@@ -20,6 +20,8 @@ namespace AssistanceApp
     {
         private event EventHandler click;
 
+        private TapGestureRecognizer tapRecognizer;
+
         public CustomCoverFlowView()
         {
         }
@@ -53,6 +55,10 @@ namespace AssistanceApp
 					{ 
 						click += value;
 
+						if (tapRecognizer != null && GestureRecognizers.Contains(tapRecognizer))
+						{
+							return;
+						}
 						var tap = new TapGestureRecognizer();
 						// Reads click when the tap happens, so it calls whatever handlers are
 						// subscribed at that moment.
@@ -62,8 +68,9 @@ namespace AssistanceApp
 								click(s, e);
 							}
 						};
-						// Each subscription adds its own recognizer to the view.
+						// A single recognizer serves every subscription on the view.
 						GestureRecognizers.Add(tap);
+						tapRecognizer = tap;
 					
 					}
 			}
