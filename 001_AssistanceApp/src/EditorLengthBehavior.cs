@@ -25,7 +25,7 @@ namespace AssistanceApp
 		{
 			Editor entry = (Editor)sender;
 
-			if (entry.Text.Length > MaxLength)
+			if (entry.Text != null && entry.Text.Length > MaxLength)
 			{
 				// Remove the event handler temporarily to prevent a looping event
 				entry.TextChanged -= OnEntryTextChanged;
