@@ -41,10 +41,10 @@ namespace AssistanceApp {
                 }
 
                 if (customData != null) {
+                    customValues = customValues ?? new Dictionary<string, string>();
                     foreach (var item in customData){
-                        // If customValues is null, this throws and the catch below swallows it, so
-                        // nothing is tracked for that call.
-                        customValues.Add(item.Key, item.Value);
+                        // A custom value replaces a device info value with the same key.
+                        customValues[item.Key] = item.Value;
                     }      
                 }
 
@@ -167,8 +167,8 @@ namespace AssistanceApp {
                         DebugLogger.LogDebug_Event(eventSource, item.DebugMessage, item.Created);
                     }
 
-                    // This clears Service.Settings.CachedLog, not the LogCache settings key, so
-                    // SavedLogCache keeps returning the stored list.
+                    // Service.Settings.CachedLog is stored under the same LogCache key, so this
+                    // leaves SavedLogCache null and the stored lines are replayed only once.
                     Service.Settings.CachedLog = null;
                 }
 
@@ -181,8 +181,11 @@ namespace AssistanceApp {
 
             } catch (Exception ex) {
                 // Hack, but we still want to try and log it
-                var eventSource = Service.LocalCache.Settings.DeviceId.ToString();
-                DebugLogger.LogDebug_Event(eventSource, ex.Message);
+                try {
+                    var eventSource = Service.LocalCache.Settings.DeviceId.ToString();
+                    DebugLogger.LogDebug_Event(eventSource, ex.Message);
+                } catch (Exception) {
+                }
             }
 
         }
