@@ -127,11 +127,11 @@ namespace AssistanceApp
                     //update the selected location's country name also? Be careful of nulls
                     if (Service.LocalCache.SelectedLocation != null && Service.LocalCache.SelectedLocation.Country != null)
                     {
-                        // Uses CurrentLocation's country ID rather than the selected location's
-                        // own ID, and then replaces the selected country with the current
-                        // location's country object.
-                        Service.LocalCache.SelectedLocation.Country.CountryName = Service.LocalCache.GetCountry(Service.LocalCache.CurrentLocation.Country.CountryID).CountryName;
-                        Service.LocalCache.SelectedLocation.Country = newCountry;
+                        // Uses the selected location's own country ID and keeps its own country
+                        // object.
+                        Country selectedCountry = Service.LocalCache.SelectedLocation.Country;
+                        selectedCountry.CountryName = Service.LocalCache.GetCountry(selectedCountry.CountryID).CountryName;
+                        Service.LocalCache.SelectedLocation.Country = selectedCountry;
                     }
                 }
                 catch (Exception ex)
