@@ -14,6 +14,7 @@ namespace AssistanceApp
         private CustomButton btnCorrectCompany;
         private CustomButton btnWrongCompany;
         private UserSource isCalledFrom;
+        private bool profileRetryResult;
         private enum ConfirmOrgEnum
         {
             CorrectOrganisation,
@@ -402,8 +403,9 @@ namespace AssistanceApp
             {
                 // Only non-SDK exceptions are retried; SDK exceptions are handled above without a
                 // retry and just make the method report failure.
+                profileRetryResult = false;
                 await RetryConfirmOrg(ex, ConfirmOrgEnum.CeateUserProfile, tryCount, "Confirm Org. - Error on creating profile");
-                resultBool = false;
+                resultBool = profileRetryResult;
             }
 
             return resultBool;
@@ -538,9 +540,9 @@ namespace AssistanceApp
                         await WrongCompany(tryCount);
                         break;
                     case ConfirmOrgEnum.CeateUserProfile:
-                        // The bool returned by the retried profile creation is discarded, so the
-                        // caller only sees the false that is set after this method returns.
-                        await CreateUserProfile(tryCount);
+                        // The bool returned by the retried profile creation is kept so the
+                        // caller can report it after this method returns.
+                        profileRetryResult = await CreateUserProfile(tryCount);
                         break;
                     default:
                         break;
