@@ -19,6 +19,7 @@ namespace AssistanceApp
         User UserDetails { get; set; }
         UserSource UserSourceEnum { get; set; }
         MembershipInfo MembershipDetails { get; set; }
+        string LookedUpMembershipNumber { get; set; }
         bool IsCompleteProfile { get; set; }
         /// <summary>
         /// _isCompleteProfile selects the complete-profile flow. It changes which profile is sent
@@ -319,13 +320,15 @@ namespace AssistanceApp
                 {
                     // Falls back to "en" when there is no current user or the user has no language
                     // set.
-                    MembershipDetails = await Service.SELLATIAMobileClient.Session.GetMembershipInfo(EntryMembdershipID.Text, string.IsNullOrEmpty(CurrentUser?.Language) ? "en" : CurrentUser.Language, Service.LocalCache.CurrentAppVersion);
+                    var lookupNumber = EntryMembdershipID.Text;
+                    MembershipDetails = await Service.SELLATIAMobileClient.Session.GetMembershipInfo(lookupNumber, string.IsNullOrEmpty(CurrentUser?.Language) ? "en" : CurrentUser.Language, Service.LocalCache.CurrentAppVersion);
 
                     // A null result and a service exception both end in the same invalid-number
                     // alert. Neither one is retried.
                     if (MembershipDetails != null)
                     {
                         LblOrganisationName.Text = MembershipDetails.CompanyName;
+                        LookedUpMembershipNumber = lookupNumber;
                         IsOrganisationFound = true;
                         // Redraw switches the bottom section to the organisation confirmation
                         // buttons.
@@ -473,6 +476,13 @@ namespace AssistanceApp
         {
             try
             {
+                // The entered number must match the one whose organisation is shown; otherwise
+                // the lookup runs again for the current entry.
+                if (EntryMembdershipID.Text != LookedUpMembershipNumber)
+                {
+                    BtnMembershipSubmit_Clicked(BtnMembershipSubmit, EventArgs.Empty);
+                    return;
+                }
                 if (!(Service.NetworkService.IsConnected()))
                 {
                     await DisplayAlert(Phrases.Phrase_Alert, Phrases.Phrase_WifiOff, Phrases.Phrase_OK);
@@ -802,8 +812,13 @@ namespace AssistanceApp
             }
             catch (Exception ex)
             {
-                // The retried attempt runs on its own. This call still returns false to its caller
-                // whatever the retry outcome.
+                // The first failure is retried once and the retry outcome is returned to the
+                // caller. A second failure returns false.
+                if (tryCount == 0)
+                {
+                    await DisplayAlert(Phrases.Phrase_Alert, Phrases.Phrase_SomethingWentWrongPleaseTryAgain, Phrases.Phrase_OK);
+                    return await CreateUserProfile(tryCount + 1);
+                }
                 await Retry(ex, EnterYourMIDEnum.CreateUserProfile, tryCount);
                 resultBool = false;
             }
