@@ -83,7 +83,7 @@ namespace AssistanceApp
                 Service.LocalCache.Settings.SaveMembershipNumber = e.Value;
                 if (!e.Value)
                 {
-                    Service.LocalCache.Settings.SavedMembershipNumber = entryMembershipID.Text;
+                    Service.LocalCache.Settings.SavedMembershipNumber = string.Empty;
                 }
             };
 
