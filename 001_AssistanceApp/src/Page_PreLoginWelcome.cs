@@ -34,7 +34,7 @@ namespace AssistanceApp
                 Aspect = Aspect.Fill
             };
 
-            screenSize = Xamarin.Forms.Device.Info.PixelScreenSize;
+            screenSize = Xamarin.Forms.Device.Info.ScaledScreenSize;
 
             carouselView = new CustomCarouselView()
             {
@@ -59,8 +59,8 @@ namespace AssistanceApp
 
         #region Methods
         /// <summary>
-        /// Appends three pages each call; it runs from OnAppearing, so each reappearance adds
-        /// another three.
+        /// Appends three pages each call; OnAppearing calls it only while the list is still
+        /// empty.
         /// </summary>
         void GetData()
         {
@@ -201,7 +201,8 @@ namespace AssistanceApp
 
             ShowNavBar(false);
 
-            GetData();
+            if (lstData.Count == 0)
+                GetData();
 
             await Task.Delay(1500);
 
@@ -235,10 +236,12 @@ namespace AssistanceApp
             };
 
             alertIndicatorsControl.ItemTemplate = new DataTemplate(typeof(IndicatorItemViewTemplate));
-            // Added on each DrawScreen call, so redrawing adds the indicators again.
-            carouselView.Children.Add(alertIndicatorsControl);
+            // Added once; later DrawScreen calls reuse the indicators already present.
+            if (!carouselView.Children.Contains(alertIndicatorsControl))
+                carouselView.Children.Add(alertIndicatorsControl);
+            (carouselView.Parent as Layout<View>)?.Children.Remove(carouselView);
             carouselView.WidthRequest = screenSize.Width;
-            // Sizes come from pixel screen size, not device-independent units.
+            // Sizes come from the scaled screen size in device-independent units.
             carouselView.HeightRequest = screenSize.Height - 20;
 
             // An empty list leaves the carousel without an items source.
