@@ -854,6 +854,7 @@ namespace AssistanceApp
 
                                     // DisplayAlert returns true for the accept button (OK) and
                                     // false for cancel (ForgotPassword).
+                                    UserDialogs.Instance.HideLoading();
                                     var displayResponse = await DisplayAlert(Phrases.Phrase_ImportantMessageHeader, string.Format(Phrases.Phrase_EmailAddressExistsOrForgotPassword, entryRegisterEmail.Text), Phrases.Phrase_OK, Phrases.Phrase_ForgotPassword);
 
                                     if (!displayResponse)
