@@ -373,8 +373,10 @@ namespace AssistanceApp {
                             Service.AnalyticsService.Track_App_Event(Analytics.EventCategory.CATEGORY_Chat, "New PIN Set");
 
                             var user = Service.LocalCache.CurrentUser;
-                            user.Profile.SecurityQuestionText = sq.QuestionText;
-                            user.Profile.SecurityQuestionType = sq.QuestionType;
+                            if (user.Profile != null) {
+                                user.Profile.SecurityQuestionText = sq.QuestionText;
+                                user.Profile.SecurityQuestionType = sq.QuestionType;
+                            }
                             Service.LocalCache.CurrentUser = user;
 
                             Service.AnalyticsService.Track_App_Event(Analytics.EventCategory.CATEGORY_Chat, "Security Question Created");
