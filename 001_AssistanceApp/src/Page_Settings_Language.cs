@@ -229,6 +229,7 @@ namespace AssistanceApp
             catch (Exception ex)
             {
                 // Exceptions are only logged here and are not shown to the user.
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
                 LogManager.ShowDebug("Error on SetInterfaceLanguage {0}", new object[] { ex.ToString() });
             }
         }
