@@ -761,6 +761,7 @@ namespace AssistanceApp
 
                     User userProfile = new User();
                     userProfile.MembershipNumber = CurrentUser.MembershipNumber;
+                    userProfile.Membership = CurrentUser.Membership;
                     userProfile.DeviceId = Service.LocalCache.Settings.DeviceId;
                     userProfile.Model = Service.LocalCache.PhoneModel;
                     userProfile.OsVersion = App.XDevice.FirmwareVersion;
