@@ -532,6 +532,9 @@ namespace AssistanceApp
 				LogManager.LogException(ex, this.PageName + "GetNotificationSettings", null);
 				// Cleared so no previously fetched values are reused after a failed fetch.
 				NotificationSettings = null;
+				// The switches keep their cached values, but toggling them still saves.
+				TurnOffHandlers();
+				TurnOnHandlers();
 				await DisplayAlert(Phrases.Phrase_Alert, Phrases.Phrase_NotificationGetSettingsFailed, Phrases.Phrase_OK);
 			}
 		}
