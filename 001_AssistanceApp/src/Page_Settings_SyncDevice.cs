@@ -119,6 +119,7 @@ namespace AssistanceApp
                 {
                     Service.AnalyticsService.Track_App_Event(EventCategory.CATEGORY_UIAction, "Manual Data Sync Cancel");
                     this.ShowDebug("Sync Cancel Pressed");
+                    MessagingCenter.Send(new StopSyncTaskMessage(), "StopSyncData");
                     btnSyncNow.Text = Phrases.Phrase_SynchronizeNow;
                 }
                 else
