@@ -396,7 +396,7 @@ namespace AssistanceApp
 
                     // The old question type is kept so the code can tell if the profile went from
                     // having a security question to having none.
-                    var currSecurityQuestionType = !string.IsNullOrEmpty(currUser.Profile.SecurityQuestionType)
+                    var currSecurityQuestionType = !string.IsNullOrEmpty(currUser.Profile?.SecurityQuestionType)
                         ? currUser.Profile.SecurityQuestionType
                         : string.Empty;
 
@@ -414,6 +414,7 @@ namespace AssistanceApp
                     // The saved PIN is cleared only when a question existed before and the new
                     // profile has none.
                     if (!string.IsNullOrEmpty(currSecurityQuestionType)
+                        && currUser.Profile != null
                         && string.IsNullOrEmpty(currUser.Profile.SecurityQuestionType))
                     {
                         LocalCache.Settings.SavedPIN = string.Empty;
@@ -918,9 +919,8 @@ namespace AssistanceApp
 
             public static bool IsGoogleConnected()
             {
-                // The TimeSpan is built from 5000 ticks, which is 0.5 milliseconds rather than 5
-                // seconds. The call blocks on Result.
-                return App.XDevice.Network.IsReachable("www.google.com", new TimeSpan(5000)).Result;
+                // The timeout is 5000 milliseconds. The call blocks on Result.
+                return App.XDevice.Network.IsReachable("www.google.com", TimeSpan.FromMilliseconds(5000)).Result;
             }
 
             public static bool IsWifi()
