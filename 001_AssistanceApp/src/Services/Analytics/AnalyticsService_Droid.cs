@@ -53,10 +53,9 @@ namespace AssistanceApp.Services.Analytics
             // UserName is not sent on this path, although slot 1 is defined.
             if (Service.LocalCache.UserLoggedIn == true)
             {
-                // No null guards here: a missing Membership or null number or company name throws,
-                // and the dimensions after it are not set.
-                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_MembershipNumber, Service.LocalCache.CurrentUser.Membership.MembershipNumber.ToLower());
-                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_CompanyName, Service.LocalCache.CurrentUser.Membership.CompanyName.ToLower());
+                // A missing Membership or null number or company name is sent as an empty value.
+                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_MembershipNumber, Service.LocalCache.CurrentUser.Membership?.MembershipNumber?.ToLower() ?? string.Empty);
+                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_CompanyName, Service.LocalCache.CurrentUser.Membership?.CompanyName?.ToLower() ?? string.Empty);
                 GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_HasProfile, Service.LocalCache.UserHasProfile ? "Yes" : "No");
                 GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_TravelTracker, Service.LocalCache.UserHasTravelTacker ? "Yes" : "No");
                 GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_LocationTrackingAvailable, (Service.LocationService.IsAvailable() ? "Yes" : "No"));
@@ -65,7 +64,7 @@ namespace AssistanceApp.Services.Analytics
                 GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_AppPushEnabled, (Service.LocalCache.Settings.LocationBasedAlerts ? "Yes" : "No"));
                 GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_InterfaceLanguage, Service.LocalCache.Settings.CurrentInterfaceLanguage);
                 // Same inverted mapping as AnalyticsService: ChatEnable true gives "No".
-                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_ChatEnabled, (Service.LocalCache.CurrentUser.Membership.ChatEnable ? "No" : "Yes"));
+                GoogleAnalytics.Current.Tracker.SetCustomDimension(CUSTOM_DIMENSION_ChatEnabled, (Service.LocalCache.CurrentUser.Membership?.ChatEnable == true ? "No" : "Yes"));
             }
         }
 
