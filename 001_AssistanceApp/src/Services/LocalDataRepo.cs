@@ -679,6 +679,7 @@ namespace AssistanceApp.Services
 
         public async Task<bool> SynchronizeCountryAlerts()
         {
+            bool alertLockTaken = false;
             try
             {
                 LogManager.ShowDebug("DATASYNC - SynchronizeCountryAlerts Called");
@@ -692,6 +693,7 @@ namespace AssistanceApp.Services
                 }
 
                 await semaphoreSlimSyncAlerts.WaitAsync();
+                alertLockTaken = true;
 
                 if (semaphoreSlimSyncAlerts.CurrentCount > 0)
                     LogManager.ShowDebug("DATASYNC: SynchronizeCountryAlerts: Locking Country Alert Sync");
@@ -787,7 +789,7 @@ namespace AssistanceApp.Services
             }
             finally
             {
-                if (semaphoreSlimSyncAlerts.CurrentCount == 0)
+                if (alertLockTaken)
                 {
                     semaphoreSlimSyncAlerts.Release();
                     LogManager.ShowDebug("SynchronizeCountryAlerts: Released Lock");
@@ -1395,6 +1397,7 @@ namespace AssistanceApp.Services
 
         public async Task<bool> CountryAlertSync(Country country)
         {
+            bool countryAlertLockTaken = false;
             try
             {
                 CountryAlertsError = false;
@@ -1411,6 +1414,7 @@ namespace AssistanceApp.Services
                 }
 
                 await semaphoreSlimSyncAlerts.WaitAsync();
+                countryAlertLockTaken = true;
 
                 if (semaphoreSlimSyncAlerts.CurrentCount > 0)
                     LogManager.ShowDebug("DATASYNC: CountryAlertSync: Locking Country Alert Sync");
@@ -1478,7 +1482,7 @@ namespace AssistanceApp.Services
             }
             finally
             {
-                if (semaphoreSlimSyncAlerts.CurrentCount == 0)
+                if (countryAlertLockTaken)
                     semaphoreSlimSyncAlerts.Release();
             }
 
@@ -2044,7 +2048,7 @@ namespace AssistanceApp.Services
                     LogManager.ShowDebug("LOCALDATAREPO: GET User Profile found profile. Country is: {0}", profile.CountryOfResidence);
                     LogManager.ShowDebug("LOCALDATAREPO: GET User Profile found profile. Modified at: {0}", profile.ModifiedAt);
                     
-                    Service.Settings.CountryOfResidence = Service.LocalCache.GetCountry(profile.CountryOfResidence).CountryCode;
+                    Service.Settings.CountryOfResidence = Service.LocalCache.GetCountry(profile.CountryOfResidence)?.CountryCode;
                     
                     LogManager.ShowDebug("LOCALDATAREPO: Updated Country of Residence to {0}");
 
@@ -2111,7 +2115,7 @@ namespace AssistanceApp.Services
             if (String.IsNullOrEmpty(languageCode))
                 return null;
 
-            Language_ORM l = db.Get<Language_ORM>(t => t.Locale.ToLower() == languageCode.ToLower());
+            Language_ORM l = db.Find<Language_ORM>(t => t.Locale.ToLower() == languageCode.ToLower());
             if (l == null)
                 return null;
 
