@@ -354,6 +354,7 @@ namespace AssistanceApp.Services
 
         public async Task SetDeviceInfo(int deviceId)
         {
+            bool lockTaken = false;
             try
             {
                 // 0 counts as "no device id": nothing is stored and nothing is sent.
@@ -367,6 +368,7 @@ namespace AssistanceApp.Services
                 // Static, so one SetDeviceInfo call at a time across all instances; later callers
                 // wait.
                 await semaSlimSetDeviceInfo.WaitAsync();
+                lockTaken = true;
 
                 if (!CheckIfLocationPluginIsInitialized())
                 {
@@ -385,10 +387,10 @@ namespace AssistanceApp.Services
             finally
             {
                 LogManager.ShowDebug($"{LogPrefix} SETDEVICEINFO: Releasing Lock");
-                // Releases only when the count is 0. The early return for id 0 reaches this
+                // Releases only when this call took the lock. The early return for id 0 reaches this
                 // finally without taking the lock, and this check keeps it from releasing a lock
                 // it never took.
-                if (semaSlimSetDeviceInfo.CurrentCount == 0)
+                if (lockTaken)
                 {
                     semaSlimSetDeviceInfo.Release();
                     LogManager.ShowDebug($"{LogPrefix} SETDEVICEINFO: Released Lock");
