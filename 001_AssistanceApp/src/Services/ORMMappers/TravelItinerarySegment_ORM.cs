@@ -187,14 +187,14 @@ namespace AssistanceApp.Services.ORMMappers
         }
         /// <summary>
         /// A segment counts as done from the day after its end date, or its start date when there
-        /// is no end. An empty end date is not null, so it reaches the parse of EndDate.
+        /// is no end. An empty end date is treated the same as no end.
         /// </summary>
         public bool IsCompleted 
         {
             get
             {
                 // A null StartDate parses to DateTime.MinValue, which counts as completed.
-                if(EndDate == null)
+                if(string.IsNullOrEmpty(EndDate))
                     return Convert.ToDateTime(StartDate).Date <= DateTime.Now.Date.AddDays(-1);
                 else
                     return Convert.ToDateTime(EndDate).Date <= DateTime.Now.Date.AddDays(-1);
