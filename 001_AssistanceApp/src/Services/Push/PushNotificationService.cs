@@ -606,12 +606,14 @@ namespace AssistanceApp.Services.Push
                 LogManager.ShowDebug("PROCESS_AUTO_CHECKIN: ServiceType - {0}",
                     notificationData.ServiceType);
 
-                // Result is ignored; the notification below is sent whatever it returns.
-                UserShouldBeFound(notificationData);
+                // The notification below is sent only when the user should be found.
+                if (!UserShouldBeFound(notificationData))
+                    return;
 
                 if (!UserHasFindMe)
                 {
                     LogManager.ShowDebug("PROCESS_AUTO_CHECKIN: User does not have Find Me");
+                    return;
                 }
 
                 LogManager.ShowDebug("PROCESS_AUTO_CHECKIN: Notifying user");
@@ -649,15 +651,15 @@ namespace AssistanceApp.Services.Push
             LogManager.ShowDebug("PROCESS_PROMPT_TO_CHECK_IN: ServiceType - {0}",
 	            notificationData.ServiceType);
 
-	        UserShouldBeFound(notificationData);
+	        var userShouldBeFound = UserShouldBeFound(notificationData);
 
-	        if (UserHasFindMe)
+	        if (UserHasFindMe && userShouldBeFound)
 	        {
 	            LogManager.ShowDebug("PROCESS_PROMPT_TO_CHECK_IN: User has Find Me");
+	            return;
 	        }
 
-            // Logged and prompted whether or not Find Me is on; the check above changes only the
-            // log.
+            // Reached only when the user is not found automatically.
             LogManager.ShowDebug("PROCESS_PROMPT_TO_CHECK_IN: PROMPTED CHECK IN - User does not have Find Me - So Prompted Checkin");
 
 	        // Short yield before showing UI; the prompt itself is posted to the main thread.
