@@ -77,7 +77,7 @@ namespace AssistanceApp.Services.Analytics
                 Analytics.SetUserProperty(CUSTOM_DIMENSION_ContentLanguage, Service.LocalCache.Settings.CurrentContentLanguage);
                 // Reports "No" when ChatEnable is true and "Yes" when false; any report built on
                 // this dimension reads it that way.
-                Analytics.SetUserProperty(CUSTOM_DIMENSION_ChatEnabled, (Service.LocalCache.CurrentUser.Membership.ChatEnable ? "No" : "Yes"));
+                Analytics.SetUserProperty(CUSTOM_DIMENSION_ChatEnabled, (Service.LocalCache.CurrentUser.Membership?.ChatEnable == true ? "No" : "Yes"));
             }
         }
 
