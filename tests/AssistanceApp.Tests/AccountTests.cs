@@ -82,11 +82,17 @@ namespace AssistanceApp.Tests
 			}
 		}
 
+		/// <summary>Also one typed over the number whose organisation is shown: "Yes, this is correct" looks it up first.</summary>
 		[Fact]
 		public void AnUnknownMembershipNumberShowsTheInvalidNumberAlert()
 		{
-			string output = Steps(null, NewPhone(), Register("Max", NewEmail("unknown-co.example")).Concat(new[] { "tap 19 => Page_EnterYourMID", "type 2 11BCPA999999", "tap 4" }).ToArray());
-			Assert.Contains("--- dialog:  | The Membership number you entered is not valid.", After(output, "tap 4"));
+			string email = NewEmail("unknown-co.example");
+			string output = Steps(null, NewPhone(), Register("Max", email).Concat(new[] { "tap 19 => Page_EnterYourMID", "type 2 11BCPA999999", "tap 4",
+				"answer 1", "type 2 11BCPA000006", "tap 4", "type 2 11BCPA999999", "tap 8" }).ToArray());
+			Assert.Contains("--- dialog:  | The Membership number you entered is not valid.", output.Split("> answer 1\n")[0]);
+			Assert.Contains("--- dialog:  | The Membership number you entered is not valid.", After(output, "tap 8"));
+			lock (Store.Lock)
+				Assert.Null(Store.User(email));
 		}
 
 		[Fact]

@@ -75,7 +75,7 @@ namespace AssistanceApp.Tests
 				"push {\"alert\":\"Trip update\",\"query\":\"{\\\"category\\\":\\\"traveltracker\\\",\\\"notificationId\\\":\\\"7001\\\",\\\"date\\\":\\\"3 June\\\"}\"}", "answer Close",
 				"push {\"alert\":\"Trip message\",\"query\":\"{\\\"category\\\":\\\"traveltracker\\\",\\\"notificationId\\\":\\\"7001\\\",\\\"date\\\":\\\"3 June\\\"}\"}", "answer View", "tap 5",
 				"sleep", heatwave, "resume", "back", heatwave,
-				"push {\"alert\":\"Incident\",\"query\":\"{\\\"category\\\":\\\"incident_prompted_checkin\\\",\\\"alertId\\\":9005}\"}", "answer Yes", "tap 2", "answer OK", "answer 1");
+				"push {\"alert\":\"Incident\",\"query\":\"{\\\"category\\\":\\\"incident_prompted_checkin\\\",\\\"alertId\\\":9005}\"}", "answer Yes", "tap 4", "type 1 Paris", "search 1", "tap 2", "answer OK", "answer 1");
 
 			// A legacy alert push: asked in the foreground, then the alert fetched from the server.
 			Assert.Contains("--- dialog: Notification | Rail strike in France", run);
@@ -99,14 +99,14 @@ namespace AssistanceApp.Tests
 			// The same location alert again is not shown twice.
 			Assert.DoesNotContain("--- dialog", After(run, heatwave).Split("> push")[0]);
 
-			// A prompted check-in: the map, the check-in sent with the position and alert, then the Find Me offer.
+			// A prompted check-in: the map, the check-in sent with the detected position (not a city searched
+			// after it) and the alert, then the Find Me offer.
 			Assert.Equal("Page_CheckInX", Page(After(run, "answer Yes")));
 			Assert.Contains("--- dialog: Alert | You have checked in successfully.", After(run, "tap 2"));
 			lock (Store.Lock)
 			{
 				var checkIn = Store.Data.CheckIns.Last(c => (string)c["deviceId"] == device.ToString());
-				Assert.Equal(9005, (int)checkIn["alertID"]);
-				Assert.Equal(4, (int)checkIn["severityId"]);
+				Assert.Equal((9005, 4, "51.507400"), ((int)checkIn["alertID"], (int)checkIn["severityId"], (string)checkIn["latitude"]));
 			}
 			Assert.Contains("Do you want to turn on Auto Emergency Check-In?", After(run, "answer OK"));
 			Assert.Equal("Page_Settings_PushSettings", Page(After(run, "answer 1")));

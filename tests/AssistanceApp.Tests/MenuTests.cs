@@ -162,8 +162,12 @@ namespace AssistanceApp.Tests
 			Assert.Contains("--- dialog: Alert | Your profile has been updated.", After(run, "tap 23"));
 			// By then the phone has reported its position again, after the first sync brought the countries.
 			Assert.Contains("* opened tel:+442079460100", After(run, "answer Call"));
+			// The location tracking opt-in follows the membership, which tracks.
 			lock (Store.Lock)
-				Assert.Equal("2025550199", Store.Data.Profiles.Single(p => p.IndividualId == "500002").Profile.MobileNumber);
+			{
+				var profile = Store.Data.Profiles.Single(p => p.IndividualId == "500002").Profile;
+				Assert.Equal(("2025550199", true), (profile.MobileNumber, profile.OptInToLocationTracking));
+			}
 		}
 	}
 }
