@@ -1477,7 +1477,7 @@ namespace AssistanceApp
 
         public static string GetCurrentNavigationPageTitle(bool isTabClick = false)
         {
-            int since = 0;
+            int stackCount = 0;
             NavigationPage currentNavigationPage;
             // On a tab click, CurrentPage has already changed, so the tab that was left is read
             // from previousTab.
@@ -1491,11 +1491,11 @@ namespace AssistanceApp
             }
             // Both branches name the top page, e.g. a stack [Page_MyLocation, Page_X] gives
             // "Page_X".
-            since = (currentNavigationPage.Navigation.NavigationStack).Count;
+            stackCount = (currentNavigationPage.Navigation.NavigationStack).Count;
 
-            if (since > 1)
+            if (stackCount > 1)
             {
-                return currentNavigationPage.Navigation.NavigationStack[since - 1].GetType().Name;
+                return currentNavigationPage.Navigation.NavigationStack[stackCount - 1].GetType().Name;
             }
             else
             {

@@ -265,8 +265,8 @@ namespace AssistanceApp
 				MessagingCenter.Send(new GenericTaskMessage(), "RateAppOnStore");
 		    };
 
-		    var appSettings = new ViewCell();
-		    appSettings.View = new StackLayout
+		    var legalLinksFooter = new ViewCell();
+		    legalLinksFooter.View = new StackLayout
 		    {
 			    Orientation = StackOrientation.Vertical,
 				VerticalOptions = LayoutOptions.FillAndExpand,
@@ -429,11 +429,11 @@ namespace AssistanceApp
 			}
 			settingsRows.Add(logout);
 			// The terms and privacy footer is added last so it stays below logout.
-			settingsRows.Add(appSettings);
+			settingsRows.Add(legalLinksFooter);
 
 		    Padding = new Thickness(0, 0, 0, 0);
 
-		    var devicesView = new TableView
+		    var menuTableView = new TableView
 		    {
 			    BackgroundColor = Palette._001,
 				Intent = TableIntent.Menu,
@@ -443,7 +443,7 @@ namespace AssistanceApp
 		    };
 
 
-		    Content = devicesView;
+		    Content = menuTableView;
 		}
 
 	    /// <summary>
@@ -465,8 +465,8 @@ namespace AssistanceApp
 
 		    // With no logo, both the logo and the company name are left out, and only the
 		    // membership number is shown.
-		    var logoShow = Service.LocalCache.CurrentUser.Membership.CompanyLogo;
-			if (!string.IsNullOrEmpty(logoShow))
+		    var companyLogo = Service.LocalCache.CurrentUser.Membership.CompanyLogo;
+			if (!string.IsNullOrEmpty(companyLogo))
 			{
 				var corporationLogoImage = new Image
 				{
@@ -488,7 +488,7 @@ namespace AssistanceApp
 					HorizontalOptions = LayoutOptions.CenterAndExpand,
 				};
 
-				if (!string.IsNullOrEmpty(logoShow))
+				if (!string.IsNullOrEmpty(companyLogo))
 				{
 					stackMembershipImageInfoContainer.Children.Add(corporationLogoImage);
 				}

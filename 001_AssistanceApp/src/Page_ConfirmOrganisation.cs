@@ -203,14 +203,14 @@ namespace AssistanceApp
                                 // login can be prefilled.
                                 Service.LocalCache.Settings.SavedLoginEmail = userDetails.Email;
                                 Service.AnalyticsService.Track_App_Event(Services.Analytics.EventCategory.CATEGORY_UIAction, "Unique Domain - User Registered");
-                                var loaodignNavigation = new NavigationPage(new Page_AccountSuccess(userDetails.Email))
+                                var accountSuccessNavigation = new NavigationPage(new Page_AccountSuccess(userDetails.Email))
                                 {
                                     BarTextColor = Palette._001,
                                     BarBackgroundColor = Palette._004
                                 };
                                 // Replacing MainPage discards this page's navigation stack, so the
                                 // user cannot go back to this screen after registering.
-                                Application.Current.MainPage = loaodignNavigation;
+                                Application.Current.MainPage = accountSuccessNavigation;
                             }
                             else
                             {

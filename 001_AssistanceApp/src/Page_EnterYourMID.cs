@@ -740,8 +740,6 @@ namespace AssistanceApp
                         // instead of continuing.
                         if (error != null)
                         {
-                            var exDelphiFail = error;
-                            var isPNregistered = false;
                             try
                             {
                                 await DisplayAlert(Phrases.Phrase_Alert, Phrases.Phrase_OnlineSupportForProfileDesc, Phrases.Phrase_OK);

@@ -33,16 +33,16 @@ namespace AssistanceApp
 			};
 
 			// For Korean the phrase is cut at "SOS" so the link sits mid-sentence; this assumes
-			// "SOS" occurs once with text on both sides, otherwise foo[1] throws IndexOutOfRange.
+			// "SOS" occurs once with text on both sides, otherwise termsParts[1] throws IndexOutOfRange.
 			if (Service.LocalCache.Settings.CurrentInterfaceLanguage == Constants.LOCALE_KOREA)
 			{
 				lblTermsPart2.IsVisible = true;
 				string[] sep = { "SOS" };
-				var foo = lblTermsPart1.Text.Split(sep, StringSplitOptions.RemoveEmptyEntries);
+				var termsParts = lblTermsPart1.Text.Split(sep, StringSplitOptions.RemoveEmptyEntries);
 				// Split removes the separator, so "SOS" is appended again to keep the first half
 				// intact.
-				lblTermsPart1.Text = Convert.ToString(foo[0]) + "SOS";
-				lblTermsPart2.Text = Convert.ToString(foo[1]);
+				lblTermsPart1.Text = Convert.ToString(termsParts[0]) + "SOS";
+				lblTermsPart2.Text = Convert.ToString(termsParts[1]);
 			}
 			else
 			{

@@ -224,7 +224,7 @@ namespace AssistanceApp
 
                     // The cached individual id is looked up per membership number and passed to
                     // LoginUser alongside the device id prepared just above.
-                    var deviceIdCached = Service.LocalCache.Settings.GetIndividualIdCachedForMembershipId(entryMembershipID.Text);
+                    var individualIdCached = Service.LocalCache.Settings.GetIndividualIdCachedForMembershipId(entryMembershipID.Text);
 
                     // The timer covers only LoginUser. The timed event is sent only on success,
                     // but StopTimer in finally always runs.
@@ -233,7 +233,7 @@ namespace AssistanceApp
                         entryMembershipID.Text,
                         Service.LocalCache.Settings.CurrentInterfaceLanguage,
                         Service.LocalCache.CurrentAppVersion,
-                        deviceIdCached);
+                        individualIdCached);
                     Service.AnalyticsService.Track_AppTimed_Event(EventCategory.CATEGORY_Background, "Login", "By Membership");
 
                     // A membership sign-in clears any saved email sign-in.

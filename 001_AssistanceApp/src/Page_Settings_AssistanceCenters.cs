@@ -44,7 +44,7 @@ namespace AssistanceApp
             };
 
 
-            var item4 = new Label
+            var lblHeader = new Label
             {
                 Text = Phrases.Phrase_AssistanceCenterPageHeader,
                  HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -104,7 +104,7 @@ namespace AssistanceApp
             sl.BackgroundColor = Palette._001;
             sl.Padding = 15;    
             sl.Children.Add(call);
-            sl.Children.Add(item4);
+            sl.Children.Add(lblHeader);
             sl.Children.Add(lvMenu);
 
             Content = SetFloatingButton(sl, false);

@@ -162,8 +162,8 @@ namespace AssistanceApp
 
         CustomButton TCRejectButton()
         {
-            var btnUploadNow = new CustomButton { Text = Phrases.Phrase_Reject, HeightRequest = 36, BorderRadius = 18, BackgroundColor = Colors.ButtonDarkBackgroundColor, WidthRequest = 120, TextColor = Palette._001, FontFamily = "Gotham-Book", FontSize = 16, AutomationId = "btnTCReject" };
-            btnUploadNow.Clicked += async (object sender, EventArgs e) =>
+            var btnReject = new CustomButton { Text = Phrases.Phrase_Reject, HeightRequest = 36, BorderRadius = 18, BackgroundColor = Colors.ButtonDarkBackgroundColor, WidthRequest = 120, TextColor = Palette._001, FontFamily = "Gotham-Book", FontSize = 16, AutomationId = "btnTCReject" };
+            btnReject.Clicked += async (object sender, EventArgs e) =>
             {
                 IsRunning = false;
                 Service.AnalyticsService.Track_App_Event(Services.Analytics.EventCategory.CATEGORY_Background, "Shown Terms", "Rejected");
@@ -178,12 +178,12 @@ namespace AssistanceApp
                 App.ShowLoginPage();
 
             };
-            return btnUploadNow;
+            return btnReject;
         }
         CustomButton TCAcceptButton()
         {
-            var btnUploadNow = new CustomButton { Text = Phrases.Phrase_Accept, HeightRequest = 36, BorderRadius = 18, BackgroundColor = Colors.ButtonDarkBackgroundColor, WidthRequest = 120, TextColor = Palette._001, FontFamily = "Gotham-Book", FontSize = 16, AutomationId = "btnTCAccept" };
-            btnUploadNow.Clicked += async (object sender, EventArgs e) =>
+            var btnAccept = new CustomButton { Text = Phrases.Phrase_Accept, HeightRequest = 36, BorderRadius = 18, BackgroundColor = Colors.ButtonDarkBackgroundColor, WidthRequest = 120, TextColor = Palette._001, FontFamily = "Gotham-Book", FontSize = 16, AutomationId = "btnTCAccept" };
+            btnAccept.Clicked += async (object sender, EventArgs e) =>
             {
                 IsRunning = false;
                 Service.AnalyticsService.Track_App_Event(Services.Analytics.EventCategory.CATEGORY_Background, "Shown Terms", "Accepted");
@@ -208,7 +208,7 @@ namespace AssistanceApp
                         break;
                 }
             };
-            return btnUploadNow;
+            return btnAccept;
         }
 
         /// <summary>

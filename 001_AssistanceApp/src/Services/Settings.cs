@@ -168,23 +168,23 @@ namespace AssistanceApp.Services
 		        // All three stored values are read and decrypted before any setter runs. A
 		        // setter's change handler rewrites the user, location and selected-location
 		        // entries from the fields, which would overwrite stored data not yet loaded.
-		        var locationAsArray = Decrypt(
+		        var locationJson = Decrypt(
 		            AppSettings.GetValueOrDefault<string>(SettingsKey_CurrentLocation, null), GetKey());
-		        var selectedLocationAsArray = Decrypt(
+		        var selectedLocationJson = Decrypt(
 		            AppSettings.GetValueOrDefault<string>(SettingsKey_SelectedLocation, null), GetKey());
 		        LogManager.ShowDebug("SETTINGS: Decrypted Location");
-		        var userAsArray = Decrypt(
+		        var userJson = Decrypt(
 		            AppSettings.GetValueOrDefault<string>(SettingsKey_CurrentUser, null), GetKey());
 		        LogManager.ShowDebug("SETTINGS: Decrypted User");
 
-		        if (!string.IsNullOrEmpty(userAsArray))
+		        if (!string.IsNullOrEmpty(userJson))
 		        {
 		            // Loaded values are assigned to the fields directly so that loading does not
 		            // raise PropertyChanged and write them straight back.
-		            currentUser = JsonConvert.DeserializeObject<User>(userAsArray);
+		            currentUser = JsonConvert.DeserializeObject<User>(userJson);
 		        }
 
-		        if (string.IsNullOrEmpty(locationAsArray))
+		        if (string.IsNullOrEmpty(locationJson))
                 {
                     // The setter is used here on purpose, so the change handler persists the new
                     // empty location.
@@ -192,16 +192,16 @@ namespace AssistanceApp.Services
                 }
 		        else
 		        {
-		            currentLocation = JsonConvert.DeserializeObject<Location>(locationAsArray);
+		            currentLocation = JsonConvert.DeserializeObject<Location>(locationJson);
 		        }
 
-		        if (string.IsNullOrEmpty(selectedLocationAsArray))
+		        if (string.IsNullOrEmpty(selectedLocationJson))
 		        {
 		            SelectedLocation = new Location();
 		        }
 		        else
 		        {
-		            selectedLocation = JsonConvert.DeserializeObject<Location>(selectedLocationAsArray);
+		            selectedLocation = JsonConvert.DeserializeObject<Location>(selectedLocationJson);
 		        }
 
 		        LogManager.ShowDebug("SETTINGS: Constructor Ended");
@@ -1161,9 +1161,9 @@ namespace AssistanceApp.Services
                     {
                         plainText = Encryption.DecryptWithDesEde(content, key);
                     }
-                    catch (SELLATIAMobileException generalLatetOsException)
+                    catch (SELLATIAMobileException desEdeException)
                     {
-                        if (generalLatetOsException.ErrorCode == "E0000600") //if data cannot be properly decrypted
+                        if (desEdeException.ErrorCode == "E0000600") //if data cannot be properly decrypted
                         {
                             try
                             {
