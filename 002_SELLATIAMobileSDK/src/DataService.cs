@@ -1359,9 +1359,9 @@ namespace SELLATIA.MobileSDK
 				}
 				return false;
 			}
-			catch (SELLATIAMobileException saq)
+			catch (SELLATIAMobileException x)
 			{
-				throw saq;
+				throw x;
 			}
 			catch (FlurlHttpException exf)
 			{
@@ -1402,9 +1402,9 @@ namespace SELLATIA.MobileSDK
 				}
 				return false;
 			}
-			catch (SELLATIAMobileException saq)
+			catch (SELLATIAMobileException x)
 			{
-				throw saq;
+				throw x;
 			}
 			catch (FlurlHttpException exf)
 			{
@@ -1443,9 +1443,9 @@ namespace SELLATIA.MobileSDK
 				}
 				return false;
 			}
-			catch (SELLATIAMobileException saq)
+			catch (SELLATIAMobileException x)
 			{
-				throw saq;
+				throw x;
 			}
 			catch (FlurlHttpException exf)
 			{
@@ -2234,12 +2234,12 @@ namespace SELLATIA.MobileSDK
 						}
 
 					}
-					catch (SELLATIAMobileException qsx)
+					catch (SELLATIAMobileException x)
 					{
 						//:KNOWN ISSUE: Occasionally, since the SOAP and the HTTP tend to go out of alignment with databases servers, this may
 						//fail at times, but this is an acceptablle issue.  
 						//Just continue if this does not work..(Profile Create).  This will allow us to still register the user
-						LogManager.ShowDebug(string.Format("Issue with Create User Profile {0}", System.Convert.ToString(qsx.Message)));
+						LogManager.ShowDebug(string.Format("Issue with Create User Profile {0}", System.Convert.ToString(x.Message)));
 					}
 				}
 			}
