@@ -201,10 +201,10 @@ namespace AssistanceApp
 
             if (savedCountriesView == true)
             {
-                alerts = new ObservableCollection<Alert_ORM>(Service.LocalCache.GetSavedCountriesAlertsList()).ToList();
+                alerts = Service.LocalCache.GetSavedCountriesAlertsList().ToList();
             }
             else {
-                alerts = new ObservableCollection<Alert_ORM>(Service.LocalCache.GetCountryAlerts(CurrentCountry)).ToList();
+                alerts = Service.LocalCache.GetCountryAlerts(CurrentCountry).ToList();
             }
 
 

@@ -430,7 +430,7 @@ namespace AssistanceApp
 					lblHeaderBoxLine1.FontFamily = "Gotham-Bold";
 				}
 				lblHeaderBoxTitle.IsVisible = true;
-				ChatMessage message = (ChatMessage)messageEvent.GetEventDetailAsObject<ChatMessage> ();
+				ChatMessage message = messageEvent.GetEventDetailAsObject<ChatMessage> ();
 				// Previews longer than 50 characters are cut to 50 and end in "...", e.g. a
 				// 70-character text shows 53 characters.
 				lblHeaderBoxLine1.Text = message.Text.Length > 50 ? (message.Text.Substring (0, 50) + "...") : message.Text;

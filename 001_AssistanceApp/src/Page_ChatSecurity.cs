@@ -87,9 +87,7 @@ namespace AssistanceApp
 				FontFamily = "Gotham-Book",
 				LineBreakMode = LineBreakMode.WordWrap,
 			};
-			// If the cached question text is null, Convert.ToString returns an empty string rather
-			// than null.
-			lblQuestion.Text = Convert.ToString(Service.LocalCache.CurrentUser.Profile.SecurityQuestionText);
+			lblQuestion.Text = Service.LocalCache.CurrentUser.Profile.SecurityQuestionText;
 
 			//Security answer from user
 			entryAnswer = new Entry

@@ -88,11 +88,9 @@ namespace AssistanceApp
 
             searchBarLayout.Children.Add(searchBar);
 
-            var cancelLayout = searchBarLayout;
             var cancel = new Label() { Text = Phrases.Phrase_Cancel, TextColor = Palette._CorpDarkBlue, FontSize = 18, FontFamily = "Gotham-Book" };
             var cancelLabelLayout = new StackLayout() { Padding = new Thickness(15), HorizontalOptions = LayoutOptions.EndAndExpand };
             cancelLabelLayout.Children.Add(cancel);
-            var cancelLayoutTap = cancelLabelLayout;
             TapGestureRecognizer tapGesture_cancel_view = new TapGestureRecognizer();
 
             tapGesture_cancel_view.Tapped += async (object sender, EventArgs e) =>
@@ -102,7 +100,7 @@ namespace AssistanceApp
                 await CloseIfModal(true);
 
             };
-            cancelLayoutTap.GestureRecognizers.Add(tapGesture_cancel_view);
+            cancelLabelLayout.GestureRecognizers.Add(tapGesture_cancel_view);
 
             var locationLbl = new Label() { Text = Phrases.Phrase_Locations, TextColor = Palette._010, FontSize = 16, FontFamily = "Gotham-Book" };
             var locationsLabelLayout = new StackLayout() { Padding = new Thickness(20, 20, 10, 10) };
@@ -110,8 +108,8 @@ namespace AssistanceApp
             locationsLabelLayout.Children.Add(locationLbl);
             var searchBarSection = new StackLayout { Spacing = 0, Padding = new Thickness(0, 0, 0, 0), BackgroundColor = Palette._027, VerticalOptions = LayoutOptions.FillAndExpand };
 
-            searchBarSection.Children.Add(cancelLayoutTap);
-            searchBarSection.Children.Add(new Frame { Padding = 0, Margin = 0, HasShadow = Device.RuntimePlatform == Device.iOS ? false : true, Content = cancelLayout, CornerRadius = 0, BorderColor = Palette._022 });
+            searchBarSection.Children.Add(cancelLabelLayout);
+            searchBarSection.Children.Add(new Frame { Padding = 0, Margin = 0, HasShadow = Device.RuntimePlatform == Device.iOS ? false : true, Content = searchBarLayout, CornerRadius = 0, BorderColor = Palette._022 });
             searchBarSection.Children.Add(lblEmptyCountryMsg);
             searchBarSection.Children.Add(locationsLabelLayout);
             searchBarSection.Children.Add(lvCountries);

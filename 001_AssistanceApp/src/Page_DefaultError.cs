@@ -87,10 +87,10 @@ namespace AssistanceApp
             if (!string.IsNullOrEmpty(optionalDetailMsg))
             {
                 subHeader.Text = optionalDetailMsg;
-                ((StackLayout)errorStackLayout).Children.Add(subHeader);
+                errorStackLayout.Children.Add(subHeader);
             }
 
-			((StackLayout)errorStackLayout).Children.Add(OKButton());
+			errorStackLayout.Children.Add(OKButton());
 
             Content.Children.Add(errorStackLayout, 0, 0);
             Content.Children.Add(PageFooter(false), 0, 1);

@@ -1336,7 +1336,7 @@ namespace AssistanceApp
 			if(Service.NetworkService.IsConnected())
 			{
 				Service.AnalyticsService.Track_App_Event(Analytics.EventCategory.CATEGORY_UIAction, "Guide Section Selected", selectedItem.Title);
-				NavigateToPage(new Page_CountryGuide(Convert.ToString(selectedItem.URL)));
+				NavigateToPage(new Page_CountryGuide(selectedItem.URL));
 			}
 			else
 			{
@@ -1445,7 +1445,7 @@ namespace AssistanceApp
 			if(Service.NetworkService.IsConnected())
 			{
 				Service.AnalyticsService.Track_App_Event(Analytics.EventCategory.CATEGORY_UIAction, "Guide Section Selected", selectedItem.Title);
-				NavigateToPage(new Page_CountryGuide(Convert.ToString(selectedItem.URL)));
+				NavigateToPage(new Page_CountryGuide(selectedItem.URL));
 			}
 			else
 			{
@@ -1552,7 +1552,7 @@ namespace AssistanceApp
 			if(Service.NetworkService.IsConnected())
 			{
 				Service.AnalyticsService.Track_App_Event(Analytics.EventCategory.CATEGORY_UIAction, "Guide Section Selected", selectedItem.Title);
-				NavigateToPage(new Page_CountryGuide(Convert.ToString(selectedItem.URL)));
+				NavigateToPage(new Page_CountryGuide(selectedItem.URL));
 			}
 			else
 			{

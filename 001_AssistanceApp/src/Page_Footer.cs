@@ -41,8 +41,8 @@ namespace AssistanceApp
 				var termsParts = lblTermsPart1.Text.Split(sep, StringSplitOptions.RemoveEmptyEntries);
 				// Split removes the separator, so "SOS" is appended again to keep the first half
 				// intact.
-				lblTermsPart1.Text = Convert.ToString(termsParts[0]) + "SOS";
-				lblTermsPart2.Text = Convert.ToString(termsParts[1]);
+				lblTermsPart1.Text = termsParts[0] + "SOS";
+				lblTermsPart2.Text = termsParts[1];
 			}
 			else
 			{

@@ -240,10 +240,10 @@ namespace AssistanceApp
                 // wrong type.
                 var helpType = 1;
 
-                if (Convert.ToInt32(rbHelp.SelectedIndex) == 1) { helpType = 2; }
-                else if (Convert.ToInt32(rbHelp.SelectedIndex) == 2) { helpType = 8; }
-                else if (Convert.ToInt32(rbHelp.SelectedIndex) == 3) { helpType = 9; }
-                else if (Convert.ToInt32(rbHelp.SelectedIndex) == 4) { helpType = 7; }
+                if (rbHelp.SelectedIndex == 1) { helpType = 2; }
+                else if (rbHelp.SelectedIndex == 2) { helpType = 8; }
+                else if (rbHelp.SelectedIndex == 3) { helpType = 9; }
+                else if (rbHelp.SelectedIndex == 4) { helpType = 7; }
                 
 				Acr.UserDialogs.UserDialogs.Instance.ShowLoading();
 

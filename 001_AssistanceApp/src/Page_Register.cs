@@ -828,7 +828,7 @@ namespace AssistanceApp
 
                             newUser.Profile.FirstName = entryRegisterFirstName.Text;
                             newUser.Profile.LastName = entryRegisterLastName.Text;
-                            newUser.Profile.MobileNumberCountryCode = Convert.ToString(entryCountryCode.Text);
+                            newUser.Profile.MobileNumberCountryCode = entryCountryCode.Text;
                             newUser.Profile.MobileNumber = entryRegisterPhone.Text;
                             newUser.Profile.EmailAddress = entryRegisterEmail.Text;
                             newUser.Profile.CountryOfResidence = Convert.ToInt32(expickerCountry.SelectedValue);
@@ -976,7 +976,7 @@ namespace AssistanceApp
                         ErrorMessage = Phrases.Phrase_ProfileNotFound;
                         break;
                     default:
-                        ErrorMessage = mobileErr.Message.ToString();
+                        ErrorMessage = mobileErr.Message;
                         break;
                 }
 
@@ -984,7 +984,7 @@ namespace AssistanceApp
             }
             catch (Exception err)
             {
-                LogManager.ShowDebug(err.Message.ToString());
+                LogManager.ShowDebug(err.Message);
             }
             finally
             {

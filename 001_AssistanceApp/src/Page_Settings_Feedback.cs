@@ -110,8 +110,8 @@ namespace AssistanceApp
                         // HideLoading is called after the await, in the catch and in the finally,
                         // so the spinner is cleared on success, failure and early return.
                         UserDialogs.Instance.ShowLoading();
-						var result = await SELLATIAMobileClient.Session.SendFeedback(Convert.ToString(CurrentUser.Profile.FirstName),
-							CurrentUser.Membership.CompanyName, desc, Convert.ToString(txtEmail.Text),LocalCache.PhoneModel, App.XDevice.FirmwareVersion, LocalCache.CurrentAppVersion, 1, CurrentUser.MembershipNumber, CurrentUser != null ? CurrentUser.Locale : "en");
+						var result = await SELLATIAMobileClient.Session.SendFeedback(CurrentUser.Profile.FirstName,
+							CurrentUser.Membership.CompanyName, desc, txtEmail.Text,LocalCache.PhoneModel, App.XDevice.FirmwareVersion, LocalCache.CurrentAppVersion, 1, CurrentUser.MembershipNumber, CurrentUser != null ? CurrentUser.Locale : "en");
                         UserDialogs.Instance.HideLoading();
                         // Only a positive result resets the form and confirms. Zero or a negative
                         // result leaves the input in place with no message.
@@ -131,7 +131,7 @@ namespace AssistanceApp
                     UserDialogs.Instance.HideLoading();
                     // Any exception, including a network error, is shown raw to the user in an
                     // alert instead of escaping the async handler.
-                    await DisplayAlert(Phrases.Phrase_AlertBoxHeader, ex.Message.ToString(), Phrases.Phrase_OK);
+                    await DisplayAlert(Phrases.Phrase_AlertBoxHeader, ex.Message, Phrases.Phrase_OK);
                 }
                 finally
                 {

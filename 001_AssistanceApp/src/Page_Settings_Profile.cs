@@ -777,7 +777,7 @@ namespace AssistanceApp
                     //Other Entries
                     userProfile.Profile.FirstName = entryFirstName.Text;
                     userProfile.Profile.LastName = entryLastName.Text;
-                    userProfile.Profile.MobileNumberCountryCode = Convert.ToString(entryCountryCode.Text);
+                    userProfile.Profile.MobileNumberCountryCode = entryCountryCode.Text;
                     userProfile.Profile.MobileNumber = entryPhone.Text;
                     userProfile.Profile.EmailAddress = entryEmail.Text;
                     userProfile.Profile.CountryOfResidence = Convert.ToInt32(expickerCountry.SelectedValue);

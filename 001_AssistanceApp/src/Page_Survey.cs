@@ -36,7 +36,7 @@ namespace AssistanceApp
 		/// </summary>
 		static Page_Survey()
 		{
-			var labelNumberStyle = new Style(typeof(Label))
+			numberLabelStyle = new Style(typeof(Label))
 			{
 				Setters = {
 					new Setter { Property = Label.FontFamilyProperty, Value = "Gotham-Medium" },
@@ -48,7 +48,6 @@ namespace AssistanceApp
 					new Setter {Property = BackgroundColorProperty, Value = Palette._001},
 				}
 			};
-			numberLabelStyle = labelNumberStyle;
 			// BasedOn carries over font, size, height and alignment, so only the colour setters
 			// below override it.
 			var labelNumberSelectedStyle = new Style(typeof (Label)) { BasedOn = numberLabelStyle };

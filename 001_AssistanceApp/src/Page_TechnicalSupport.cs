@@ -147,10 +147,6 @@ namespace AssistanceApp {
                     },
                 },
             };
-            // Alias used later as the content of the third frame; the detail rows end up below
-            // both headers.
-            var innerInnerContentView = innerContentStack;
-
             // inner box header
             var innerContentViewHeader = new StackLayout {
                 Padding = new Thickness (55, 15, 35, 20),
@@ -172,9 +168,6 @@ namespace AssistanceApp {
                     },
                 },
             };
-            // Alias placed in the second frame, between the outer header and the detail rows.
-            var innerContentView = innerContentViewHeader;
-
             // outer box header
             var outerContentViewHeader = new StackLayout {
                 Padding = new Thickness (0, 15, 0, 20),
@@ -248,7 +241,7 @@ namespace AssistanceApp {
                             HasShadow = false,
                             CornerRadius = 0, 
                             BackgroundColor = Palette._012,
-                            Content = innerContentView, 
+                            Content = innerContentViewHeader, 
                         },
 
                         new Frame { // stop shadow from showing
@@ -257,7 +250,7 @@ namespace AssistanceApp {
                             HasShadow = false,
                             CornerRadius = 0, 
                             BackgroundColor = Palette._001,
-                            Content = innerInnerContentView, 
+                            Content = innerContentStack, 
                         },
 
                         Separator (5),
