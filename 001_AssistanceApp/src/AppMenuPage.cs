@@ -520,7 +520,6 @@ namespace AssistanceApp
 
 		public void DrawCustomLinks()
 	    {
-			var customLinks = new ViewCell();
 		    var resources = 
 				Service.LocalCache.CurrentUser.Membership.CompanyResources;
 		    // No cell is added when the list is null or empty, so the menu shows no blank link
@@ -576,9 +575,7 @@ namespace AssistanceApp
 					Orientation = StackOrientation.Horizontal,
 					Children = { companyResourceList }
 				};
-				customLinks = viewCell;
-
-				settingsRows.Add(customLinks);
+				settingsRows.Add(viewCell);
 		    }
 
 	    }

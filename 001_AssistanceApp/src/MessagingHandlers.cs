@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Plugin.Permissions;
+using AssistanceApp.Enums;
 
 namespace AssistanceApp
 {
@@ -169,7 +170,7 @@ namespace AssistanceApp
             var navPage = new NavigationPage(page) { BarTextColor = Palette._001, BarBackgroundColor = Palette._004 };
 
             //Have to place it afer creating the checkin because it wont trigger after page is created
-            if (sourceId == 4)//Came from incident prompted
+            if (sourceId == (int)CheckInSource.AlertPushNotifcation)//Came from incident prompted
             {
                 LogManager.ShowDebug("MESSAGE_HANDLERS: ShowCheckinPage - Came from Incident Prompted so we set to prompt for finder on close of checkin");
                 // Attached before the push so the close is caught. It broadcasts the find-me

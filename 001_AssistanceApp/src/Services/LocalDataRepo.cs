@@ -996,8 +996,7 @@ namespace AssistanceApp.Services
                             // HACK We should create TravelItinerarySegment_ORM.DepArr rather than this conditional
                             if (segment.depArr.ToUpper() != "A") // Client only understands departures
                             {
-                                var s = new TravelItinerarySegment_ORM(segment);
-                                orm.Add(s);
+                                orm.Add(new TravelItinerarySegment_ORM(segment));
                             }
                         }
                     }
@@ -1205,8 +1204,7 @@ namespace AssistanceApp.Services
         {
             try
             {
-                List<Alert_ORM> alerts = db.Table<Alert_ORM>().Where(t => t.CountryID == country.CountryID).OrderByDescending(x => x.DateSort).ForEach(a => a.isRead = GetAlertReadStatus(a.AlertID)).ToList();
-                return alerts;
+                return db.Table<Alert_ORM>().Where(t => t.CountryID == country.CountryID).OrderByDescending(x => x.DateSort).ForEach(a => a.isRead = GetAlertReadStatus(a.AlertID)).ToList();
             }
             catch (Exception ex)
             {

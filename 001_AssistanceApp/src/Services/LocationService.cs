@@ -342,8 +342,7 @@ namespace AssistanceApp.Services
             var position = await this.LocationPlugin.GetPositionAsync(new LocationOptions());
             LocationChanged(position);
             
-            LocationGeoPoint geopoint = Mapper.Map<DeviceLocation, LocationGeoPoint>(position);
-            return geopoint;
+            return Mapper.Map<DeviceLocation, LocationGeoPoint>(position);
         }
         #endregion Location Utility Functions
 

@@ -913,17 +913,17 @@ namespace AssistanceApp.Services
         {
             get
             {
-                var individualIdsForMembership = new List<LoggedSavedPIN>();
+                var savedPins = new List<LoggedSavedPIN>();
 
                 // There is no default-key fallback here. Anything that fails to decrypt reaches
                 // the full fallback chain in Decrypt.
                 var plainDictionaryValue = Decrypt(AppSettings.GetValueOrDefault(SettingsKey_LoginSavedPIN, null), GetKey());
                 if (!String.IsNullOrEmpty(plainDictionaryValue))
                 {
-                    individualIdsForMembership = JsonConvert.DeserializeObject<List<LoggedSavedPIN>>(plainDictionaryValue);
+                    savedPins = JsonConvert.DeserializeObject<List<LoggedSavedPIN>>(plainDictionaryValue);
                 }
 
-                return individualIdsForMembership;
+                return savedPins;
             }
             set
             {

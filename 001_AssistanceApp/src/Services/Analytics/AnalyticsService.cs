@@ -203,9 +203,7 @@ namespace AssistanceApp.Services.Analytics
                     return new System.TimeSpan(0);
                 }
 
-                System.TimeSpan t = new System.TimeSpan(elapsedTicks);
-
-                return t;
+                return new System.TimeSpan(elapsedTicks);
             }
         }
 

@@ -158,9 +158,7 @@ namespace AssistanceApp.Services.Analytics
                 }
 
                 // One tick is 100 ns, so 15,000,000 ticks give 1.5 seconds.
-                System.TimeSpan t = new System.TimeSpan(elapsedTicks);
-
-                return t;
+                return new System.TimeSpan(elapsedTicks);
             }
         }
 

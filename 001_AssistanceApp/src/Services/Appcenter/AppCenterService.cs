@@ -34,7 +34,7 @@ namespace AssistanceApp.Services.Appcenter
             try
             {
                 // The data dictionary may be null, which sends no properties.
-                Crashes.TrackError(exception, (IDictionary<string, string>)data);
+                Crashes.TrackError(exception, data);
             }
             catch (Exception ex)
             {
@@ -45,7 +45,7 @@ namespace AssistanceApp.Services.Appcenter
         {
             try
             {
-                Analytics.TrackEvent(EventName, (IDictionary<string, string>)data);
+                Analytics.TrackEvent(EventName, data);
             }
             catch (Exception ex)
             {
@@ -59,7 +59,7 @@ namespace AssistanceApp.Services.Appcenter
         {
             try
             {
-                Analytics.TrackEvent("LogDebug", (IDictionary<string, string>)data);
+                Analytics.TrackEvent("LogDebug", data);
             }
             catch (Exception ex)
             {

@@ -27,8 +27,7 @@ namespace AssistanceApp.Services.ORMMappers
         {
             get
             {
-                var x = new SurveyDetail() { SurveyId = this.SurveyId, SurveyStatus = this.SurveyStatus };
-                return x;
+                return new SurveyDetail() { SurveyId = this.SurveyId, SurveyStatus = this.SurveyStatus };
             }
         }
     }

@@ -42,8 +42,7 @@ namespace AssistanceApp.Services.Push
                 // IsInImpactArea stays false, so the two can disagree.
                 if (!string.IsNullOrEmpty(ImpactZones))
                 {
-                    bool retVal = await Service.LocationService.IsInRegion(PushNotificationService.GetRegionsFromCompressedString(ImpactZones));
-                    IsInImpactArea = retVal;
+                    IsInImpactArea = await Service.LocationService.IsInRegion(PushNotificationService.GetRegionsFromCompressedString(ImpactZones));
 
                     ImpactAreaStatus = IsInImpactArea ? FoundStatus.IsInImpactArea : FoundStatus.IsNotInImpactArea;
                 }

@@ -9,6 +9,7 @@ using XLabs.Forms.Controls;
 using XLabs.Ioc;
 using XLabs.Platform.Device;
 using XLabs.Platform.Services.Geolocation;
+using AssistanceApp.Enums;
 using AssistanceApp.Helpers;
 using AssistanceApp.Services.Analytics;
 using SELLATIA.MobileSDK.EnumTypes;
@@ -883,8 +884,7 @@ namespace AssistanceApp.Services.Push
             if (NotificationType != PushNotificationType.Foreground)
             {
                 LogManager.ShowDebug("PROCESS_INCIDENT_CHECKIN_PROMPTED: App in background - show checkin page ");
-                // Source id 4 marks an incident-prompted check-in with this alert id.
-                ShowCheckInPage(4, sourceAlertId);
+                ShowCheckInPage((int)CheckInSource.AlertPushNotifcation, sourceAlertId);
             }
             else if (App.iOSOutOfMemoryNotification)
             {
@@ -914,7 +914,7 @@ namespace AssistanceApp.Services.Push
                     {
                         LogManager.ShowDebug("PROCESS_INCIDENT_CHECKIN_PROMPTED: App in foreground - show checkin page ");
 
-                        ShowCheckInPage(4, sourceAlertId);
+                        ShowCheckInPage((int)CheckInSource.AlertPushNotifcation, sourceAlertId);
                     }
                 });
             }
