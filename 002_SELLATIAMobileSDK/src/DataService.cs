@@ -1156,8 +1156,7 @@ namespace SELLATIA.MobileSDK
 					content = contents.ToArray()
 				};
 
-				var response = await URLS.WEBAPI_synchronize.WithOAuthBearerToken(BearerToken).PostJsonAsync(request).ReceiveJson<SynchronizeResponse>();
-				return response;
+				return await URLS.WEBAPI_synchronize.WithOAuthBearerToken(BearerToken).PostJsonAsync(request).ReceiveJson<SynchronizeResponse>();
 			}
 			catch (Exception x)
 			{
@@ -2239,7 +2238,7 @@ namespace SELLATIA.MobileSDK
 						//:KNOWN ISSUE: Occasionally, since the SOAP and the HTTP tend to go out of alignment with databases servers, this may
 						//fail at times, but this is an acceptablle issue.  
 						//Just continue if this does not work..(Profile Create).  This will allow us to still register the user
-						LogManager.ShowDebug(string.Format("Issue with Create User Profile {0}", System.Convert.ToString(x.Message)));
+						LogManager.ShowDebug(string.Format("Issue with Create User Profile {0}", x.Message));
 					}
 				}
 			}
@@ -2438,7 +2437,7 @@ namespace SELLATIA.MobileSDK
 			LogManager.ShowDebug(string.Format("SDK: Getting User Profile For {0}", individualId));
 
 
-			var response = await URLS.WEBAPI_getTTProfile.AppendPathSegment(((object)membershipId).ToString()).AppendPathSegment(individualId).WithOAuthBearerToken(BearerToken).GetJsonAsync<GetUserProfileResponse>();
+			var response = await URLS.WEBAPI_getTTProfile.AppendPathSegment(membershipId.ToString()).AppendPathSegment(individualId).WithOAuthBearerToken(BearerToken).GetJsonAsync<GetUserProfileResponse>();
 
 			if ((response != null) && (response.Profile != null))
 			{

@@ -340,8 +340,7 @@ namespace SELLATIA.MobileSDK
 				if (securedStorage.SecureDataExists("codes"))
 				{
 					LogManager.ShowDebug("Removing Keychain: Access Codes Found");
-					IdentityAccessCodes _tempcodes = JsonConvert.DeserializeObject<IdentityAccessCodes>(securedStorage.GetSecureData("codes", null));
-					this.Session.AccessCodes = _tempcodes;
+					this.Session.AccessCodes = JsonConvert.DeserializeObject<IdentityAccessCodes>(securedStorage.GetSecureData("codes", null));
 
 					if (securedStorage.RemoveSecureData("codes"))
 					{

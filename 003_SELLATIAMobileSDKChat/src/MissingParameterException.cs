@@ -11,7 +11,7 @@ namespace SELLATIA.MobileSDK.Chat
 		[JsonConstructor]
 		public MissingParameterException (string message) : base (message)
 		{
-			this.ErrorCode = "E0000028";
+			this.ErrorCode = SELLATIAMobileChatErrorCodes.MissingRequestParameterException;
 		}
 	}
 }

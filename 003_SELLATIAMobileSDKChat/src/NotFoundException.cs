@@ -11,7 +11,7 @@ namespace SELLATIA.MobileSDK.Chat
 		[JsonConstructor]
 		public NotFoundException(string message): base(message)
 		{
-			this.ErrorCode = "E0000008";
+			this.ErrorCode = SELLATIAMobileChatErrorCodes.NotFoundException;
 		}
 	}
 }

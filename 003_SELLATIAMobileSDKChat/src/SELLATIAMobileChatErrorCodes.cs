@@ -254,9 +254,6 @@ namespace SELLATIA.MobileSDK.Chat
          */
         public const string LocationOffException = "E0000810";
 
-        /// <summary>
-        /// No description is given; match it on the code value alone.
-        /// </summary>
         public const string FeatureNotEnabledException = "E0000015";
 
     }

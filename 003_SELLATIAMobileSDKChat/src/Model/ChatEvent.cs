@@ -65,7 +65,7 @@ namespace SELLATIA.MobileSDK.Chat.Model
 		public void SetEventDetailAsObject(object detail)
 		{
 		    // Replaces the raw details with the serialised form of the given detail object.
-		    Details = Details = JObject.FromObject(detail);
+		    Details = JObject.FromObject(detail);
 		}
 
 	    

@@ -11,9 +11,6 @@ namespace SELLATIA.MobileSDK.Chat.Model
 		[JsonProperty(PropertyName = "isEnabled")]
 		public bool IsEnabled { get; set; }
 
-		/// <summary>
-		/// Units are not stated in the shown code.
-		/// </summary>
 		[JsonProperty(PropertyName = "warningTime")]
 		public int WarningTime { get; set; }
 

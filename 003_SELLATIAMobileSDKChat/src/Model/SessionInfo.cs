@@ -5,8 +5,7 @@ namespace SELLATIA.MobileSDK.Chat.Model
     public class SessionInfo
     {
         /// <summary>
-        /// Starts the event sequence at 2 and messages at -1; the reason for these starting values
-        /// is not given by the shown code.
+        /// Starts the event sequence at 2 and messages at -1.
         /// </summary>
         public SessionInfo()
         {

@@ -35,8 +35,7 @@ namespace SELLATIA.MobileSDK.Model.PushNotifications
             try
             {
                 var obj = JObject.Parse(query);
-                var returnObj = (string)obj.SelectToken(queryParm);
-                return returnObj;
+                return (string)obj.SelectToken(queryParm);
             }
             catch (Exception ex)
             {
