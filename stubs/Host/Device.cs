@@ -93,14 +93,14 @@ namespace AssistanceApp.Host
 			};
 			// "file PATH" is the photo or video the user takes or picks next (none: the user cancels).
 			phone.Commands["file"] = path => Plugin.Media.CrossMedia.Current.NextFile = Path.GetFullPath(path);
-			phone.Commands["resume"] = rest => phone.Loop.Invoke((Action)(() =>
+			phone.Commands["resume"] = rest => phone.Loop.Invoke(() =>
 			{
 				phone.App.SendResume();
 				// The notifications that came while asleep: the user opens them from the tray.
 				foreach (var data in tray.ToList())
 					Hand(PushNotificationType.Background, data);
 				tray.Clear();
-			}));
+			});
 			// The phone has a location fix, in London.
 			Plugin.Vismo.VismoPlugin.Current.Position = new Plugin.Vismo.Location.DeviceLocation { Latitude = 51.5074, Longitude = -0.1278, CountryCode = "GB", HasValidPosition = true };
 			// Each report of the location SDK is handed to the app, which reads the position again.

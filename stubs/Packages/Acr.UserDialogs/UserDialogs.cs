@@ -88,8 +88,7 @@ namespace Acr.UserDialogs
 
 		public Task AlertAsync(string message, string title, string okText)
 		{
-			var ok = okText ?? "OK";
-			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { ok } });
+			return Show(new PendingDialog { Title = title, Message = message, Buttons = new[] { okText ?? "OK" } });
 		}
 
 		public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken, params string[] buttons)
