@@ -401,8 +401,8 @@ namespace AssistanceApp.Services.Push
 	        }
 
 	        // Runs after the lock is released, so a waiting check-in prompt does not block the
-	        // next alert. Also runs after an early return from the try? No: the returns leave the
-	        // method, so only the full path reaches this.
+	        // next alert. The early returns in the try leave the method, so only the full path
+	        // reaches this.
 	        if (!fallbackToCountryWide)
 	        {
 	            await ProcessPromptedCheckInIfEnabled(notificationData);
