@@ -21,6 +21,7 @@ namespace AssistanceApp
         MembershipInfo MembershipDetails { get; set; }
         string LookedUpMembershipNumber { get; set; }
         bool IsCompleteProfile { get; set; }
+        bool ProfileRetryResult { get; set; }
         /// <summary>
         /// _isCompleteProfile selects the complete-profile flow. It changes which profile is sent
         /// and which audit log types are written.
@@ -812,13 +813,9 @@ namespace AssistanceApp
             {
                 // The first failure is retried once and the retry outcome is returned to the
                 // caller. A second failure returns false.
-                if (tryCount == 0)
-                {
-                    await DisplayAlert(Phrases.Phrase_Alert, Phrases.Phrase_SomethingWentWrongPleaseTryAgain, Phrases.Phrase_OK);
-                    return await CreateUserProfile(tryCount + 1);
-                }
+                ProfileRetryResult = false;
                 await Retry(ex, EnterYourMIDEnum.CreateUserProfile, tryCount);
-                resultBool = false;
+                resultBool = ProfileRetryResult;
             }
 
             return resultBool;
@@ -855,7 +852,7 @@ namespace AssistanceApp
                         }
                     case EnterYourMIDEnum.CreateUserProfile:
                         {
-                            await CreateUserProfile(tryCount);
+                            ProfileRetryResult = await CreateUserProfile(tryCount);
                             break;
                         }
                 }
