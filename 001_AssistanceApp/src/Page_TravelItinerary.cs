@@ -359,14 +359,14 @@ namespace AssistanceApp
                 //Search
                 if (!String.IsNullOrEmpty(filter))
                 {
-                    // Matching is case-insensitive substring search across five fields; a null in
-                    // any of them throws here and sends the whole filter to the error path.
+                    // Matching is case-insensitive substring search across five fields; a missing
+                    // field matches nothing.
                     filteredItems = filteredItems.Where(x =>
-                                  x.DisplayTitle.ToLower().Contains(filter.ToLower()) ||
-                                  x.SupplierDisplay.ToLower().Contains(filter.ToLower()) ||
-                                  x.StartFacility.ToLower().Contains(filter.ToLower()) ||
-                                  x.EndFacility.ToLower().Contains(filter.ToLower()) ||
-                                  x.ReservationCode.ToLower().Contains(filter.ToLower())
+                                  (x.DisplayTitle ?? "").ToLower().Contains(filter.ToLower()) ||
+                                  (x.SupplierDisplay ?? "").ToLower().Contains(filter.ToLower()) ||
+                                  (x.StartFacility ?? "").ToLower().Contains(filter.ToLower()) ||
+                                  (x.EndFacility ?? "").ToLower().Contains(filter.ToLower()) ||
+                                  (x.ReservationCode ?? "").ToLower().Contains(filter.ToLower())
                                   ).ToList();
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using Flurl;
@@ -330,7 +331,8 @@ namespace SELLATIA.MobileSDK
 			}
 
 
-			if (call.HttpStatus.HasValue && call.HttpStatus.Value == HttpStatusCode.Unauthorized)
+			// A refused device token request is answered by AuthenticateDevice, which holds the token lock.
+			if (call.HttpStatus.HasValue && call.HttpStatus.Value == HttpStatusCode.Unauthorized && call.FlurlRequest.Url.ToString() != URLS.WEBAPI_getDeviceToken)
 			{
 				await HandleUnauthorizedAsync(call);
 				call.ExceptionHandled = true;
@@ -623,8 +625,8 @@ namespace SELLATIA.MobileSDK
 				var request = new GetCountryInfoByLocationRequest()
 				{
 					deviceId = AccessCodes.DeviceID,
-					latitude = latitude.ToString(),
-					longitude = longitude.ToString()
+					latitude = latitude.ToString(CultureInfo.InvariantCulture),
+					longitude = longitude.ToString(CultureInfo.InvariantCulture)
 				};
 
 

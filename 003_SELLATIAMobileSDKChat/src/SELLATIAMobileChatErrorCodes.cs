@@ -198,7 +198,7 @@ namespace SELLATIA.MobileSDK.Chat
         /**
          * Thrown when pon chat times out
          */
-        public const string ChatEndedByTimeout = "E0001350";
+        public const string ChatEndedByTimeout = "E0001352";
 
         /**
          * Thrown when chat session is invalid

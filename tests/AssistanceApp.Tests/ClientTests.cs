@@ -89,6 +89,23 @@ namespace AssistanceApp.Tests
 			}
 		}
 
+		/// <summary>A phone whose language writes decimal commas still sends its position as the server reads it.</summary>
+		[Fact]
+		public async Task ThePositionFindsItsCountryInAnyPhoneLanguage()
+		{
+			var (client, _) = await Registered();
+			var culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			try
+			{
+				Assert.Equal(1, await client.Session.GetCountryInfoFromLocation(51.5074, -0.1278));
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
 		[Fact]
 		public async Task ChatStartsReconnectsAndPollsOnlyNewEvents()
 		{

@@ -114,7 +114,7 @@ namespace AssistanceApp.Tests
 			Assert.Contains("2: My Profile", menus[3]);
 		}
 
-		/// <summary>The itinerary's search runs over every segment, the trip headers too, and finds the rail leg or the flight by its number.</summary>
+		/// <summary>The itinerary's search runs over every segment, the trip headers (which name no supplier) too, and finds the rail leg or the flight by its number.</summary>
 		[Fact]
 		public void ItinerarySearchFindsTheTripsByRailOrFlightNumber()
 		{

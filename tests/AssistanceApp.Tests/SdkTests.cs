@@ -45,10 +45,10 @@ namespace AssistanceApp.Tests
 		string StoreFile => Path.Combine(dataHome, "SELLATIASecureStorage.dat");
 
 		/// <summary>Puts tokens of the given type and a registered device into the storage, as a sign-in leaves them.</summary>
-		static void SeedSession(AccessTokenType tokenType)
+		static void SeedSession(AccessTokenType tokenType, int hoursLeft = 1)
 		{
 			var storage = new SELLATIASecureStorage { PassKey = Key };
-			var expiry = DateTime.UtcNow.AddHours(1);
+			var expiry = DateTime.UtcNow.AddHours(hoursLeft);
 			storage.SaveSecureData("tokens", JsonConvert.SerializeObject(new IdentityTokens { TokenType = tokenType, AccessToken = "token", AccessTokenExpirationDateTime = expiry, RefreshTokenExpirationDateTime = expiry, MembershipNumber = "M-1", IndividualId = "I-1" }));
 			storage.SaveSecureData("codes", JsonConvert.SerializeObject(new IdentityAccessCodes { DeviceID = 7, AccessCode = "code", CodeVerifier = "verifier" }));
 		}
@@ -130,6 +130,19 @@ namespace AssistanceApp.Tests
 			{
 				Assert.Equal(code, ((SELLATIAMobileException)error).ErrorCode);
 			}
+		}
+
+		/// <summary>An expired session of a device the server no longer knows: its refused device token request ends the call, without waiting on itself.</summary>
+		[Fact]
+		public async Task ARefusedDeviceTokenRequestFailsTheCallInsteadOfHanging()
+		{
+			SeedSession(AccessTokenType.DeviceToken, -1);
+			string url = AppRun.Start();
+			var client = new SELLATIAClient(url + "/mobile/assistance/", url + "/mobile/assistance/", url + "/MasterPortal/default.aspx?", Key);
+
+			var call = client.Session.GetInterfaceLanguages();
+			Assert.Same(call, await Task.WhenAny(call, Task.Delay(20000)));
+			Assert.Equal("HTTP 401 (Unauthorized)", Assert.IsType<HTTPException>(call.Exception.InnerException).Message);
 		}
 
 		[Fact]
