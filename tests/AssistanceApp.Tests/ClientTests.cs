@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -94,15 +95,15 @@ namespace AssistanceApp.Tests
 		public async Task ThePositionFindsItsCountryInAnyPhoneLanguage()
 		{
 			var (client, _) = await Registered();
-			var culture = System.Globalization.CultureInfo.CurrentCulture;
-			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
 			try
 			{
 				Assert.Equal(1, await client.Session.GetCountryInfoFromLocation(51.5074, -0.1278));
 			}
 			finally
 			{
-				System.Globalization.CultureInfo.CurrentCulture = culture;
+				CultureInfo.CurrentCulture = culture;
 			}
 		}
 
